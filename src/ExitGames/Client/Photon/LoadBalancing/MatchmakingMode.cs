@@ -1,0 +1,17 @@
+namespace ExitGames.Client.Photon.LoadBalancing
+{
+    /// <summary>
+    /// Optional Operation: Enum for matchmaking types.
+    /// </summary>
+    public enum MatchmakingMode : byte
+    {
+        /// <summary>Fills up rooms (oldest first) to get players together as fast as possible. Default.</summary>
+        FillRoom = 0,
+
+        /// <summary>Distributes players across available rooms sequentially but takes filter into account. Without filter, rooms get players evenly distributed.</summary>
+        SerialMatching = 1,
+
+        /// <summary>Joins a (fully) random room. Expected properties must match but aside from this, any available room might be selected.</summary>
+        RandomMatching = 2,
+    }
+}

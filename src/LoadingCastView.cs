@@ -1,0 +1,20 @@
+using UnityEngine;
+using Teldelix.Dalvatia.UI;
+using UnityEngine.UI;
+using FusionUI;
+
+/// <summary>
+/// Cast-screen loading view with no input to enable.
+/// </summary>
+public class LoadingCastView : AnimatedView
+{
+    protected override void OnViewAwake()
+    {
+        base.OnViewAwake();
+    }
+
+    protected override void OnEnableInput(bool enable)
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class LookAt : MonoBehaviour
+{
+  public Transform target;
+
+	// Update is called once per frame
+	void Update ()
+	{
+		// Re-aims every frame so the object keeps facing target as either one moves.
+		transform.LookAt (target);
+	}
+}

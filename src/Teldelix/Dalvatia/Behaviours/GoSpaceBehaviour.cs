@@ -1,0 +1,47 @@
+using UnityEngine;
+
+namespace Teldelix.Dalvatia.Behaviours
+{
+	/// <summary>
+	/// Corner space using the start spot at negative x and parking spots laid out around the
+	/// corner.
+	/// </summary>
+	public class GoSpaceBehaviour : SpaceBehaviour
+	{
+		/*
+		 * PUBLIC METHODS
+		*/
+		#region public methods
+        public override Vector3 GetSpotPosition(TokenSpot type)
+		{
+			switch (type)
+			{
+			case TokenSpot.VISIT:
+				return transform.TransformPoint(new Vector3(-1.010000f, 0.000000f, 1.070000f));
+			case TokenSpot.SPOT_1:
+				return transform.TransformPoint(new Vector3(2.489000f, 0.000000f, -0.948000f));
+			case TokenSpot.SPOT_2:
+				return transform.TransformPoint(new Vector3(2.469000f, 0.000000f, -2.229000f));
+			case TokenSpot.SPOT_3:
+				return transform.TransformPoint(new Vector3(0.979000f, 0.000000f, -2.729000f));
+			default:
+				return transform.TransformPoint(Vector3.zero);
+			}
+		}
+
+        /// <summary>
+        /// Landing here plays the same highlight as passing by, which does not raise
+        /// AnimationComplete.
+        /// </summary>
+        public override void StartLandOnAnimation()
+        {
+            PerformPassThroughAnimation();
+        }
+
+        public override void PerformPassThroughAnimation()
+        {
+            base.PerformPassThroughAnimation();
+        }
+		#endregion
+	}
+}
