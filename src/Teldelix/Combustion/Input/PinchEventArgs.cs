@@ -17,6 +17,16 @@ namespace Teldelix.Combustion.Input
         private float _size;
 
         /// <summary>
+        /// The pinch event types, numbered as InputEventType numbers them.
+        /// </summary>
+        public static class PinchType
+        {
+            public const int Start = (int)InputEventType.PinchBegin;
+            public const int End = (int)InputEventType.PinchEnd;
+            public const int Move = (int)InputEventType.PinchMove;
+        }
+
+        /// <summary>
         /// The fields start at their defaults until the sender sets them.
         /// </summary>
         public PinchEventArgs(int eventType) : base(eventType)

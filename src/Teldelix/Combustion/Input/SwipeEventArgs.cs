@@ -26,6 +26,14 @@ namespace Teldelix.Combustion.Input
         private int _pointerId;
 
         /// <summary>
+        /// The swipe event types, numbered as InputEventType numbers them.
+        /// </summary>
+        public static class SwipeType
+        {
+            public const int Complete = (int)InputEventType.SwipeEnd;
+        }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="eventType">The type of event to be invoked.</param>
