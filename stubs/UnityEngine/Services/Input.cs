@@ -1,0 +1,36 @@
+// Stand-in for UnityEngine.Input and TouchScreenKeyboard (Unity engine): a headless device with no touches, no pressed
+// keys or buttons and no soft keyboard (the start drives the UI by name instead).
+namespace UnityEngine
+{
+	public static class Input
+	{
+		static readonly Touch[] _touches = new Touch[0];
+
+		public static bool touchSupported => false;
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static int touchCount => _touches.Length;
+		public static Touch[] touches => (Touch[])_touches.Clone();
+		public static Touch GetTouch(int index) => _touches[index];
+
+		public static Vector3 mousePosition => Vector3.zero;
+		public static bool GetMouseButton(int button) => false;
+		public static bool GetMouseButtonDown(int button) => false;
+		public static bool GetMouseButtonUp(int button) => false;
+		public static bool GetKey(KeyCode key) => false;
+	}
+
+	public enum TouchScreenKeyboardType { Default = 0 }
+
+	public class TouchScreenKeyboard
+	{
+		public static bool isSupported => false;
+
+		public string text { get; set; }
+		public bool active { get; set; }
+		public bool done { get; set; }
+		public bool wasCanceled { get; set; }
+
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder) =>
+			new TouchScreenKeyboard { text = text ?? "", active = true };
+	}
+}
