@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Managers;
-using Teldelix.Dalvatia.GameDefines;
+using Costs = Teldelix.Dalvatia.GameDefines.Costs;
 using UnityEngine;
 
 using Teldelix.Dalvatia.Defines;

@@ -76,7 +76,7 @@ namespace Teldelix.Dalvatia.Clients
 					{
 						if(player.isAI == true)
 						{
-							_network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_AI_READY, player.id);
+							_network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_READY, player.id);
 							Print("AI Player: " + player.name + " is ready - " + player.id.ToString());
 						}
 					}	
@@ -195,7 +195,7 @@ namespace Teldelix.Dalvatia.Clients
 					if(data.Player.isAI == true)
 					{
 						Print ("Ending Turn for event: " + (GameEvents.Game)e.EventID);
-						_network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_END_TURN , data.Player.id);
+						_network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_TURN_END , data.Player.id);
 					}
 					break;
 			}
@@ -434,7 +434,7 @@ namespace Teldelix.Dalvatia.Clients
 			parms = responseData;
 
 			Print("AI Timer Expired: " + Game.inst.playerManager[playerId].name);
-			network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.INTERRUPTIBLE_RESPONSE, parms, playerId);
+			network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.INTERRUPTIBLE_ACTION_RESPONSE, parms, playerId);
 		}
 
 		public void RequestToPlayCard(Dictionary<string, object> data, Guid playerId)
@@ -449,13 +449,13 @@ namespace Teldelix.Dalvatia.Clients
 
 			data.Add(GameDefines.Game.CurrentGameEvent, _currentGameEventId);
 
-			SingletonMonoBehaviour<GameController>.Instance.NetworkManager.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.REQUEST_TO_PLAY_CARD, data, playerId);
+			SingletonMonoBehaviour<GameController>.Instance.NetworkManager.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.REQUEST_PLAY_CARD, data, playerId);
 		}
 
 		void OnSystemEvent(NetworkEvent evt)
 		{
 			// Don't need to care about connecting.
-			if(evt.EventID == (System.Byte)SystemEvents.SystemEventID.PlayerConnected)
+			if(evt.EventID == (System.Byte)SystemEvent.RoomPropertiesChanged)
 				return;
 
 			GameData data = new GameData(evt.Data);
@@ -479,7 +479,7 @@ namespace Teldelix.Dalvatia.Clients
 
 				if(!_network.IsHost) return;
 				
-				_network.RaiseEvent(NetworkEventType.Game, (byte)GameEvents.Game.GAME_RESTART, null);
+				_network.RaiseEvent(NetworkEventType.Game, (byte)GameEvents.Game.CLIENT_KICKED, player.id);
 				
 				// An auction takes priority over an interruptible action, which takes priority
 				// over ending the player's turn.
@@ -512,7 +512,7 @@ namespace Teldelix.Dalvatia.Clients
 				{
 					Print ("Kicked player is now AI, ending his turn: " + player.name);
 					//Just jump to ending his turn.
-					_network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_END_TURN, player.id);
+					_network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_TURN_END, player.id);
 				}
 
 			}

@@ -8,7 +8,6 @@ using Teldelix.Dalvatia.Commands;
 using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Gameplay.Cards;
-using Teldelix.Dalvatia.Gameplay.Tweens;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Modes;
 using Teldelix.Dalvatia.Models;
@@ -504,7 +503,7 @@ namespace Teldelix.Dalvatia.Clients {
                     }
 
                     // Not every player has this card, so this should stop the dialog showing.
-                    if (card.PlayableCards.Length == 0 && card.CardType == Card.eCardType.Choice) {
+                    if (card.PlayableCards.Length == 0 && card.CardType == Card.eCardType.Chance) {
                         OnInterruptibleTimerComplete();
                         return;
                     }

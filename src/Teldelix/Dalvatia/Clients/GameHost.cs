@@ -1,8 +1,7 @@
 using Teldelix.Combustion.Collections;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Dalvatia.Defines;
-using Teldelix.Dalvatia.Defines.GameEventData;
-using Teldelix.Dalvatia.Defines.GameEvents;
+using RejoinGame = Teldelix.Dalvatia.Defines.GameEventData.RejoinGame;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Gameplay.Cards;
 using Teldelix.Dalvatia.Managers;
@@ -90,7 +89,7 @@ namespace Teldelix.Dalvatia.Clients
                         evt = new NetworkEvent(optionalDataFormPlayer);
                         evt.EventType = NetworkEventType.Host;
                         evt.PlayerID = player.id;
-                        evt.EventID = (int)GameEvents.Host.PROCESS_BID;
+                        evt.EventID = (int)GameEvents.Host.AUCTION_UPDATE;
 
                         OnHostEvent(evt);
                     }      
@@ -136,7 +135,7 @@ namespace Teldelix.Dalvatia.Clients
           {
             _rejoiningPlayers.Remove(evt.PlayerID);
 
-            _network.RaiseEvent(NetworkEventType.Game, (int)Teldelix.Dalvatia.Defines.GameEvents.Game.REJOIN_STARTED, new Dictionary<string, object> 
+            _network.RaiseEvent(NetworkEventType.Game, (int)Teldelix.Dalvatia.Defines.GameEvents.Game.CLIENT_RESUMED_CONNECTION, new Dictionary<string, object> 
               { 
                 { StateDataKeys.PLAYERS_KEY, Teldelix.Dalvatia.Managers.Game.inst.playerManager.Serialize() },
                 { StateDataKeys.CARD_PILES_KEY, _cardManager.Serialize() }
@@ -158,20 +157,20 @@ namespace Teldelix.Dalvatia.Clients
           }
           else
           {
-            result = RejoinGame.RejoinResult.Success;
+            result = RejoinGame.RejoinResult.Successful;
             if (Teldelix.Dalvatia.Managers.Game.inst.isGameOver)
             {
-              result = RejoinGame.RejoinResult.GameAlreadyOver;
+              result = RejoinGame.RejoinResult.GameIsOver;
             }
           }
 
           gameHostResponse = new GameHostResponse {
             eventTypeId = (int)GameEvents.Host.REJOIN_REQUESTED,
             playerId = evt.PlayerID,
-            data = new Dictionary<string, object> { { GameEventDataKeys.RejoinGame.REJOIN_RESULT, (int)result } }
+            data = new Dictionary<string, object> { { RejoinGame.RESULT, (int)result } }
           };
 
-          if (result == RejoinGame.RejoinResult.Success)
+          if (result == RejoinGame.RejoinResult.Successful)
           {
             if (!_rejoiningPlayers.Contains(evt.PlayerID))
             {
@@ -189,7 +188,7 @@ namespace Teldelix.Dalvatia.Clients
 
       if (gameHostResponse != null)
       {
-        if (gameHostResponse.eventTypeId == (int)Teldelix.Dalvatia.Defines.GameEvents.Game.GAME_OVER)
+        if (gameHostResponse.eventTypeId == (int)Teldelix.Dalvatia.Defines.GameEvents.Game.END_GAME)
         {
           // We need to stop hosting.
           StopHosting();

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using Teldelix.Dalvatia.Cast;
 using Teldelix.Dalvatia.Managers;
-using Teldelix.Dalvatia.Defines.GameEvents;
+using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Models;
 
 namespace Teldelix.Dalvatia.Clients
@@ -44,7 +44,7 @@ namespace Teldelix.Dalvatia.Clients
         {
             _network.RaiseEvent(NetworkEventType.Host, (int)Teldelix.Dalvatia.Defines.GameEvents.Host.CAST_REQUESTED, new Dictionary<string, object> 
             { 
-                { StateDataKeys.CAST_ACTION_KEY, (int)CastAction.Start } // Send Cast Data
+                { StateDataKeys.CAST_ACTION_KEY, (int)CastingAction.IsCasting } // Send Cast Data
             });
         }
       }
@@ -72,7 +72,7 @@ namespace Teldelix.Dalvatia.Clients
 
       switch((SystemEvent)e.EventID)
       {
-        case SystemEvent.State:
+        case SystemEvent.ClientStateChanged:
           GameData data = new GameData(e.Data);
           ClientState state = data.GetData<ClientState>(SystemEventData.ClientState.State);
           switch(state)

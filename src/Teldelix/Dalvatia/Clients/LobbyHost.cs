@@ -2,7 +2,7 @@ using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Networking;
 using System;
 using System.Collections.Generic;
-using Teldelix.Dalvatia.Defines.GameEvents;
+using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Cast;
 using Teldelix.Combustion.Utilities;
@@ -162,7 +162,7 @@ namespace Teldelix.Dalvatia.Clients
 
     private void OnSystemEvent(NetworkEvent e)
     {
-      if (e.EventID != (int)SystemEvent.State)
+      if (e.EventID != (int)SystemEvent.ClientStateChanged)
         return;
 
       // We only care about connection type events

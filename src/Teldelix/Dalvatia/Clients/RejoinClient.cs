@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Teldelix.Dalvatia.Defines;
-using Teldelix.Dalvatia.Defines.GameEventData.RejoinGame;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Networking;
@@ -127,9 +126,9 @@ namespace Teldelix.Dalvatia.Clients
 		#region Event Handlers
 		private void OnSystemEvent(NetworkEvent e)
 		{
-			switch ((SystemEvents)e.EventID)
+			switch ((SystemEvent)e.EventID)
 			{
-				case SystemEvents.ClientStateChanged:
+				case SystemEvent.ClientStateChanged:
 				{
 					IDictionary<string, object> data = e.Data;
 					// The state arrives boxed, so it is unboxed to int before the enum cast; any
@@ -185,7 +184,7 @@ namespace Teldelix.Dalvatia.Clients
 								_sentRejoinRequest = true;
 								// The client id goes to the host only once per room join; the
 								// result comes back as PLAYER_REJOIN in OnGameEvent.
-								_networkManager.RaiseEvent( NetworkEventType.Host, GameEvents.Host.REJOIN_GAME, _clientId );
+								_networkManager.RaiseEvent( NetworkEventType.Host, (int)GameEvents.Host.REJOIN_REQUESTED, _clientId );
 							}
 						}
 							break;

@@ -42,7 +42,7 @@ namespace Teldelix.Dalvatia.Commands
 						{ "LOCATION", selectedId }
 				                                       };
 				
-				_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.PAID_TRAVEL_ON_AIRPORT, eventData, _player.id);
+				_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.AIRPORT_CHOICE, eventData, _player.id);
 			}
 			else
 			{			
@@ -51,7 +51,7 @@ namespace Teldelix.Dalvatia.Commands
 				                                       	{ "TAKE_PLANE", false }
 				                                       };
 				
-				_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.PAID_TRAVEL_ON_AIRPORT, eventData, _player.id);
+				_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.AIRPORT_CHOICE, eventData, _player.id);
 			}
 		}
 	}

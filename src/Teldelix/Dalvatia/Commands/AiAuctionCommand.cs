@@ -5,7 +5,7 @@ using Teldelix.Dalvatia.Commands;
 using Teldelix.Dalvatia.Networking;
 
 using Teldelix.Dalvatia.Defines;
-using Teldelix.Dalvatia.Defines.GameEventData.Auction;
+using eAuctionChoice = Teldelix.Dalvatia.Defines.GameEventData.Auction.eAuctionChoice;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
@@ -63,7 +63,7 @@ namespace Teldelix.Dalvatia.Commands
 		public void ResumeAsAI(Dictionary<string,object> auctionData, Player kickedPlayer)
 		{
 			Teldelix.Dalvatia.Models.GameData gameData = new Teldelix.Dalvatia.Models.GameData(auctionData);
-			_auctionData.Update(gameData.GetAsAuctionData(GameDefines.Keys.AUCTION_DATA));
+			_auctionData.Update(gameData.GetAsAuctionData(GameEventData.Auction.AUCTION_DATA));
 			
 			Player activePlayer = Game.inst.playerManager[_auctionData.currentPlayerBidding];
 			//Check if AI is up.
@@ -80,7 +80,7 @@ namespace Teldelix.Dalvatia.Commands
 		public void UpdateAuction(GameData gameData)
 		{
 			//Grab the 	Auction Data.
-			_auctionData.Update(gameData.GetAsAuctionData(GameDefines.Keys.AUCTION_DATA));
+			_auctionData.Update(gameData.GetAsAuctionData(GameEventData.Auction.AUCTION_DATA));
 			
 			//Determine whether we should bid on the stamp, and what our bid should be.
 			
@@ -101,7 +101,7 @@ namespace Teldelix.Dalvatia.Commands
 		{
 			Teldelix.Dalvatia.Clients.AiClient.Print("Auction Complete");
 			//Update data one last time to get an accurate read on the results.
-			_auctionData.Update(gameData.GetAsAuctionData(GameDefines.Keys.AUCTION_DATA));
+			_auctionData.Update(gameData.GetAsAuctionData(GameEventData.Auction.AUCTION_DATA));
 			
 			// An empty highest bidder means nobody bid.
 			if(_auctionData.highestBidder != Guid.Empty)
@@ -124,7 +124,7 @@ namespace Teldelix.Dalvatia.Commands
 				//Tell the Host we are done.
 				if(gameData.Player.isAI)
 				{
-					_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, gameData.Player.id);
+					_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, gameData.Player.id);
 				}
 			} 
 			
@@ -303,22 +303,22 @@ namespace Teldelix.Dalvatia.Commands
 				_auctionData.highestBidder = playerId;
 			}
 			
-			eventData.Add(GameDefines.Keys.AUCTION_DATA, _auctionData.Serialize());
-			eventData.Add(GameDefines.Keys.PLAYER_CHOICE, eAuctionChoice.BID);
-			eventData.Add(GameDefines.Keys.PLAYER_BID, bid);
+			eventData.Add(GameEventData.Auction.AUCTION_DATA, _auctionData.Serialize());
+			eventData.Add(GameEventData.Auction.PLAYER_CHOICE, eAuctionChoice.BID);
+			eventData.Add(GameEventData.Auction.PLAYER_BID, bid);
 			
 			//post the event, on callback, update everyone and wait for next player choice.
-			_gameClient.network.RaiseEvent( NetworkEventType.Host, GameEvents.Host.REQUEST_AUCTION_UPDATE, eventData, playerId);
+			_gameClient.network.RaiseEvent( NetworkEventType.Host, (int)GameEvents.Host.AUCTION_UPDATE, eventData, playerId);
 		}
 		
 		private void OnPass( Guid playerId )
 		{
 			Dictionary<string,object> eventData = new Dictionary<string, object>();
-			eventData.Add(GameDefines.Keys.AUCTION_DATA, _auctionData.Serialize());
-			eventData.Add(GameDefines.Keys.PLAYER_CHOICE, eAuctionChoice.PASS);
+			eventData.Add(GameEventData.Auction.AUCTION_DATA, _auctionData.Serialize());
+			eventData.Add(GameEventData.Auction.PLAYER_CHOICE, eAuctionChoice.PASS);
 			
 			//post the event, on callback, update everyone and wait for next player choice.
-			_gameClient.network.RaiseEvent( NetworkEventType.Host, GameEvents.Host.REQUEST_AUCTION_UPDATE, eventData, playerId);
+			_gameClient.network.RaiseEvent( NetworkEventType.Host, (int)GameEvents.Host.AUCTION_UPDATE, eventData, playerId);
 		}
 	}
 }

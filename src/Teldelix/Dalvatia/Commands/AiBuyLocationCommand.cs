@@ -95,7 +95,7 @@ namespace Teldelix.Dalvatia.Commands
 			
 			Teldelix.Dalvatia.Clients.AiClient.Print("Send a purchase event.");
 			
-			_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.PURCHASE_PROPERTY, purchaseEventData, _gameData.Player.id);
+			_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PURCHASE_CHOICE, purchaseEventData, _gameData.Player.id);
 		}
 	}
 }

@@ -12,8 +12,8 @@ namespace Teldelix.Dalvatia.Commands
 		{
 			// Presets the action and move type so the move command leaving jail takes the jail
 			// branch when the token arrives.
-			gameData.SetData<BoardSpaceAction>(GameDefines.Keys.ACTION, BoardSpaceAction.GetOutOfJail);
-			gameData.SetData<MoveType>(GameDefines.Keys.MOVE_TYPE, MoveType.Regular);
+			gameData.SetData<BoardSpaceAction>(GameEventData.MoveToLocation.ACTION, BoardSpaceAction.GetOutOfJail);
+			gameData.SetData<MoveType>(GameEventData.MoveToLocation.MOVE_TYPE, MoveType.Regular);
 			new AiMoveToLocationCommand().Execute(gameClient, gameData);
 		}
 	}

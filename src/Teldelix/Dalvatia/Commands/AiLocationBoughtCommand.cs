@@ -56,7 +56,7 @@ namespace Teldelix.Dalvatia.Commands
 		
 		private void OnPurchaseAnimationsComplete(string data)
 		{
-			_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, _player.id);
+			_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
 		}
 	}
 }

@@ -30,8 +30,8 @@ namespace Teldelix.Dalvatia.Commands
 			_player = gameData.Player;
 
 			
-			_action = _gameData.GetData<BoardSpaceAction>(GameDefines.Keys.ACTION);
-			_moveType = _gameData.GetData<MoveType>(GameDefines.Keys.MOVE_TYPE);
+			_action = _gameData.GetData<BoardSpaceAction>(GameEventData.MoveToLocation.ACTION);
+			_moveType = _gameData.GetData<MoveType>(GameEventData.MoveToLocation.MOVE_TYPE);
 			
 			_playerToken = _player.token;
 			
@@ -65,12 +65,12 @@ namespace Teldelix.Dalvatia.Commands
 				// The flag is read only when present, since the key is not always sent.
 				if(_gameData.ContainsData("PAID_AND_SHOULD_REROLL") && _gameData.GetData<bool>("PAID_AND_SHOULD_REROLL"))
 				{
-					_client.network.RaiseEvent(NetworkEventType.Game, (int)GameEvents.Game.ROLL_DICE, _player.id);
+					_client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE, _player.id);
 				}
 				else
 				{
 					// CHOICE 0 is sent as the jail option when no reroll was paid for.
-					_client.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.REQUEST_JAIL_OPTION, new Dictionary<string, object>() {{"CHOICE", 0}}, _player.id);
+					_client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object>() {{"CHOICE", 0}}, _player.id);
 				}
 				break;
 				
@@ -86,14 +86,14 @@ namespace Teldelix.Dalvatia.Commands
 				
 			default:
 				Teldelix.Dalvatia.Clients.AiClient.Print("AI Token Moved Ending Turn");
-				_client.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, _player.id);
+				_client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
 				break;
 			}
 		}
 		
 		private void OnJailAnimationComplete(string data)
 		{
-			_client.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, _player.id);
+			_client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
 		}
 	}
 }

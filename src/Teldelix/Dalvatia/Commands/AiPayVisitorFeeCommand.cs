@@ -29,13 +29,13 @@ namespace Teldelix.Dalvatia.Commands
 			_gameClient = gameClient;
 			_gameData = gameData;
 			
-			_ownerId = new Guid(_gameData.GetData<string>(GameDefines.Keys.OWNER));
+			_ownerId = new Guid(_gameData.GetData<string>(GameEventData.MoveToLocation.OWNER));
 			_visitorId = _gameData.Player.id;
 			
-			_feeType = _gameData.GetData<VisitorFeeType>(GameDefines.Keys.FEE_TYPE);
+			_feeType = _gameData.GetData<VisitorFeeType>(GameEventData.MoveToLocation.FEE_TYPE);
 			
 			_locationIndex = _gameData.Player.PositionId;
-			_visitorFee = _gameData.GetData<int>(GameDefines.Keys.FEE);
+			_visitorFee = _gameData.GetData<int>(GameEventData.MoveToLocation.FEE);
 			
 			//Test if this player owns this property, or if theo wner is in jail.
 			if(_visitorId == _ownerId ||  Game.inst.playerManager[_ownerId].inJail == true)
@@ -51,7 +51,7 @@ namespace Teldelix.Dalvatia.Commands
 		
 		private void DelayedEndTurn(string data)
 		{
-			_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, _visitorId);
+			_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _visitorId);
 		}
 		
 		private void DelayedPayFee(string data)

@@ -31,8 +31,8 @@ namespace Teldelix.Dalvatia.Commands
 			_client = gameClient;
 			_gameData = gameData;
 			_player = gameData.Player;
-		 	BoardSpaceAction action = _gameData.GetData<BoardSpaceAction>(GameDefines.Keys.ACTION);
-			_cardId = _gameData.GetData<int>(GameDefines.Keys.CARD_ID);
+		 	BoardSpaceAction action = _gameData.GetData<BoardSpaceAction>(GameEventData.MoveToLocation.ACTION);
+			_cardId = _gameData.GetData<int>(GameEventData.MoveToLocation.CARD_ID);
 
 			_card = _client.cardManager.GetCardByID(_cardId);
 			
@@ -50,7 +50,7 @@ namespace Teldelix.Dalvatia.Commands
 			switch(_cardType)
 			{
 			case Card.eCardType.Dalvatia:
-				_client.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, _player.id);
+				_client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
 				break;
 			case Card.eCardType.Chance:
 				ProcessChanceCard();
@@ -85,7 +85,7 @@ namespace Teldelix.Dalvatia.Commands
 				break;
 			case Card.eActionType.C_GetOutOfJailFree:
 				// The card is kept for later, so the turn simply ends.
-				_client.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.END_TURN, _player.id);
+				_client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
 				break;
 			
 			//Default action. AI will send play card request with just the Card_Id, instead of the player.

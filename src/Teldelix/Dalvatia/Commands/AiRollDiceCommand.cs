@@ -59,7 +59,7 @@ namespace Teldelix.Dalvatia.Commands {
                     // A MOVE result for a jailed player means the roll did not free them, so the
                     // turn just ends.
                     if (_player.inJail) {
-                        _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.END_TURN, _player.id);
+                        _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
                     } else {
 
                         _diceRoll = _gameData.GetData<int[]>("DICE");
@@ -91,7 +91,7 @@ namespace Teldelix.Dalvatia.Commands {
                                     // CHOICE 1 asks the host to swap stamps with SWAP_PLAYER_ID,
                                     // and CHOICE 0 (in MoveToken) asks it to move instead; the
                                     // player id is sent as a string.
-                                    _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.CHEAPER_STAMPS_CARD, new Dictionary<string, object>() { 
+                                    _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object>() { 
                                     			{ "CHOICE", 1 }, 
                                         	  { "SWAP_PLAYER_ID", bestSwapResult.player.ToString() } 
                                     }, _player.id);
@@ -113,7 +113,7 @@ namespace Teldelix.Dalvatia.Commands {
                     break;
 
                 case GameEventData.DiceRoll.eRollResultAction.FORCE_GET_OUT_OF_JAIL:
-                    _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.FORCE_GET_OUT_OF_JAIL, new Dictionary<string, object>() { 
+                    _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.FORCED_TO_PAY_TO_GET_OUT_OF_JAIL, new Dictionary<string, object>() { 
                                     		{ "USED_CARD", false } 
                                      }, _player.id); 
                     break;
@@ -128,14 +128,14 @@ namespace Teldelix.Dalvatia.Commands {
         }
 
         private void OnJailAnimationComplete(string data) {
-            _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.END_TURN, _player.id);
+            _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _player.id);
         }
 
         private void MoveToken() {
             AiClient.Print("Moving Token");
             // A normal move is also sent as a CHEAPER_STAMPS_CARD event, with CHOICE 0 meaning "do
             // not swap".
-            _client.network.RaiseEvent( NetworkEventType.Host, (int)GameEventData.Type.CHEAPER_STAMPS_CARD, new Dictionary<string, object>() { 
+            _client.network.RaiseEvent( NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object>() { 
                                     		{ "CHOICE", 0 } 
                                 	}, _player.id );
         }
@@ -183,14 +183,14 @@ namespace Teldelix.Dalvatia.Commands {
                     // The check is strictly greater than, so a player holding exactly JAIL_COST
                     // rolls instead of paying.
                     if (_player.money > GameDefines.Costs.JAIL_COST) {
-                        _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.GET_OUT_OF_JAIL, new Dictionary<string, object>() { 
+                        _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.Pay_TO_GET_OUT_OF_JAIL, new Dictionary<string, object>() { 
                                 		{ "USED_CARD", false } 
                             	}, _player.id); 
                     } else {
-                        _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.ROLL_DICE, _gameData.Player.id);
+                        _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE, _gameData.Player.id);
                     }
                 } else {
-                    _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.ROLL_DICE, _gameData.Player.id);
+                    _client.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE, _gameData.Player.id);
                 }
             }
         }
@@ -445,7 +445,7 @@ namespace Teldelix.Dalvatia.Commands {
 
         private void OnVisitorFeePaid(string data) {
             // END_TURN is raised for the owner's id, not the visitor's.
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEventData.Type.END_TURN, _owner.id);
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _owner.id);
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Teldelix.Dalvatia.Commands {
             };
 
         	// This AIRPORT event carries no player id, unlike the AI events.
-        	_gameClient.network.RaiseEvent( NetworkEventType.Host, (int)Teldelix.Dalvatia.Defines.GameEventData.Type.AIRPORT, data );
+        	_gameClient.network.RaiseEvent( NetworkEventType.Host, (int)Teldelix.Dalvatia.Defines.GameEvents.Host.AIRPORT_CHOICE, data );
         }
 
         private void OnFly() {
@@ -159,7 +159,7 @@ namespace Teldelix.Dalvatia.Commands {
                 { "TAKE_PLANE", true}, 
                 { "LOCATION", _locationPicked } 
             };
-            _gameClient.network.RaiseEvent( NetworkEventType.Host, (int)Teldelix.Dalvatia.Defines.GameEventData.Type.AIRPORT , data );
+            _gameClient.network.RaiseEvent( NetworkEventType.Host, (int)Teldelix.Dalvatia.Defines.GameEvents.Host.AIRPORT_CHOICE , data );
         }
 
         private void OnConfirmNo () {

@@ -262,7 +262,7 @@ namespace Teldelix.Dalvatia.Commands
                 // turn it is asks the host for the next turn, so the request is sent once.
                 if (_gameClient.network.IsThisMe(gameData.Player.id))
                 {
-                    _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.NEXT_TURN);
+                    _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END);
                 }
 
                 _gameClient.gameplayView.CloseCommandView(true);
@@ -288,7 +288,7 @@ namespace Teldelix.Dalvatia.Commands
                 _gameClient.gameplayView.SetHudMessageText(hudMessageText, GameplayHud.HudColour_Flag.DEFAULT_COLOUR);   
             }
 
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.AUCTION_UPDATE, properties);
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.AUCTION_UPDATE, properties);
         }
         
         /// <summary>
@@ -308,7 +308,7 @@ namespace Teldelix.Dalvatia.Commands
             properties.Add("PLAYER_CHOICE", GameEventData.Auction.eAuctionChoice.BID);
             properties.Add("PLAYER_BID", bid);
             
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.AUCTION_UPDATE, properties);
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.AUCTION_UPDATE, properties);
         }
     }
 }

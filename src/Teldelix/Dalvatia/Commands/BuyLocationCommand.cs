@@ -156,7 +156,7 @@ namespace Teldelix.Dalvatia.Commands
                 eventStuff.Add("PRICE", _purchasePrice);
             }
             
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.BUY_LOCATION_COMPLETE, eventStuff);
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)Defines.GameEvents.Host.PURCHASE_CHOICE, eventStuff);
         }
     }
 }

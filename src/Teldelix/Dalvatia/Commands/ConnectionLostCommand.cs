@@ -50,7 +50,7 @@ namespace Teldelix.Dalvatia.Commands
             // is received.
             _gameClient.IsNetworkListeningPaused = false;
 
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.REQUEST_GAME_EVENT_DATA);
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)Defines.GameEvents.Host.PLAYER_READY);
         }
 
         public virtual void CloseDialog()

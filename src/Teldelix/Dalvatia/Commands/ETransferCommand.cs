@@ -131,7 +131,7 @@ namespace Teldelix.Dalvatia.Commands
             }
             else if (_gameClient.network.IsThisMe(_playerId))
             {
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.NEXT_TURN);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)Defines.GameEvents.Host.PLAYER_TURN_END);
             }
         }
         
@@ -166,7 +166,7 @@ namespace Teldelix.Dalvatia.Commands
 
             if (_gameClient.network.IsThisMe(_playerId))
             {
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, GameDefines.NetworkMessage.NEXT_TURN);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)Defines.GameEvents.Host.PLAYER_TURN_END);
             }
         }
     }

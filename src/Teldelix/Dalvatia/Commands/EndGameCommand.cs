@@ -3,7 +3,6 @@ using Teldelix.Localization.Generated;
 using Teldelix.Dalvatia.Clients;
 using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Gameplay;
-using Teldelix.Dalvatia.Localization;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.UI;

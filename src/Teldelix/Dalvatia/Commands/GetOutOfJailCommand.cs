@@ -5,7 +5,6 @@ using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Behaviours;
 using Teldelix.Dalvatia.Defines;
-using Teldelix.Dalvatia.Models.CardActions;
 using Teldelix.Dalvatia.UI;
 
 

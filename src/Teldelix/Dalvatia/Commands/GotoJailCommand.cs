@@ -50,7 +50,7 @@ namespace Teldelix.Dalvatia.Commands
                 // Debug warning - there is probably no jail space on this board
                 if (Game.inst.player.id == _player.id)
                 {
-                    _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)HostProtocol._12_LOCATION_BOUGHT_COMPLETE);
+                    _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_TURN_END);
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace Teldelix.Dalvatia.Commands
             _playerToken.Arrived += OnTokenMoved;
             // 3f is passed as-is to Teleport; Arrived was subscribed first for the same reason as
             // above.
-            _playerToken.Teleport(_jailSpace, eBoardSpaceLaneAnchor.JAIL, 3f);
+            _playerToken.Teleport(_jailSpace, eBoardSpaceLaneAnchor.JAIL, 3f, false, -1);
         }
 
         private void OnTokenMoved()
@@ -80,7 +80,7 @@ namespace Teldelix.Dalvatia.Commands
             {
                 // Only the jailed player's own client reports to the host, so the host hears this
                 // once.
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)HostProtocol._12_LOCATION_BOUGHT_COMPLETE);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_TURN_END);
             }
         }
     }

@@ -155,7 +155,7 @@ namespace Teldelix.Dalvatia.Commands
             }
             else if (_gameClient.network.IsThisMe(_gameData.Player.id))
             {
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)HostProtocol._12_LOCATION_BOUGHT_COMPLETE);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)Defines.GameEvents.Host.PLAYER_TURN_END);
             }
         }
 
@@ -192,7 +192,7 @@ namespace Teldelix.Dalvatia.Commands
             // If we are the buying player, daisy chain the next process (the purchase one was the last one)
             if (_gameClient.network.IsThisMe(_gameData.Player.id))
             {
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)HostProtocol._12_LOCATION_BOUGHT_COMPLETE);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)Defines.GameEvents.Host.PLAYER_TURN_END);
             }
         }
     }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Teldelix.Combustion.Localization;
 using Teldelix.Combustion.Managers;
-using Teldelix.Combustion.Services;
 using Teldelix.Localization.Generated;
 using Teldelix.Dalvatia.Behaviours;
 using Teldelix.Dalvatia.Clients;
@@ -96,7 +95,7 @@ namespace Teldelix.Dalvatia.Commands
 			// through, and any other move type leaves the path empty.
 			if(_action==BoardSpaceAction.GoToJail && _moveType != MoveType.Airport)
 			{
-				if(_moveType == MoveType.Move || _moveType == MoveType.Airport)
+				if(_moveType == MoveType.Regular || _moveType == MoveType.Airport)
 				{
 					SpaceBehaviour cornerJail =
 					_gameClient.boardManager.GetSpaceBehaviourForType(SpaceType.GOTO_JAIL);
@@ -127,7 +126,7 @@ namespace Teldelix.Dalvatia.Commands
 				if(space != null)
 					path.AddRange(new SpaceBehaviour[]{space, space}); // needs to be add twice so animates to here -^ _^- then the next moveto
 			}
-			else if(_moveType == MoveType.Move)
+			else if(_moveType == MoveType.Regular)
 			{
 				// build path around board
 				path.AddRange(_gameClient.boardManager.GetSpacePositionsBetween(_player.PreviousPositionId, _player.PositionId));
@@ -337,19 +336,19 @@ namespace Teldelix.Dalvatia.Commands
 
 							if(Game.inst.player.id == _player.id)
 							{
-								// Sent with no payload, to push the client state again so the paid
-								// dice stay visible.
-								_gameClient.network.RaiseEvent(NetworkEventType.Game,
-																   (byte)GameNetworkEvents.GAMECLIENT_STATE,
-																   null);
+								// Ends the turn with PAID_AND_SHOULD_REROLL set, so the host gives this
+								// player another turn to roll the dice they paid for.
+								_gameClient.network.RaiseEvent(NetworkEventType.Host,
+																   (byte)GameEvents.Host.PLAYER_TURN_END,
+																   _gameData.AsDictionary);
 							}
 						}
 						else
 						{
 							// progress without banner or roll from the jail card
 							_gameClient.network.RaiseEvent(NetworkEventType.Host, 
-						                               (byte)HostNetworkEvents.GET_OUT_OF_JAIL, 
-						                               new Dictionary<string, object>() { { "CHOICE", (int)GetOutOfJailChoice.CARD } });
+						                               (byte)GameEvents.Host.ROLL_DICE_CHOICE, 
+						                               new Dictionary<string, object>() { { "CHOICE", (int)RollDiceChoice.Move } });
 						}
 					}
 					break;
@@ -371,7 +370,7 @@ namespace Teldelix.Dalvatia.Commands
 					if(_gameClient.network.IsThisMe(_gameData.Player.id)) // can end localy as don't need donation
 					{
 						_gameClient.network.RaiseEvent(NetworkEventType.Host,
-													   (byte)HostNetworkEvents.SPACE_LANDED,
+													   (byte)GameEvents.Host.PLAYER_TURN_END,
 													   null);
 					}
 					break;

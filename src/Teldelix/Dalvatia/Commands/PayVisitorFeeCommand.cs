@@ -1,6 +1,5 @@
 using System;
 using Teldelix.Combustion.Localization;
-using Teldelix.Combustion.Services;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Localization.Generated;
 using Teldelix.Dalvatia.Clients;
@@ -156,7 +155,7 @@ namespace Teldelix.Dalvatia.Commands
 				
 				_gameClient.gameplayView.CloseCommandView(true);
 				_gameClient.network.RaiseEvent(NetworkEventType.Host,
-				                               (byte)HostNetworkEvents.VISITOR_FEE_PAID,
+				                               (byte)GameEvents.Host.PAY_VISITOR_FEE,
 				                               _gameData.AsDictionary);
 				
 				return;
@@ -187,7 +186,7 @@ namespace Teldelix.Dalvatia.Commands
 			// The host is only notified after the fade finishes, so the view's animation plays out
 			// first.
 			_gameClient.network.RaiseEvent(NetworkEventType.Host,
-			                               (byte)HostNetworkEvents.VISITOR_FEE_PAID,
+			                               (byte)GameEvents.Host.PAY_VISITOR_FEE,
 			                               _gameData.AsDictionary);
 		}
 	}

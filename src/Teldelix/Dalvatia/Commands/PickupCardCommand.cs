@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Teldelix.Combustion.Localization;
-using Teldelix.Combustion.Services;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Localization.Generated;
 using Teldelix.Dalvatia.Behaviours;
@@ -52,7 +51,7 @@ namespace Teldelix.Dalvatia.Commands
 
 			// Any action other than PickUpChance is treated as an economy card, including
 			// PickUpDalvatia.
-			Card.eCardType cardType = isChance ? Card.eCardType.CHANCE : Card.eCardType.ECONOMY;
+			Card.eCardType cardType = isChance ? Card.eCardType.Chance : Card.eCardType.Dalvatia;
 
 			if (_gameData.Player == null)
 			{
@@ -66,7 +65,7 @@ namespace Teldelix.Dalvatia.Commands
 				if (gameClient.network.IsThisMe(_gameData.Player.id))
 				{
 					gameClient.network.RaiseEvent(NetworkEventType.Host,
-					                              (byte) HostNetworkEvents.SPACE_LANDED,
+					                              (byte)GameEvents.Host.PLAYER_TURN_END,
 					                              null);
 				}
 
@@ -108,7 +107,7 @@ namespace Teldelix.Dalvatia.Commands
 				}
 				Dictionary<string, string> cardTag = new Dictionary<string, string>();
 				cardTag.Add("Card", _card.ActionType.ToString());
-				if (_card.CardType == Card.eCardType.CHANCE)
+				if (_card.CardType == Card.eCardType.Chance)
 				{
 					LocalyticsManager.TagEvent("ChanceCard_Draw", cardTag);
 				}
@@ -153,7 +152,7 @@ namespace Teldelix.Dalvatia.Commands
 			if (_card.Collectable)
 			{
 				// collect it
-				_gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)HostNetworkEvents.SPACE_LANDED, null);
+				_gameClient.network.RaiseEvent(NetworkEventType.Host, (byte)GameEvents.Host.PLAYER_TURN_END, null);
 			}
 			else
 			{

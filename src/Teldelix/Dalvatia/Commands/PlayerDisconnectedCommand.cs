@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 
-using Assets.Dalvatia.Source.Managers;
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 using Teldelix.Combustion.UI;
-using Teldelix.Combustion.Core;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Combustion.Localization;
 
@@ -18,7 +15,6 @@ using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Clients;
 using Teldelix.Dalvatia.Networking;
 using Teldelix.Dalvatia.Gameplay;
-using Teldelix.Dalvatia.Controllers;
 
 namespace Teldelix.Dalvatia.Commands
 {
@@ -73,7 +69,7 @@ namespace Teldelix.Dalvatia.Commands
             var networkManager = _gameController.NetworkManager;
             // The kick goes as a targeted event to the disconnected player's id only, not
             // broadcast to everyone.
-            networkManager.RaiseEvent(NetworkEventType.Target, 0, new Dictionary<string, object> { { SystemEventData.ClientState.State, ClientState.KickClient } }, _gameData.Player.id );
+            networkManager.RaiseEvent(NetworkEventType.System, 0, new Dictionary<string, object> { { SystemEventData.ClientState.State, ClientState.KickClient } }, _gameData.Player.id );
 
             // Closes the modal, which also unsubscribes this handler.
             CloseDialog();

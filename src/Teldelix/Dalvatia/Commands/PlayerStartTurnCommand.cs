@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 using Teldelix.Combustion.UI;
-using Teldelix.Combustion.Core;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Combustion.Localization;
 
@@ -69,7 +67,7 @@ namespace Teldelix.Dalvatia.Commands
 
             _player.token.Glow();
 
-            GameController.Instance.EventObserver.Call(AppEvent.StartTurnAfterJail, this);
+            GameController.Instance.EventObserver.Call(AppEvent.StartTurnAfterJail, this, System.EventArgs.Empty);
 
             if (_player.id == Game.inst.player.id)
             {

@@ -3,7 +3,6 @@ using UnityEngine;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Combustion.UI;
 
-using Teldelix.Dalvatia.Controllers;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;

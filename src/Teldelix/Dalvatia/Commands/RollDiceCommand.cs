@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 using Teldelix.Combustion.UI;
-using Teldelix.Combustion.Core;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Combustion.Localization;
 
@@ -313,7 +311,7 @@ namespace Teldelix.Dalvatia.Commands
 
             // The picker is told to allow selecting self and to pick one player; playerId[0] is
             // used later on that basis.
-            _gameClient.gameplayView.ShowPassportPicker(playersWithPassports, true, excludeSelf: false, autoSelect: true, selectSelf: true, selectCount: 1);
+            _gameClient.gameplayView.ShowPassportPicker(playersWithPassports, true, false, true, true, 1);
             _gameClient.gameplayView.PassportView.PassportSelected += OnPlayerPickedToSwapWith;
             _gameClient.gameplayView.PassportView.Closed += OnPassportViewClosed;
         }

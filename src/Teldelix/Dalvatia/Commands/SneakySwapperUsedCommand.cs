@@ -6,7 +6,6 @@ using UnityEngine;
 
 using Teldelix.Dalvatia.UI.Views;
 using Teldelix.Dalvatia.UI;
-using Teldelix.Dalvatia.Controllers;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Clients;

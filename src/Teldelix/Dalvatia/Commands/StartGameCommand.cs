@@ -1,9 +1,7 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 using Teldelix.Combustion.UI;
-using Teldelix.Combustion.Core;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Combustion.Localization;
 

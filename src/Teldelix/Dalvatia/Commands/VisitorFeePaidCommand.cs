@@ -5,7 +5,6 @@ using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Networking;
 using Teldelix.Dalvatia.UI;
-using Teldelix.Dalvatia.Utilities;
 using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Gameplay;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Teldelix.Combustion.Utilities;
-using Teldelix.Dalvatia.DataScripts;
 using Teldelix.Dalvatia.Behaviours;
 using Teldelix.Dalvatia.Defines;
 

@@ -1,6 +1,5 @@
 using Teldelix.Combustion.Extensions;
 using Teldelix.Combustion.Utilities;
-using Teldelix.Dalvatia.DataScripts.Csv;
 using Teldelix.Dalvatia.Gameplay;
 using System;
 using UnityEngine;

@@ -12,6 +12,8 @@ namespace Teldelix.Dalvatia.Managers
 {
     public class DalvatiaGameManager : IGameManager
     {
+        public const int MIN_NUM_OF_PLAYERS_FOR_GAME_PLAY = 2;
+
         #region Private Variables
 
         private readonly DiceManager _diceManager;
@@ -225,7 +227,7 @@ namespace Teldelix.Dalvatia.Managers
 
                 response = new GameHostResponse
                 {
-                    eventTypeId = (int)GameEvents.Host.INTERRUPTIBLE_ACTION,
+                    eventTypeId = (int)GameEvents.Game.INTERRUPTIBLE_ACTION,
                     playerId = clientPlayer.id,
                     data = data.AsDictionary as Dictionary<string, object>,
                 };
@@ -274,7 +276,7 @@ namespace Teldelix.Dalvatia.Managers
 
                 response = new GameHostResponse
                 {
-                    eventTypeId = (int)GameEvents.Host.INTERRUPTIBLE_ACTION,
+                    eventTypeId = (int)GameEvents.Game.INTERRUPTIBLE_ACTION,
                     playerId = clientPlayer.id,
                     data = data.AsDictionary as Dictionary<string, object>,
                 };
@@ -308,7 +310,7 @@ namespace Teldelix.Dalvatia.Managers
             // process the playable response action (passing && using a card)
             switch ( responseType )
             {
-                case GameEventData.Interuptable.eResponse.PASS:
+                case GameEventData.Interuptable.eResponse.TIMER_EXPIRED:
                     {
                         // don't need to process this unless its the final player. Otherwise, just give them their hand updates.
                         int remainingPlayers = _interruptibleActionManager.UpdateWaitingPlayers(actionId, clientPlayer);
@@ -349,7 +351,7 @@ namespace Teldelix.Dalvatia.Managers
                                                     {
                                                         response = new GameHostResponse()
                                                         {
-                                                            eventTypeId = (int)GameEvents.Host.REVERSE_VISITOR_FEE,
+                                                            eventTypeId = (int)GameEvents.Game.PAY_VISITOR_FEE,
                                                             playerId = sourcePlayer.id,
                                                             data = new Dictionary<string, object>(),
                                                         };
@@ -529,7 +531,7 @@ namespace Teldelix.Dalvatia.Managers
 
             var response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.FIRST_PLAYER,
+                eventTypeId = (int)GameEvents.Game.START_GAME,
                 playerId = firstPlayer.id,
                 data = new Dictionary<string, object>
                 {
@@ -575,7 +577,7 @@ namespace Teldelix.Dalvatia.Managers
 
             GameHostResponse response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.GAME_END,
+                eventTypeId = (int)GameEvents.Game.END_GAME,
                 playerId = player.id,
                 data = new Dictionary<string, object>
                 {
@@ -655,7 +657,7 @@ namespace Teldelix.Dalvatia.Managers
 
             return new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.DICE_ROLL,
+                eventTypeId = (int)GameEvents.Game.DICE_ROLLED,
                 playerId = player.id,
                 data = new Dictionary<string, object>
                 {
@@ -728,7 +730,7 @@ namespace Teldelix.Dalvatia.Managers
                 // Return the event along with the new passports for each player.
                 GameHostResponse response = new GameHostResponse
                 {
-                    eventTypeId = (int)GameEvents.Host.SWAPPED,
+                    eventTypeId = (int)GameEvents.Game.SNEAKY_SWAPPER_USED,
                     playerId = player.id,
                     data = new Dictionary<string, object>
                 {
@@ -809,7 +811,7 @@ namespace Teldelix.Dalvatia.Managers
 
             GameHostResponse response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.PURCHASE_COMPLETE,
+                eventTypeId = (int)GameEvents.Game.PURCHASE_LOCATION,
                 playerId = player.id,
                 data = new Dictionary<string, object>()
                 {
@@ -876,7 +878,7 @@ namespace Teldelix.Dalvatia.Managers
             // End the move and deliver the result.
             GameHostResponse response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.VISITOR_FEE,
+                eventTypeId = (int)GameEvents.Game.VISITOR_FEE_PAID,
                 playerId = player.id,
                 data = new Dictionary<string, object>
                 {
@@ -927,7 +929,7 @@ namespace Teldelix.Dalvatia.Managers
             // send the result.
             GameHostResponse response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.RELEASED_FROM_JAIL,
+                eventTypeId = (int)GameEvents.Game.GET_OUT_OF_JAIL,
                 playerId = player.id,
                 data = new Dictionary<string, object>
                 {
@@ -973,7 +975,7 @@ namespace Teldelix.Dalvatia.Managers
             // send the result.
             GameHostResponse response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.RELEASED_FROM_JAIL,
+                eventTypeId = (int)GameEvents.Game.GET_OUT_OF_JAIL,
                 playerId = player.id,
                 data = new Dictionary<string, object>
                 {
@@ -1025,7 +1027,7 @@ namespace Teldelix.Dalvatia.Managers
                 // Ok we are ready to start the next player's turn.
                 return new GameHostResponse
                 {
-                    eventTypeId = (int)GameEvents.Host.NEXT_PLAYER,
+                    eventTypeId = (int)GameEvents.Game.PLAYER_TURN_START,
                     playerId = nextPlayer.id,
                     data = new Dictionary<string, object>
                     {
@@ -1070,7 +1072,7 @@ namespace Teldelix.Dalvatia.Managers
             // Ok we are ready to start the next player's turn.
             return new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.NEXT_PLAYER,
+                eventTypeId = (int)GameEvents.Game.PLAYER_TURN_START,
                 playerId = nextPlayer.id,
                 data = new Dictionary<string, object>
             {
@@ -1117,11 +1119,11 @@ namespace Teldelix.Dalvatia.Managers
 
             GameHostResponse response = new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.AUCTION_START,
+                eventTypeId = (int)GameEvents.Game.AUCTION_START,
                 playerId = player.id,
                 data = new Dictionary<string, object>()
                 {
-                    { "AUCTION_STATE", (int)GameEvents.Host.AUCTION_START },
+                    { "AUCTION_STATE", (int)GameEvents.Game.AUCTION_START },
                     { "AUCTION_DATA", aucData.Serialize() }
                 }
             };
@@ -1199,11 +1201,11 @@ namespace Teldelix.Dalvatia.Managers
 
                     return new GameHostResponse()
                     {
-                        eventTypeId = (int)GameEvents.Host.AUCTION_END,
+                        eventTypeId = (int)GameEvents.Game.AUCTION_COMPLETE,
                         playerId = Game.inst.StateData.CurrentPlayersTurn,
                         data = new Dictionary<string, object>()
                         {
-                            { "AUCTION_STATE", (int)GameEvents.Host.AUCTION_END },
+                            { "AUCTION_STATE", (int)GameEvents.Game.AUCTION_COMPLETE },
                             { "AUCTION_DATA", auctionData.Serialize() },
                             { "WINNING_PLAYER", highestBidder == null ? null : highestBidder.Serialize() },
                             { "ETransferData", transferData.Serialize() },
@@ -1227,12 +1229,12 @@ namespace Teldelix.Dalvatia.Managers
 
                 return new GameHostResponse()
                 {
-                    eventTypeId = (int)GameEvents.Host.AUCTION_CHANGED,
+                    eventTypeId = (int)GameEvents.Game.AUCTION_UPDATE,
                     playerId = auctionData.currentPlayerBidding,
                     data = new Dictionary<string, object>()
                     {
                         { "PLAYER_CHOICE", userChoice },
-                        { "AUCTION_STATE", (int)GameEvents.Host.AUCTION_CHANGED },
+                        { "AUCTION_STATE", (int)GameEvents.Game.AUCTION_UPDATE },
                         { "AUCTION_DATA", auctionData.Serialize() }
                     }
                 };
@@ -1240,11 +1242,11 @@ namespace Teldelix.Dalvatia.Managers
 
             return new GameHostResponse()
             {
-                eventTypeId = (int)GameEvents.Host.AUCTION_END,
+                eventTypeId = (int)GameEvents.Game.AUCTION_COMPLETE,
                 playerId = Game.inst.StateData.CurrentPlayersTurn,
                 data = new Dictionary<string, object>()
                 {
-                    { "AUCTION_STATE", (int)GameEvents.Host.AUCTION_END },
+                    { "AUCTION_STATE", (int)GameEvents.Game.AUCTION_COMPLETE },
                     { "AUCTION_DATA", auctionData.Serialize() },
                     { "ETransferData", new ETransferData().Serialize()}
                 }
@@ -1318,7 +1320,7 @@ namespace Teldelix.Dalvatia.Managers
 
             return new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.PLAYER_MOVING,
+                eventTypeId = (int)GameEvents.Game.MOVE_TO_LOCATION,
                 playerId = player.id,
                 data = responseData
             };
@@ -1353,7 +1355,7 @@ namespace Teldelix.Dalvatia.Managers
             {
                 { "MOVE_LENGTH", moveLength },
                 { "PASSED_GO", passGo },
-                { "MOVE_TYPE", (int)MoveType.Standard },
+                { "MOVE_TYPE", (int)MoveType.Regular },
                 { "FROM_DALVATIA_CARD", fromDalvatiaCard }
             };
             ETransferData transferData = new ETransferData();
@@ -1382,7 +1384,7 @@ namespace Teldelix.Dalvatia.Managers
 
             return new GameHostResponse
             {
-                eventTypeId = (int)GameEvents.Host.PLAYER_MOVING,
+                eventTypeId = (int)GameEvents.Game.MOVE_TO_LOCATION,
                 playerId = player.id,
                 data = responseData
             };

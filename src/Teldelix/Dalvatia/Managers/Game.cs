@@ -2,11 +2,8 @@ using System;
 
 using Teldelix.Combustion;
 using Teldelix.Combustion.Collections;
-using Teldelix.Combustion.Network;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Dalvatia.Gameplay;
-using Teldelix.Dalvatia.Gameplay.Messages;
-using Teldelix.Dalvatia.Net.Messages.ErrorDataResponse;
 
 namespace Teldelix.Dalvatia.Managers
 {

@@ -324,12 +324,11 @@ namespace Teldelix.Dalvatia.Managers
 	
 		/// <summary>
 		/// Records that the client has responded to the latest action and returns how many players
-		/// are still pending. It also returns 0 when id is not the latest action, so 0 does not
-		/// always mean everyone has answered.
+		/// are still pending, or -1 when id is not the latest action (a stale answer).
 		/// </summary>
 		public int UpdateWaitingPlayers(Guid id, Player clientPlayer)
 		{
-			int waitingOnCount = 0;
+			int waitingOnCount = -1;
 			if (LatestAction != null && LatestAction.id == id)
 			{
 				LatestAction.waitingOnPlayers.Remove(clientPlayer.id);
@@ -373,8 +372,8 @@ namespace Teldelix.Dalvatia.Managers
 						int itemsToRemove = _actions.Count - i;
 						_actions.RemoveRange(i, itemsToRemove);
 						
-						// Since the rest of the list of actions were removed, just copy the index location
-						i -= itemsToRemove;
+						// The stack from here up is gone; go on with the entry below it.
+						continue;
 					}
 	
 					switch (_actions[i].actionType)
@@ -390,7 +389,7 @@ namespace Teldelix.Dalvatia.Managers
 								_actions[i].cardActionType == Card.eActionType.M_StopActionAgainstYouToronto)
 							{
 								// x = 0 is the stop card and x = 1 is the action it cancels.
-								for (int x = 0; x < 2; ++x)
+								for (int x = 0; x < 2 && i - x >= 0; ++x)
 								{
 									Player curPlayer = Game.inst.playerManager[_actions[i - x].sourcePlayerId];
 									if (curPlayer != null)
@@ -400,7 +399,7 @@ namespace Teldelix.Dalvatia.Managers
 									}
 								}
 								
-								i -= 2;
+								--i; // with the loop's --i, this steps past the cancelled action
 							}
 							else
 							{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 using Teldelix.Combustion.Collections;
 using Teldelix.Combustion.Utilities;
-using Teldelix.Dalvatia.Defines.GameEvents;
+using static Teldelix.Dalvatia.Defines.GameEvents;
 
 namespace Teldelix.Dalvatia.Networking
 {		

@@ -1,7 +1,5 @@
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
-using ExitGames.Client.Photon.Lite;
-using Teldelix.Combustion.Networking;
 using Teldelix.Dalvatia.Networking.Photon;
 using System;
 using System.Collections.Generic;
@@ -400,7 +398,7 @@ namespace Teldelix.Dalvatia.Networking
                                 PlayerID = remoteClientGuid,
                                 EventID = 0
                             };
-                            joinEvent.Data.Add(SystemEventData.ClientState.State, (int)ClientState.RemoteClientJoined);
+                            joinEvent.Data.Add(SystemEventData.ClientState.State, (int)ClientState.JoinedGame);
 
                             if (!ReferenceEquals(EventRaised, null))
                                 EventRaised(joinEvent);

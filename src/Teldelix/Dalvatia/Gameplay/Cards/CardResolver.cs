@@ -4,8 +4,6 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
     using Teldelix.Dalvatia.Defines;
     using Teldelix.Dalvatia.Managers;
     using Teldelix.Dalvatia.Models;
-    using Teldelix.Dalvatia.Utils;
-    using Teldelix.Platform.Managers.ScreenElements;
     using System;
     using System.Collections.Generic;
 
@@ -75,16 +73,16 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         int airportIndex = _boardManager.GetSpaceIdForSpaceType(SpaceType.GO);
                         BoardSpace airportSpace = _boardManager.GetSpaceAtIndex(airportIndex);
                         GameHostResponse result = DalvatiaGameManager.ResolveJumpToLocation(_boardManager, _cardManager, player,
-                            airportSpace, MoveType.Airport, moveThroughSpaces: true);
+                            airportSpace, MoveType.Airport, allowedToPassGo: true);
 
                         return result;
                     }
 
                 case Card.eActionType.C_RerollOneDie:
                     {
-                        int roll = _diceManager.Roll(1);
+                        int roll = _diceManager.Roll(1, false);
                         GameHostResponse result = DalvatiaGameManager.ResolveMoveToLocation(_boardManager, _cardManager, player,
-                            roll, ignoreMultipliers: false);
+                            roll, fromDalvatiaCard: false);
 
                         return result;
                     }
@@ -95,7 +93,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         // clamp the spaces between the min (1) and the card's value.
                         int spaces = UnityEngine.Mathf.Clamp(gameData.GetData<int>("MOVE_SPACE_COUNT"), 1, card.Value);
                         GameHostResponse result = DalvatiaGameManager.ResolveMoveToLocation(
-                            _boardManager, _cardManager, player, spaces, ignoreMultipliers: card.ActionType == Card.eActionType.M_MoveUpToXSpaces);
+                            _boardManager, _cardManager, player, spaces, fromDalvatiaCard: card.ActionType == Card.eActionType.M_MoveUpToXSpaces);
 
                         return result;
                     }
@@ -483,8 +481,8 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                             // Each roll uses two dice. Re-rolling until the values differ
                             // guarantees a single winner, so the comparison below never meets a
                             // tie.
-                            firstPlayerRoll = _diceManager.Roll(2);
-                            secondPlayerRoll = _diceManager.Roll(2);
+                            firstPlayerRoll = _diceManager.Roll(2, false);
+                            secondPlayerRoll = _diceManager.Roll(2, false);
                         } while (firstPlayerRoll == secondPlayerRoll);
 
                         // figure out who won...
@@ -533,8 +531,8 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         // can't be a tie...keep re-rolling, eventually it will work out.
                         do
                         {
-                            firstPlayerRoll = _diceManager.Roll(2);
-                            secondPlayerRoll = _diceManager.Roll(2);
+                            firstPlayerRoll = _diceManager.Roll(2, false);
+                            secondPlayerRoll = _diceManager.Roll(2, false);
                         } while (firstPlayerRoll == secondPlayerRoll);
 
                         // figure out who won...
@@ -672,7 +670,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         int locationIndex = gameData.GetData<int>("MOVE_SPACE_COUNT");
                         BoardSpace spaceToMove = _boardManager.GetSpaceAtIndex(locationIndex);
                         GameHostResponse getter = DalvatiaGameManager.ResolveJumpToLocation(
-                            _boardManager, _cardManager, player, spaceToMove, MoveType.Airport, moveThroughSpaces: false);
+                            _boardManager, _cardManager, player, spaceToMove, MoveType.Airport, allowedToPassGo: false);
 
                         return getter;
                     }
