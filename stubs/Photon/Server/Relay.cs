@@ -35,6 +35,7 @@ namespace PhotonRelay
 
 		readonly TcpListener _listener;
 		readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
+		readonly List<TcpClient> _clients = new List<TcpClient>();
 		readonly object _gate = new object();
 
 		public bool Log = true;
@@ -55,7 +56,13 @@ namespace PhotonRelay
 			return relay;
 		}
 
-		public void Stop() => _listener.Stop();
+		/// <summary>Stops listening and drops every client, as if the cloud went away.</summary>
+		public void Stop()
+		{
+			_listener.Stop();
+			lock (_gate)
+				_clients.ForEach(c => c.Close());
+		}
 
 		public static void Main(string[] args)
 		{
@@ -73,6 +80,8 @@ namespace PhotonRelay
 				{
 					var tcp = _listener.AcceptTcpClient();
 					tcp.NoDelay = true;
+					lock (_gate)
+						_clients.Add(tcp);
 					new Thread(() => Serve(tcp)) { IsBackground = true }.Start();
 				}
 			}
@@ -103,7 +112,10 @@ namespace PhotonRelay
 			finally
 			{
 				lock (_gate)
+				{
 					Leave(peer);
+					_clients.Remove(tcp);
+				}
 				tcp.Close();
 			}
 		}
