@@ -125,7 +125,7 @@ namespace UnityEngine
 		{
 			for (Type t = type; t != null && !core.Contains(t); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(Declared))
-					if (!typeof(Delegate).IsAssignableFrom(f.FieldType) && (t.Assembly == Engine ? !f.IsStatic : Serialized(f) && SerializableType(f.FieldType)))
+					if (!typeof(Delegate).IsAssignableFrom(f.FieldType) && (t.Assembly == Engine ? !f.IsStatic && !f.IsDefined(typeof(NonSerializedAttribute), false) : Serialized(f) && SerializableType(f.FieldType)))
 						yield return f;
 		}
 

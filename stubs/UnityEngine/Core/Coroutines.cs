@@ -100,7 +100,7 @@ namespace UnityEngine
 			switch (co.waitOn)
 			{
 				case null: return true;
-				case WaitForSeconds _: return Time.time >= co.resumeAt;
+				case WaitForSeconds _: return Time.Reached(co.resumeAt);
 				case Coroutine c: return c.finished;
 				case AsyncOperation op: return op.isDone;
 				case CustomYieldInstruction cy: return !cy.keepWaiting;

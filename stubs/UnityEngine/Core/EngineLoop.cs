@@ -33,13 +33,14 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			double started = wall.Elapsed.TotalSeconds;
+			Time.BeginFrame();
 			Guard(BeforeFrame);
 			Resources.FinishPending();
 			for (int i = 0; i < 10 && StartPending(); i++) { }
-			while (Time.fixedDone <= Time.time)
+			while (Time.Reached((float)Time.fixedDone))
 			{
 				Broadcast("FixedUpdate");
-				Time.fixedDone += Time.fixedDeltaTime;
+				Time.fixedDone += Math.Max(Time.fixedDeltaTime, 0.001f);
 			}
 			Broadcast("Update");
 			RunInvokes();
@@ -48,7 +49,6 @@ namespace UnityEngine
 			Broadcast("LateUpdate");
 			Coroutines.Resume(true);
 			RunDestroys();
-			Time.Advance();
 			if (RealTime)
 			{
 				double wait = Time.unscaledDeltaTime - (wall.Elapsed.TotalSeconds - started);
@@ -59,18 +59,18 @@ namespace UnityEngine
 
 		public static void RunFor(float seconds)
 		{
-			float end = Time.unscaledTime + seconds - 1e-4f;
-			while (Time.unscaledTime < end)
+			double end = Time.unscaled + seconds - 1e-4;
+			while (Time.unscaled < end)
 				Frame();
 		}
 
 		/// <summary>Runs frames until done() holds (true) or maxSeconds of game time have passed (false).</summary>
 		public static bool RunUntil(Func<bool> done, float maxSeconds)
 		{
-			float end = Time.unscaledTime + maxSeconds;
+			double end = Time.unscaled + maxSeconds;
 			while (!done())
 			{
-				if (Time.unscaledTime >= end)
+				if (Time.unscaled >= end)
 					return false;
 				Frame();
 			}
@@ -156,7 +156,7 @@ namespace UnityEngine
 
 		static void RunInvokes()
 		{
-			foreach (Invocation i in invokes.Where(i => i.at <= Time.time).OrderBy(i => i.at).ToArray())
+			foreach (Invocation i in invokes.Where(i => Time.Reached(i.at)).OrderBy(i => i.at).ToArray())
 			{
 				invokes.Remove(i);
 				if (!i.target)
@@ -171,7 +171,7 @@ namespace UnityEngine
 
 		static void RunDestroys()
 		{
-			foreach (var d in destroys.Where(d => d.Value <= Time.time).ToArray())
+			foreach (var d in destroys.Where(d => Time.Reached(d.Value)).ToArray())
 			{
 				destroys.Remove(d);
 				Object.DestroyImmediate(d.Key);
