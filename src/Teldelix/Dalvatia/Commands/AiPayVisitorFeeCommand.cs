@@ -79,7 +79,7 @@ namespace Teldelix.Dalvatia.Commands
 			}
 			
 			//No cards played, Pay fee the normal way.
-			_gameClient.network.RaiseEvent(NetworkEventType.Host, GameEvents.Host.PAY_VISITOR_FEE, _gameData.AsDictionary, _visitorId);
+			_gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PAY_VISITOR_FEE, _gameData.AsDictionary, _visitorId);
 		}
 	}
 }

@@ -316,7 +316,7 @@ namespace Teldelix.Dalvatia.Networking
                 case 0:
                     // The cast assumes Parameters is a Dictionary<byte, object>. Any other type
                     // throws here.
-                    var eventData = ((Dictionary<byte, object>)photonEvent.Parameters)[(byte)PhotonNetworkParameterCode.GameData] as IDictionary<string, object>;
+                    var eventData = ((Dictionary<byte, object>)photonEvent.Parameters)[(byte)ParameterCode.CustomEventContent] as IDictionary<string, object>;
 
                     var incomingEvent = new NetworkEvent();
                     incomingEvent.Deserialize(eventData);
@@ -327,9 +327,9 @@ namespace Teldelix.Dalvatia.Networking
                     break;
 
                 case (byte)EventCode.PropertiesChanged:
-                    if (((Dictionary<byte, object>)photonEvent.Parameters).ContainsKey((byte)PhotonNetworkParameterCode.Properties))
+                    if (((Dictionary<byte, object>)photonEvent.Parameters).ContainsKey((byte)ParameterCode.Properties))
                     {
-                        var properties = ((Dictionary<byte, object>)photonEvent.Parameters)[(byte)PhotonNetworkParameterCode.Properties] as Hashtable;
+                        var properties = ((Dictionary<byte, object>)photonEvent.Parameters)[(byte)ParameterCode.Properties] as Hashtable;
 
                         var data = new Dictionary<string, object>();
                         data.Add(SystemEventData.RoomProperties.Properties, properties);
@@ -350,7 +350,7 @@ namespace Teldelix.Dalvatia.Networking
                 case (byte)EventCode.Join:
                     {
                         // A new player joined.
-                        var actorNr = (int)photonEvent[(byte)(PhotonNetworkParameterCode.Player)];
+                        var actorNr = (int)photonEvent[(byte)(ParameterCode.ActorNr)];
 
                         // JoinedGame may already be set by the operation response. The setter then
                         // raises nothing a second time.
@@ -362,7 +362,7 @@ namespace Teldelix.Dalvatia.Networking
 
                         // Because this call is called before actual room properties replicate, we cannot retrieve
                         // the custom player properties that have been set.
-                        var actorList = (int[])photonEvent[(byte)PhotonNetworkParameterCode.PlayerList];
+                        var actorList = (int[])photonEvent[(byte)ParameterCode.ActorList];
 
                         // Iterate over every actor currently in the room.
                         foreach (var actorId in actorList)
@@ -409,7 +409,7 @@ namespace Teldelix.Dalvatia.Networking
                 case (byte)EventCode.Leave:
                     {
                         // Check to see what player left.
-                        var actorNomber = (int)photonEvent[(byte)PhotonNetworkParameterCode.Player];
+                        var actorNomber = (int)photonEvent[(byte)ParameterCode.ActorNr];
 
                         // A local leave reports Disconnected with our own id but does not change
                         // CurrentState.

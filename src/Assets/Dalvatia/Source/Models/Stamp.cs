@@ -1,6 +1,5 @@
 using UnityEngine;
 using Teldelix.Dalvatia.Defines;
-using UnityEngine.Assertions;
 
 namespace Assets.Dalvatia.Source.Models
 {
