@@ -36,12 +36,30 @@ namespace UnityEngine
 			return true;
 		}
 
+		/// <summary>SendMessage to one component: a method taking the value (converted if it can be) or no parameter.</summary>
 		internal static bool Send(Component c, string name, object value)
 		{
-			MethodInfo m = Find(c.GetType(), name, -1);
+			MethodInfo m = Find(c.GetType(), name, value == null ? 0 : 1) ?? Find(c.GetType(), name, value == null ? 1 : 0);
 			if (m == null)
 				return false;
-			Invoke(c, m, m.GetParameters().Length == 0 ? new object[0] : new[] { value });
+			ParameterInfo[] ps = m.GetParameters();
+			object[] args = new object[ps.Length];
+			if (ps.Length == 1)
+			{
+				Type t = ps[0].ParameterType;
+				try
+				{
+					args[0] = value == null ? (t.IsValueType ? Activator.CreateInstance(t) : null) : t.IsInstanceOfType(value) ? value
+						: t.IsEnum ? (value is string s ? Enum.Parse(t, s, true) : Enum.ToObject(t, value))
+						: System.Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
+				}
+				catch (Exception e) when (e is ArgumentException || e is InvalidCastException || e is FormatException)
+				{
+					Debug.LogError("SendMessage " + name + ": cannot pass " + value + " as " + t.Name);
+					return true;
+				}
+			}
+			Invoke(c, m, args);
 			return true;
 		}
 
