@@ -48,7 +48,7 @@ public class LTDescr
 		}
 		passed += dt;
 		float ratio = time <= 0f ? 1f : Mathf.Min(1f, passed / time);
-		_apply(animationCurve != null ? animationCurve.Evaluate(ratio) : Ease(_ease, ratio));
+		_apply(animationCurve != null && animationCurve.length > 0 ? animationCurve.Evaluate(ratio) : Ease(_ease, ratio));
 		return ratio >= 1f;
 	}
 
@@ -67,12 +67,12 @@ public class LTDescr
 			case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 			case LeanTweenType.easeInCubic: return t * t * t;
 			case LeanTweenType.easeOutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
-			case LeanTweenType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2f);
+			case LeanTweenType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
 			case LeanTweenType.easeInOutExpo:
 				if (t <= 0f || t >= 1f) return t;
-				return t < 0.5f ? Mathf.Pow(2f, 20f * t - 10f) / 2f : (2f - Mathf.Pow(2f, 10f - 20f * t)) / 2f;
+				return t < 0.5f ? (float)Math.Pow(2, 20f * t - 10f) / 2f : (2f - (float)Math.Pow(2, 10f - 20f * t)) / 2f;
 			case LeanTweenType.easeInBack: return c3 * t * t * t - c1 * t * t;
-			case LeanTweenType.easeOutBack: return 1f + c3 * Mathf.Pow(t - 1f, 3f) + c1 * Mathf.Pow(t - 1f, 2f);
+			case LeanTweenType.easeOutBack: t -= 1f; return 1f + c3 * t * t * t + c1 * t * t;
 			case LeanTweenType.easeOutBounce: return Bounce(t);
 			case LeanTweenType.easeInOutBounce: return t < 0.5f ? (1f - Bounce(1f - 2f * t)) / 2f : (1f + Bounce(2f * t - 1f)) / 2f;
 			default: return t;
