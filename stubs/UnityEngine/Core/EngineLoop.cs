@@ -82,12 +82,16 @@ namespace UnityEngine
 		public static void Focus(bool focused) => Broadcast("OnApplicationFocus", focused);
 		public static void Quit() => Broadcast("OnApplicationQuit");
 
-		/// <summary>Destroys every object (scene, kept and loaded), forgets pending work and sets the clock back to zero.</summary>
+		/// <summary>
+		/// For tests: every object (scene, kept and loaded) is destroyed quietly, without OnDisable/OnDestroy (so the
+		/// game's singletons do not take it for the application quitting); pending work is dropped, the clock goes to zero.
+		/// </summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in GameObject.live.ToArray())
-				if (go.transform.parent == null)
-					go.DestroyNow();
+			foreach (GameObject go in GameObject.live)
+				go.destroyed = go.transform.destroyed = true;
+			foreach (Component c in Component.live)
+				c.destroyed = true;
 			GameObject.live.Clear();
 			Component.live.Clear();
 			invokes.Clear();

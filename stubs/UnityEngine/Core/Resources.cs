@@ -96,8 +96,6 @@ namespace UnityEngine
 
 		internal static void Clear()
 		{
-			foreach (GameObject go in cache.Values.OfType<GameObject>())
-				go.DestroyNow();
 			cache.Clear();
 			pending.Clear();
 		}
