@@ -6,14 +6,11 @@ using Teldelix.Localization.Generated;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.Audio;
 using Teldelix.Dalvatia.Clients;
-using Teldelix.Dalvatia.GameData;
 using Teldelix.Dalvatia.Gameplay;
-using Teldelix.Dalvatia.LocPac;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.UI.Controls;
 using UnityEngine;
 using Teldelix.Combustion.Localization;
-using Prism;
 using Google.Cast.RemoteDisplay;
 
 public class CastSettingsView : Teldelix.Dalvatia.UI.BlurredAnimatedView

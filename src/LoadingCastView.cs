@@ -1,7 +1,6 @@
 using UnityEngine;
 using Teldelix.Dalvatia.UI;
 using UnityEngine.UI;
-using FusionUI;
 
 /// <summary>
 /// Cast-screen loading view with no input to enable.

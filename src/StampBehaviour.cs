@@ -2,7 +2,6 @@ using Teldelix.Dalvatia.Defines;
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using Teldelix.Dalvatia;
 using Teldelix.Combustion.Utilities;

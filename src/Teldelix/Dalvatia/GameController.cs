@@ -11,12 +11,11 @@ using Teldelix.Combustion.Utilities;
 using Teldelix.Localization.Generated;
 using Teldelix.Dalvatia.Audio;
 using Teldelix.Dalvatia.Cast;
-using Teldelix.Dalvatia.Defines.GameEvents;
+using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Modes;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Networking;
 using Teldelix.Dalvatia.Networking.Photon;
-using Teldelix.Dalvatia.Views.Screens;
 using UnityEngine;
 
 namespace Teldelix.Dalvatia
@@ -223,7 +222,7 @@ namespace Teldelix.Dalvatia
         /// </summary>
         private static void OnSystemEvent(NetworkEvent evt)
         {
-            if (evt.EventID != (int)NetworkEventCode.JoinRoom)
+            if (evt.EventID != (int)SystemEvent.RoomPropertiesChanged)
             {
                 return;
             }
@@ -244,9 +243,9 @@ namespace Teldelix.Dalvatia
 
             if (_networkManager.IsConnected)
             {
-                _networkManager.RaiseEvent(NetworkEventType.Game, (int)NetworkEventCode.GameCastingStatus, new Dictionary<string, object>
+                _networkManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.CAST_REQUESTED, new Dictionary<string, object>
                 {
-                    { "CAST_ACTION", (int)CastActionType.StartCasting }
+                    { "CAST_ACTION", (int)CastingAction.CastingStarted }
                 });
             }
         }
@@ -260,9 +259,9 @@ namespace Teldelix.Dalvatia
 
             if (_networkManager.IsConnected)
             {
-                _networkManager.RaiseEvent(NetworkEventType.Game, (int)NetworkEventCode.GameCastingStatus, new Dictionary<string, object>
+                _networkManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.CAST_REQUESTED, new Dictionary<string, object>
                 {
-                    { "CAST_ACTION", (int)CastActionType.StopCasting }
+                    { "CAST_ACTION", (int)CastingAction.CastingEnded }
                 });
             }
         }

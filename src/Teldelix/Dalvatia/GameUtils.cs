@@ -1,5 +1,5 @@
 using Teldelix.Combustion.UI;
-using Teldelix.Dalvatia.Defines.GameEvents;
+using static Teldelix.Dalvatia.Defines.GameEvents;
 using UnityEngine;
 
 namespace Teldelix.Dalvatia

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils.Extensions;
 
 namespace Teldelix.Dalvatia {	
 	/// <summary>

@@ -1,10 +1,8 @@
 using System.Collections;
 using UnityEngine;
-using Teldelix.Dalvatia.Data;
 using System.Collections.Generic;
 using Teldelix.Dalvatia.Managers;
 using UnityEngine.UI;
-using Teldelix.Dalvatia.Api.Data;
 
 namespace Teldelix.Dalvatia.Behaviours
 {

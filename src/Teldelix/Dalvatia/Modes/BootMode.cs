@@ -2,7 +2,7 @@ using UnityEngine;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.UI;
 using Teldelix.Combustion.Input;
-using Teldelix.Combustion.Audio;
+using Teldelix.Combustion;
 
 using Teldelix.Combustion.Modes;
 using Teldelix.Combustion.Utilities;

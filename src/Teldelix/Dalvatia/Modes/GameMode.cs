@@ -3,11 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-using Teldelix.Combustion.Audio;
+using Teldelix.Combustion;
 using Teldelix.Combustion.Input;
 using Teldelix.Combustion.Modes;
 using Teldelix.Combustion.Utilities;
-using Teldelix.Combustion.Networking;
 using Teldelix.Combustion.Localization;
 using Teldelix.Combustion.UI;
 

@@ -1,6 +1,5 @@
 namespace Teldelix.Dalvatia.UI
 {
-    using DG.Tweening;
     using UnityEngine;
     using UnityEngine.UI;
 

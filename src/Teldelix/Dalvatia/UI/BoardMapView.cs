@@ -7,7 +7,6 @@ using Teldelix.Combustion.Utilities;
 using Teldelix.Dalvatia.Behaviours;
 using Teldelix.Dalvatia.Clients;
 using Teldelix.Dalvatia.Gameplay;
-using Teldelix.Dalvatia.Handlers;
 using Teldelix.Dalvatia.UI.Controls;
 
 using UnityEngine;

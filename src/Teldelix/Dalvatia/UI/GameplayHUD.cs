@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Teldelix.Combustion.Localization;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Dalvatia.Managers;
-using Teldelix.Dalvatia.UI.Audio;
 using Teldelix.Dalvatia.UI.Controls;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using Teldelix.Combustion.UI;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.UI;
-using Teldelix.Dalvatia.Gameplay.Board;
 using Teldelix.Dalvatia.Gameplay.Cards;
 using Teldelix.Combustion.Localization;
 using UnityEngine;

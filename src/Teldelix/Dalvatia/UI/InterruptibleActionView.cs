@@ -5,7 +5,6 @@ using Teldelix.Dalvatia.UI;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Gameplay.Cards;
 using Teldelix.Combustion;
-using Teldelix.Combustion.UI.Casting;
 using Teldelix.Combustion.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
@@ -139,9 +138,9 @@ namespace Teldelix.Dalvatia.UI
             {
                 _cardPlayedContainer.SetActive(true);
 
-                CardView cardView = ((card.CardType == CardType.Building)
-                                                 ? CardView.Building
-                                                 : CardView.Action);
+                CardView cardView = ((card.CardType == Card.eCardType.Chance)
+                                                 ? CardView.FRONT_CHANCE
+                                                 : CardView.FRONT_DALVATIA);
                 _card.ShowCard(cardView);
                 _card.InitializeData(card);
                 _card.ShowPlayerInfo(card, player);

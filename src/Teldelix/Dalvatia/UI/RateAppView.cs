@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Teldelix.Dalvatia.Utilities;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Combustion.Localization;
 using System;

@@ -55,13 +55,13 @@ namespace Teldelix.Dalvatia.UI
 			{
 				case Card.eCardType.Chance:
 					_card.ShowCard(showFront
-					               ? CardControl.CardView.FRONT_CHANCE
-					               : CardControl.CardView.BACK_CHANCE);
+					               ? CardView.FRONT_CHANCE
+					               : CardView.BACK_CHANCE);
 					break;
 				case Card.eCardType.Dalvatia:
 					_card.ShowCard(showFront
-					               ? CardControl.CardView.FRONT_DALVATIA
-					               : CardControl.CardView.BACK_DALVATIA);
+					               ? CardView.FRONT_DALVATIA
+					               : CardView.BACK_DALVATIA);
 					break;
 			}
 

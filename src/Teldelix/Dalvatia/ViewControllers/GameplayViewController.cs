@@ -1,5 +1,4 @@
 using Teldelix.Combustion;
-using Teldelix.Combustion.GameData;
 using Teldelix.Combustion.Localization;
 using Teldelix.Combustion.Managers;
 using Teldelix.Combustion.UI;
@@ -343,7 +342,7 @@ namespace Teldelix.Dalvatia.ViewControllers
 
 			// Cards that need no extra input are requested straight away; the others wait for a
 			// picker callback to send the request.
-			if (card.AdditionalRequiredData != Card.eAdditionalRequiredData.NONE)
+			if (card.AdditionalRequiredData != Card.eAdditionalRequiredData.None)
 			{
 				switch (card.AdditionalRequiredData)
 				{
@@ -702,7 +701,7 @@ namespace Teldelix.Dalvatia.ViewControllers
 			// The money view opens only when at least one transfer has the MONEY type.
 			for(int i =0; i < transferData.Count; ++i)
 			{
-				if(transferData[i].transferType == ETransferData.ETransferType.MONEY)
+				if(transferData[i].transferType == ETransferData.TransferType.MONEY)
 				{
 					bFoundMoney= true;
 					break;

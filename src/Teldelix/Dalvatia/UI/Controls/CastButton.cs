@@ -181,12 +181,12 @@ namespace Teldelix.Dalvatia.UI.Controls
             var eventId = (SystemEvent)e.EventID;
             switch ( eventId )
             {
-                case SystemEvent.ClientState:
+                case SystemEvent.ClientStateChanged:
                     var eventData = new GameData(e.Data);
                     var clientState = eventData.GetData<ClientState>( SystemEventData.ClientState.State);
                     switch (clientState)
                     {
-                        case ClientState.Exiting:
+                        case ClientState.LeavingGame:
                         {
                             // Only reacts to this device's own exit. Other players' ClientState
                             // events are ignored.

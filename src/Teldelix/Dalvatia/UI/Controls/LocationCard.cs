@@ -3,7 +3,7 @@ using Teldelix.Combustion.Localization;
 using Teldelix.Dalvatia.Clients;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Managers;
-using Teldelix.Dalvatia.Models;
+using Teldelix.Combustion.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 

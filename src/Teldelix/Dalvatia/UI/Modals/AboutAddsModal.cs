@@ -1,10 +1,8 @@
 using System;
-using Teldelix.Assets;
 using Teldelix.Combustion.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Teldelix.Combustion.UI;
-using Teldelix.Dalvatia.UI.Navigation;
 using Teldelix.Combustion.Managers;
 using Teldelix.Combustion.Localization;
 using Teldelix.Localization.Generated;

@@ -1,6 +1,5 @@
 using System;
 using Teldelix.Combustion.Localization;
-using Teldelix.Combustion.Localization.Generated;
 using UnityEngine;
 using Teldelix.Dalvatia;
 using UnityEngine.UI;
@@ -39,7 +38,7 @@ namespace Teldelix.Dalvatia.UI.Modals
 			_yearSlidePanel.SetPossibleValues(yearsCollection, defaultYear);
 		}
 
-		void Start()
+		protected override void OnViewStart()
 		{
 			SetAvailableDates();
 			StartCoroutine(WaitForDays());

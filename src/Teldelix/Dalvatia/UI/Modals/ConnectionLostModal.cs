@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Teldelix.Dalvatia.Defines.GameEventData.RejoinGame;
+using RejoinResult = Teldelix.Dalvatia.Defines.GameEventData.RejoinGame.RejoinResult;
 using Teldelix.Dalvatia.Clients;
 using Assets.Dalvatia.Source.UI.Controls;
 using Teldelix.Combustion.Managers;
@@ -195,7 +195,7 @@ namespace Teldelix.Dalvatia.UI.Modals
 		{
 			switch(rejoinResult)
 			{
-				case RejoinResult.Success:
+				case RejoinResult.Successful:
 				{
 					SetState(State.Success);
 					// The client is disposed only on success; a failure keeps it for Try Again.

@@ -2,7 +2,6 @@ using Teldelix.Combustion.UI;
 using Teldelix.Combustion.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
-using Teldelix.Assets;
 using Teldelix.Combustion.Localization;
 using Teldelix.Combustion.Managers;
 using Teldelix.Localization.Generated;

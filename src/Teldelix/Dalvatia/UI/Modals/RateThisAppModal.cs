@@ -1,5 +1,4 @@
 using Teldelix.Combustion.Localization;
-using Teldelix.Combustion.Localization.Generated;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Dalvatia.Managers;
 using UnityEngine;

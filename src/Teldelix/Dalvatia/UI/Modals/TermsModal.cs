@@ -1,5 +1,4 @@
 using Teldelix.Combustion.Localization;
-using Teldelix.Combustion.Localization.Generated;
 using UnityEngine.UI;
 namespace Teldelix.Dalvatia.UI.Modals
 {

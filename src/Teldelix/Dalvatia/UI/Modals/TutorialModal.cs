@@ -1,6 +1,5 @@
 using Teldelix.Combustion.UI;
 using UnityEngine.UI;
-using Teldelix.Combustion.Localization.Generated;
 using Teldelix.Combustion.Localization;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.Managers;

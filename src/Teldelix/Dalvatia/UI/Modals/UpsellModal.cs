@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Teldelix.Combustion.Utilities;
 using Teldelix.Combustion.Localization;
-using Teldelix.Combustion.Localization.Generated;
 using Teldelix.Dalvatia.Managers;
 using UnityEngine.UI;
 using UnityEngine;

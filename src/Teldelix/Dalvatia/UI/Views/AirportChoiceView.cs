@@ -1,8 +1,7 @@
 using Teldelix.Dalvatia;
 using UnityEngine.UI;
-using Teldelix.Combustion.Localization.Generated;
+using Teldelix.Localization.Generated;
 using Teldelix.Combustion.Localization;
-using Teldelix.Dalvatia.GameModes;
 
 namespace Teldelix.Dalvatia.UI.Views
 {

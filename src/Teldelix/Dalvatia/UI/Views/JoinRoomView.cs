@@ -10,7 +10,6 @@ using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Networking;
 using Teldelix.Dalvatia.UI;
 using Teldelix.Dalvatia.UI.Modals;
-using Photon;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using Teldelix.Dalvatia.Managers;
 using UnityEngine.UI;
 using Teldelix.Dalvatia.Networking;
 using Teldelix.Combustion.Localization;
-using UnityLabs.Data;
 using Teldelix.Localization.Generated;
 using Teldelix.Combustion.Utilities;
 

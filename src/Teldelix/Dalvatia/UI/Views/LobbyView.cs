@@ -281,7 +281,7 @@ namespace Teldelix.Dalvatia.UI.Views
         private void OnCastingRequested(CastingAction castingAction)
         {
             // Casting is sent to the host as an event, so the host decides what happens on the TV.
-            _netManager.RaiseEvent(NetworkEventType.Host, (int)HostEventType.CAST, new Dictionary<string, object>() { { "CAST_ACTION", (int)castingAction } });
+            _netManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.CAST_REQUESTED, new Dictionary<string, object>() { { "CAST_ACTION", (int)castingAction } });
         }
 
         /// <summary>
@@ -611,13 +611,13 @@ namespace Teldelix.Dalvatia.UI.Views
             if(selector.Player == Guid.Empty)
             {
                 //Send claim
-                _netManager.RaiseEvent(NetworkEventType.Host, (int)HostEventType.TAKE_TOKEN, pktData);
+                _netManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.REQUEST_SELECT_TOKEN, pktData);
                 PlayTokenSelectSound(index);
             }
             else if(selector.Player == Game.inst.player.id)
             {
                 //Send unclaim
-                _netManager.RaiseEvent(NetworkEventType.Host, (int)HostEventType.LEAVE_TOKEN, pktData);
+                _netManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.REQUEST_DESELECT_TOKEN, pktData);
             }
             //Else do nothing
         }
@@ -633,13 +633,13 @@ namespace Teldelix.Dalvatia.UI.Views
             if (selector.IsAI)
             {
                 // add AI player
-                _netManager.RaiseEvent(NetworkEventType.Host, (int)HostEventType.TAKE_TOKEN_AI, pktData);
+                _netManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.REQUEST_SELECT_AI, pktData);
                 PlayTokenSelectSound(index);
             }
             else
             {
                 // remove AI player
-                _netManager.RaiseEvent(NetworkEventType.Host, (int)HostEventType.LEAVE_TOKEN_AI, pktData);
+                _netManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.REQUEST_DESELECT_AI, pktData);
             }
         }
 

@@ -295,7 +295,7 @@ namespace Teldelix.Dalvatia.UI.Views
             }
             else if (_netManager.IsConnected)
             {
-                _netManager.RaiseEvent(Networking.NetworkEventType.UI, 20, new Dictionary<string, object>() { {"CAST_ACTION", (int)castingAction} });
+                _netManager.RaiseEvent(Networking.NetworkEventType.Host, 20, new Dictionary<string, object>() { {"CAST_ACTION", (int)castingAction} });
             }
 		}
 

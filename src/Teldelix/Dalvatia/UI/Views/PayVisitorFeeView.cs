@@ -7,7 +7,6 @@ using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.UI.Modals;
 using Teldelix.Combustion.Localization;
 using Teldelix.Localization.Generated;
-using Teldelix.Dalvatia.Animation;
 using Teldelix.Dalvatia.Clients;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Combustion.Extensions;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Teldelix.Dalvatia.UI;
 using UnityEngine.UI;
-using FusionUI;
 
 namespace Teldelix.Dalvatia.UI.Views
 {

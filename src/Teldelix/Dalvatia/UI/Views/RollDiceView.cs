@@ -46,6 +46,7 @@ namespace Teldelix.Dalvatia.UI.Views
 
         protected override void OnViewAwake()
         {
+            base.OnViewAwake();
             _jailRollButton.onClick.AddListener(OnRollDice);
             _jailPayButton.onClick.AddListener(OnPayButtonPressed);
             _jailStampButton.onClick.AddListener(OnStampButtonPressed);
