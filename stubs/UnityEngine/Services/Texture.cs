@@ -30,6 +30,9 @@ namespace UnityEngine
 	{
 		Color[] _pixels;
 
+		// The size may also come from a resource file: the pixels follow it.
+		Color[] Pixels => _pixels != null && _pixels.Length == width * height ? _pixels : (_pixels = new Color[width * height]);
+
 		public TextureFormat format { get; private set; }
 
 		// For the resource loader: a blank 1x1 placeholder.
@@ -40,32 +43,31 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 			this.format = format;
-			_pixels = new Color[width * height];
 		}
 
 		protected internal override Object CloneAsset()
 		{
 			var copy = (Texture2D)base.CloneAsset();
-			copy._pixels = (Color[])_pixels.Clone();
+			copy._pixels = (Color[])Pixels.Clone();
 			return copy;
 		}
 
-		public Color[] GetPixels() => (Color[])_pixels.Clone();
+		public Color[] GetPixels() => (Color[])Pixels.Clone();
 
 		public void SetPixels(Color[] colors)
 		{
-			if (colors.Length != _pixels.Length)
-				throw new ArgumentException("Array size must be at least width*height");
+			if (colors.Length != Pixels.Length)
+				throw new ArgumentException("Array size must be width*height");
 			Array.Copy(colors, _pixels, colors.Length);
 		}
 
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height)
-				_pixels[y * width + x] = color;
+				Pixels[y * width + x] = color;
 		}
 
-		public Color32[] GetPixels32() => Array.ConvertAll(_pixels, c => (Color32)c);
+		public Color32[] GetPixels32() => Array.ConvertAll(Pixels, c => (Color32)c);
 		public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
 
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -84,7 +86,7 @@ namespace UnityEngine
 			for (int y = 0, i = 0; y < height; y++)
 				for (int x = 0; x < width; x++)
 				{
-					Color32 c = _pixels[(height - 1 - y) * width + x];
+					Color32 c = Pixels[(height - 1 - y) * width + x];
 					data[i++] = c.r; data[i++] = c.g; data[i++] = c.b;
 					if (channels == 4) data[i++] = c.a;
 				}
