@@ -79,6 +79,15 @@ namespace UnityEngine
 
 		public void Apply() { }
 
+		// New size, pixels undefined (cleared) until set.
+		public bool Resize(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+			_pixels = null;
+			return true;
+		}
+
 		// Rows top-down, as image files store them.
 		byte[] ToBytes(int channels)
 		{
