@@ -32,10 +32,12 @@ namespace UnityEngine
 		{
 			this.url = url;
 			Uri uri;
-			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.IsFile)
-				ReadFile(uri != null && uri.IsFile ? uri.LocalPath : Uri.UnescapeDataString(url));
-			else
+			if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+				ReadFile(new Uri(url).LocalPath);
+			else if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Scheme.StartsWith("http"))
 				Task.Run(() => Send(uri, postData, headers));
+			else
+				ReadFile(Uri.UnescapeDataString(url));
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
