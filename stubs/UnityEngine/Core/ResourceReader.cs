@@ -242,7 +242,9 @@ namespace UnityEngine
 				return "";
 			if (t.IsAbstract || typeof(Object).IsAssignableFrom(t) || t.IsArray)
 				return null;
-			object o = Activator.CreateInstance(t, true);
+			// A serializable class with no parameterless constructor is made as Unity's deserializer makes it.
+			object o = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
 			if (depth < int.MaxValue)
 				Defaults(o, ctx, depth + 1);
 			return o;
@@ -280,7 +282,7 @@ namespace UnityEngine
 		static Object Wire(Component owner, string field, Type type, Context ctx, int depth)
 		{
 			bool go = type == typeof(GameObject), tr = typeof(Transform).IsAssignableFrom(type);
-			if (!go && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract))
+			if (!go && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)))
 				return null;
 			var child = new GameObject(field, false, owner.transform is RectTransform || type == typeof(RectTransform));
 			child.transform.parentTr = owner.transform;

@@ -224,14 +224,15 @@ namespace Teldelix.Combustion.Managers
             if (_currentLoadingView == null)
                 throw new InvalidOperationException("There is no loading view to transition out.");
 
-            // Removal is requested before the AnimatedOut subscription below.
-            _viewManager.RemoveView(_currentLoadingView.Layer.Name, _currentLoadingView.Name, animateOut);
-
             // When animating, the view stays current until AnimatedOut arrives. IsLoading stays
-            // true and ShowLoading keeps throwing until then.
+            // true and ShowLoading keeps throwing until then. The handler is added before the
+            // removal, which may raise AnimatedOut at once.
             if (animateOut)
                 _currentLoadingView.AnimatedOut += OnLoadingViewAnimatedOut;
-            else
+
+            _viewManager.RemoveView(_currentLoadingView.Layer.Name, _currentLoadingView.Name, animateOut);
+
+            if (!animateOut)
             {
                 // Without animation, the reference is cleared before TransitionedOut fires, so
                 // handlers already see IsLoading as false.

@@ -223,11 +223,10 @@ namespace Teldelix.Combustion.UI
             {
                 if (animateOut)
                 {
-                    // The handler is added after AnimateOut starts. The base OnAnimateOut raises
-                    // AnimatedOut synchronously, so in that case removal waits for a later
-                    // AnimatedOut.
-                    view.AnimateOut();
+                    // The handler is added before AnimateOut starts, as the base OnAnimateOut
+                    // raises AnimatedOut synchronously.
                     view.AnimatedOut += RemoveViewInternal;
+                    view.AnimateOut();
                 }
                 else
                 {
