@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug (Unity engine): logs go to standard output (Log) and standard error (warnings, errors, exceptions).
+// Stand-in for UnityEngine.Debug (Unity engine): logs go to standard output (Log) and standard error (warnings, errors).
 using System;
 
 namespace UnityEngine
@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static void Log(object message) => Console.Out.WriteLine(message);
 		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-		public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
 
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));

@@ -2,7 +2,7 @@
 // draws nothing headless; the styles just hold their values.
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { LowerLeft = 6 }
 
 	public class GUIStyleState
 	{

@@ -147,17 +147,15 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public RenderTextureFormat format { get; private set; }
 		public static RenderTexture active { get; set; }
 
-		internal RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		RenderTexture(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
+		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height);
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
 		public bool Create() => true;
@@ -167,12 +165,8 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-
 		internal Sprite() { }
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-			new Sprite { texture = texture, rect = rect };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
 	}
 }

@@ -5,11 +5,6 @@ namespace UnityEngine
 {
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
-		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
-
 		public static int Abs(int v) => Math.Abs(v);
 		public static float Abs(float v) => Math.Abs(v);
 		public static int Min(int a, int b) => a < b ? a : b;
@@ -27,7 +22,7 @@ namespace UnityEngine
 		public static float Sqrt(float v) => (float)Math.Sqrt(v);
 
 		public static bool Approximately(float a, float b) =>
-			Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
+			Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
 	}
 
 	public static class Random
@@ -45,8 +40,7 @@ namespace UnityEngine
 		// A float in [0, 1] inclusive, as Unity's.
 		public static float value => (float)(_rng.Next(0, 0x1000001) / (double)0x1000000);
 
-		// Max is exclusive for ints (inclusive when min == max), inclusive for floats.
+		// Max is exclusive (min when min == max).
 		public static int Range(int min, int max) => min < max ? _rng.Next(min, max) : min > max ? _rng.Next(max + 1, min + 1) : min;
-		public static float Range(float min, float max) => min + (max - min) * value;
 	}
 }

@@ -11,10 +11,5 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode
-	{
-		None = 0,
-		RightControl = 305,
-		LeftControl = 306
-	}
+	public enum KeyCode { RightControl = 305, LeftControl = 306 }
 }
