@@ -99,7 +99,9 @@ namespace UnityEngine
 		internal static ScriptableObject CopyAsset(ScriptableObject so)
 		{
 			var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
+			(so as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			CopyFields(so, copy, new Dictionary<object, object>(new RefEq()));
+			(copy as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 			return copy;
 		}
 
@@ -176,7 +178,9 @@ namespace UnityEngine
 			object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(t, true) : FormatterServices.GetUninitializedObject(t);
 			map[v] = copy;
+			(v as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			CopyFields(v, copy, map);
+			(copy as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 			return copy;
 		}
 	}

@@ -101,14 +101,6 @@ namespace UnityEngine
 			Time.Clear();
 		}
 
-		/// <summary>A scene change: destroys the root objects not kept with DontDestroyOnLoad.</summary>
-		internal static void UnloadScene()
-		{
-			foreach (GameObject go in GameObject.live.ToArray())
-				if (go.transform.parent == null && !go.keepOnLoad && !go.template)
-					go.DestroyNow();
-		}
-
 		internal static void Report(Exception e)
 		{
 			Debug.LogError(e);

@@ -185,6 +185,7 @@ namespace UnityEngine
 				object value = t.IsValueType ? Activator.CreateInstance(t) : New(t, ctx, int.MaxValue);
 				Apply(value, jo, ctx);
 				Defaults(value, ctx, 1);
+				(value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 				return value;
 			}
 			return tok.ToObject(t);
@@ -246,7 +247,10 @@ namespace UnityEngine
 			object o = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
 			if (depth < int.MaxValue)
+			{
 				Defaults(o, ctx, depth + 1);
+				(o as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+			}
 			return o;
 		}
 
