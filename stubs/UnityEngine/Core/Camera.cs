@@ -13,18 +13,10 @@ namespace UnityEngine
 
 		public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
 		public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-		public static int allCamerasCount => allCameras.Length;
 
 		public float aspect { get => fixedAspect ?? (Screen.height > 0 ? (float)Screen.width / Screen.height : 1f); set => fixedAspect = value; }
-		public void ResetAspect() => fixedAspect = null;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; }
 		public RenderTexture targetTexture { get; set; }
 
 		public Matrix4x4 projectionMatrix
@@ -33,19 +25,9 @@ namespace UnityEngine
 			{
 				if (projection.HasValue)
 					return projection.Value;
+				// Perspective with Unity's default 60 degree vertical field of view.
 				var m = new Matrix4x4();
-				float n = nearClipPlane, f = farClipPlane;
-				if (orthographic)
-				{
-					float h = orthographicSize, w = h * aspect;
-					m[0, 0] = 1f / w;
-					m[1, 1] = 1f / h;
-					m[2, 2] = -2f / (f - n);
-					m[2, 3] = -(f + n) / (f - n);
-					m[3, 3] = 1f;
-					return m;
-				}
-				float cot = 1f / (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+				float n = nearClipPlane, f = farClipPlane, cot = 1f / (float)Math.Tan(Math.PI / 6.0);
 				m[0, 0] = cot / aspect;
 				m[1, 1] = cot;
 				m[2, 2] = -(f + n) / (f - n);
@@ -68,19 +50,12 @@ namespace UnityEngine
 		public bool pixelPerfect { get; set; }
 		public float planeDistance { get; set; } = 100f;
 		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public float scaleFactor { get; set; } = 1f;
-		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 	}
 
 	public struct LayerMask
 	{
 		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
-
-		public int value { get; set; }
-		public static implicit operator int(LayerMask mask) => mask.value;
-		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
 		/// <summary>Built-in layers keep Unity's numbers; any other name gets the next user layer (8 and up), as if the project defined it.</summary>
 		public static int NameToLayer(string layerName)
@@ -95,7 +70,5 @@ namespace UnityEngine
 			}
 			return i;
 		}
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Count ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
 	}
 }

@@ -32,7 +32,6 @@ namespace UnityEngine
 		public bool isDone { get => done >= 1f; internal set => done = value ? 1f : 0f; }
 		public float progress { get => done; internal set => done = value; }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction

@@ -36,7 +36,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !destroyed && active && (tr.parent == null ? !template : tr.parent.gameObject.activeInHierarchy);
-		public bool isStatic { get; set; }
 		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
@@ -81,14 +80,11 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-		public Component[] GetComponents(Type type) => components.Where(type.IsInstanceOfType).ToArray();
 		public T GetComponentInChildren<T>() => tr.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool includeInactive) => tr.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => tr.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => tr.GetComponentsInChildren<T>(includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => tr.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>() => tr.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null);
@@ -123,7 +119,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => live.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
 		internal void DestroyNow()

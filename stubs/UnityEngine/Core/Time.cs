@@ -9,15 +9,11 @@ namespace UnityEngine
 		internal static float FrameLength => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 
 		public static float deltaTime => FrameLength * timeScale;
-		public static float smoothDeltaTime => deltaTime;
 		public static float unscaledDeltaTime => FrameLength;
 		public static float time => (float)scaled;
-		public static float timeSinceLevelLoad => (float)scaled;
 		public static float unscaledTime => (float)unscaled;
 		public static float realtimeSinceStartup => (float)unscaled;
-		public static float fixedTime => (float)fixedDone;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount => frames;
 

@@ -58,7 +58,6 @@ namespace UnityEngine
 			if (wasActive != go.activeInHierarchy)
 				Lifecycle.HierarchyActivation(go, !wasActive);
 		}
-		public bool IsChildOf(Transform p) => this == p || (parentTr != null && parentTr.IsChildOf(p));
 
 		public Transform Find(string path)
 		{
@@ -78,7 +77,6 @@ namespace UnityEngine
 			parentTr.children.Remove(this);
 			parentTr.children.Insert(Mathf.Clamp(index, 0, parentTr.children.Count), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -144,11 +142,6 @@ namespace UnityEngine
 		{
 			get => new Vector2(lpos.x, lpos.y);
 			set => lpos = new Vector3(value.x, value.y, lpos.z);
-		}
-		public Vector3 anchoredPosition3D
-		{
-			get => lpos;
-			set => lpos = value;
 		}
 		public Vector2 offsetMin
 		{
