@@ -246,5 +246,30 @@ namespace Dalvatia.Tests
 			EngineLoop.RunFor(0.6f);
 			Assert.Equal("done", got);
 		}
+	
+		[Fact]
+		public void PinchInputProcessorReportsStartMoveAndEndOfATwoFingerPinch()
+		{
+			InputManager input = AppController.Instance.RegisterManager<InputManager>();
+			PinchInputProcessor pinch = input.RegisterProcessor<PinchInputProcessor>();
+			pinch.AllowActivationOnStandalone = true;
+			var seen = new List<string>();
+			pinch.Subscribe(PinchEventArgs.PinchType.Start, (s, e) => seen.Add("start " + ((PinchEventArgs)e).Size));
+			pinch.Subscribe(PinchEventArgs.PinchType.Move, (s, e) => seen.Add("move " + ((PinchEventArgs)e).Size));
+			pinch.Subscribe(PinchEventArgs.PinchType.End, (s, e) => seen.Add("end"));
+			Touch Finger(int id, float x, TouchPhase phase) => new Touch { fingerId = id, position = new Vector2(x, 0), phase = phase };
+
+			Input.SetTouches(Finger(0, 100, TouchPhase.Began), Finger(1, 300, TouchPhase.Began));
+			Engine.Frames();
+			Input.SetTouches(Finger(0, 50, TouchPhase.Moved), Finger(1, 350, TouchPhase.Moved));
+			Engine.Frames();
+			Input.SetTouches(Finger(0, 0, TouchPhase.Moved), Finger(1, 400, TouchPhase.Moved));
+			Engine.Frames();
+			Input.SetTouches(Finger(0, 0, TouchPhase.Ended), Finger(1, 400, TouchPhase.Ended));
+			Engine.Frames();
+			Input.SetTouches();
+			Assert.Equal("start 100", seen[0]);
+			Assert.Equal(new[] { "move 200", "end" }, seen.GetRange(seen.Count - 2, 2));
+		}
 	}
 }

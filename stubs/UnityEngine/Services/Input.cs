@@ -1,10 +1,13 @@
-// Stand-in for UnityEngine.Input and TouchScreenKeyboard (Unity engine): a headless device with no touches, no pressed
-// keys or buttons and no soft keyboard (the start drives the UI by name instead).
+// Stand-in for UnityEngine.Input and TouchScreenKeyboard (Unity engine): a headless device with no pressed keys or
+// buttons and no soft keyboard (the start drives the UI by name instead); its fingers are what SetTouches last put down.
 namespace UnityEngine
 {
 	public static class Input
 	{
-		static readonly Touch[] _touches = new Touch[0];
+		static Touch[] _touches = new Touch[0];
+
+		/// <summary>The fingers on the screen from the next frame on, as the device reports them.</summary>
+		public static void SetTouches(params Touch[] touches) => _touches = touches;
 
 		public static bool touchSupported => false;
 		public static bool multiTouchEnabled { get; set; } = true;
