@@ -68,6 +68,12 @@ namespace UnityEngine
 		{
 			if (!obj)
 				return;
+			GameObject owner = obj as GameObject ?? (obj as Component)?.gameObject;
+			if (owner != null && owner.transform.root.gameObject.template && !allowDestroyingAssets)
+			{
+				Debug.LogError("Destroying assets is not permitted to avoid data loss: " + obj.name);
+				return;
+			}
 			if (obj is GameObject go)
 				go.DestroyNow();
 			else if (obj is Component c)
