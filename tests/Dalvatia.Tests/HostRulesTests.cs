@@ -132,6 +132,7 @@ namespace Dalvatia.Tests
 			Is(GameEvent.GET_OUT_OF_JAIL, freed);
 			Assert.True(G(freed).GetData<bool>("PAID_AND_SHOULD_REROLL"));
 			Assert.Equal((false, 1400, h.SpaceOf(SpaceType.JUST_VISITING)), (p.inJail, p.money, p.PositionId));
+			Assert.Equal(p.id, h.Send(Host.PLAYER_TURN_END, p, freed.Data).PlayerID); // paid: rolls again
 			Jail();
 			p.money = 50;
 			p.passports.Add(1);
@@ -148,6 +149,8 @@ namespace Dalvatia.Tests
 			var forced = h.Send(Host.FORCED_TO_PAY_TO_GET_OUT_OF_JAIL, p, D("USED_CARD", false));
 			Assert.False(G(forced).GetData<bool>("PAID_AND_SHOULD_REROLL"));
 			Assert.Equal((false, 400), (p.inJail, p.money));
+			h.Send(Host.ROLL_DICE_CHOICE, p, D("CHOICE", 0));
+			Assert.Equal(h.SpaceOf(SpaceType.JUST_VISITING) + 4, p.PositionId); // then moves by the last roll
 		}
 
 		[Fact]
