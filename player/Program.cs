@@ -7,7 +7,7 @@ using System.Collections.Concurrent;
 using System.Threading;
 using UnityEngine;
 
-namespace Dalvatia.Player
+namespace DalvatiaPlayer
 {
 	public static class Program
 	{

@@ -8,7 +8,7 @@ using Teldelix.Dalvatia.Cast;
 using Teldelix.Dalvatia.Defines;
 using UnityEngine;
 
-namespace Dalvatia.Player
+namespace DalvatiaPlayer
 {
 	public static class Scene
 	{

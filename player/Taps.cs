@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Dalvatia.Player
+namespace DalvatiaPlayer
 {
 	public static class Taps
 	{

@@ -413,6 +413,13 @@ namespace Teldelix.Dalvatia.Modes
             // value counts as not seen.
             if(hasSeenGoogleCast == false)
             {
+                // On a first start the age is asked first; its answer evaluates the main menu again.
+                int age;
+                if (this._gameController.PrefsManager.GetInt(GameDefines.UserData.AGE_GATE, out age) == false)
+                {
+                    this.ShowAgeGate();
+                    return;
+                }
                 this.LoadFTUXGoogleCast();
             }
         }
