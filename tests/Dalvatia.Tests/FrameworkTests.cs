@@ -253,6 +253,7 @@ namespace Dalvatia.Tests
 			InputManager input = AppController.Instance.RegisterManager<InputManager>();
 			PinchInputProcessor pinch = input.RegisterProcessor<PinchInputProcessor>();
 			pinch.AllowActivationOnStandalone = true;
+			Input.multiTouchEnabled = true;
 			var seen = new List<string>();
 			pinch.Subscribe(PinchEventArgs.PinchType.Start, (s, e) => seen.Add("start " + ((PinchEventArgs)e).Size));
 			pinch.Subscribe(PinchEventArgs.PinchType.Move, (s, e) => seen.Add("move " + ((PinchEventArgs)e).Size));
