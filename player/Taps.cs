@@ -15,10 +15,12 @@ namespace DalvatiaPlayer
 		public static string Run(string line)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+				return "";
 			string rest = words.Length > 1 ? words[1].Trim() : "";
 			try
 			{
-				switch (words.Length > 0 ? words[0] : "")
+				switch (words[0])
 				{
 					case "list":
 						return List();
