@@ -50,6 +50,10 @@ namespace DalvatiaPlayer
 			listener.gameplayCamera = gameplay;
 			listener.remoteDisplayCamera = remote;
 
+			// The scene's debug object list and the analytics SDK's listener.
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("DebugList/ObjectListHelper"));
+			new GameObject("LocalyticsAnalyticsListener").AddComponent<LocalyticsAnalyticsListener>();
+
 			return new GameObject("GameController").AddComponent<GameController>();
 		}
 
