@@ -76,11 +76,11 @@ namespace Teldelix.Combustion
         /// <returns>A string representation of the AssetBundleRequest object.</returns>
         public override string ToString()
         {
-            // This reads _url.AbsoluteUri, so it throws on a default struct with a null URL, and
-            // on a relative URI, because AbsoluteUri is only defined for absolute URIs.
+            // The Uri itself is formatted, so a null URL (a default struct) prints as empty and a
+            // relative URI as given; AssetManager reports invalid requests with this text.
             return string.Format(
                 "[AssetBundleRequest: Url={0}, Version={1}, Cache={2}]",
-                _url.AbsoluteUri,
+                _url,
                 _version.ToString(),
                 _cache.ToString());
         }

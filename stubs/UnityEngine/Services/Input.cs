@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Input and TouchScreenKeyboard (Unity engine): a headless device with no pressed keys or
-// buttons and no soft keyboard (the start drives the UI by name instead); its fingers are what SetTouches last put down.
+// Stand-in for UnityEngine.Input and TouchScreenKeyboard (Unity engine): a headless touch-screen phone with no pressed
+// keys or buttons (the start drives the UI by name instead); its fingers are what SetTouches last put down, and its soft
+// keyboard is typed into by setting the opened keyboard's text, done and wasCanceled.
 namespace UnityEngine
 {
 	public static class Input
@@ -9,7 +10,7 @@ namespace UnityEngine
 		/// <summary>The fingers on the screen from the next frame on, as the device reports them.</summary>
 		public static void SetTouches(params Touch[] touches) => _touches = touches;
 
-		public static bool touchSupported => false;
+		public static bool touchSupported => true;
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static int touchCount => _touches.Length;
 		public static Touch[] touches => (Touch[])_touches.Clone();
@@ -26,7 +27,7 @@ namespace UnityEngine
 
 	public class TouchScreenKeyboard
 	{
-		public static bool isSupported => false;
+		public static bool isSupported => true;
 
 		public string text { get; set; }
 		public bool active { get; set; }

@@ -442,6 +442,7 @@ namespace Teldelix.Combustion.Cache
             var values = new CacheEntry[_cacheMap.Count];
             _cacheMap.Values.CopyTo(values, 0);
             _cacheMap.Clear();
+            _spaceUsed = 0;
             WriteCacheMap();
             // delete cache files
             foreach(var entry in values)

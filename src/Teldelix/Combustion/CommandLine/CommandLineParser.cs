@@ -196,6 +196,7 @@ namespace Teldelix.Combustion.CommandLine
                     // A flag takes no value. Being present is all that is needed.
                     case CommandLineOptionType.Flag:
                         commandLineOption.IsValid = true;
+                        commandLineOption.BoolValue = true;
                         break;
                 }
             }

@@ -128,9 +128,8 @@ namespace Teldelix.Combustion.Extensions
             {
                 Debug.LogError("Textures must be the same size to be blended");
                 blended = new Texture2D(1, 1, TextureFormat.RGBA32, false);
-                // For a 1x1 texture the only pixel in range is (0, 0), so this call writes at (1,
-                // 1).
-                blended.SetPixel(1, 1, Color.red);
+                // For a 1x1 texture the only pixel in range is (0, 0).
+                blended.SetPixel(0, 0, Color.red);
                 blended.Apply();
                 return blended;
             }

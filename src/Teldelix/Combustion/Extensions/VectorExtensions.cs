@@ -24,10 +24,9 @@ namespace Teldelix.Combustion.Extensions
         /// Randomizes the vector values to be between -1 and 1
         /// </summary>
         /// <param name="vector"></param>
-        public static void Randomize(this Vector2 vector)
+        public static void Randomize(this ref Vector2 vector)
         {
-            // Vector2 is a struct passed by value, so these assignments change only the local copy
-            // and the caller's vector stays the same.
+            // The vector is passed by reference, so the caller's own vector changes.
             vector.x = (Random.value * 2.0f) - 1.0f;
             vector.y = (Random.value * 2.0f) - 1.0f;
         }
@@ -36,14 +35,14 @@ namespace Teldelix.Combustion.Extensions
         /// Randomizes the vector values to be between -1 and 1
         /// </summary>
         /// <param name="vector"></param>
-        public static void Randomize(this Vector2 vector, bool normalize)
+        public static void Randomize(this ref Vector2 vector, bool normalize)
         {
             // Each component falls in [-1, 1), which comes from Random.value times 2 minus 1.
             vector.x = (Random.value * 2.0f) - 1.0f;
             vector.y = (Random.value * 2.0f) - 1.0f;
             if (normalize)
             {
-                // Normalize works on the local copy here as well.
+                // Normalize works on the caller's vector here as well.
                 vector.Normalize();
             }
         }
@@ -66,9 +65,9 @@ namespace Teldelix.Combustion.Extensions
         /// Randomizes the vector values to be between -1 and 1
         /// </summary>
         /// <param name="vector"></param>
-        public static void Randomize(this Vector3 vector)
+        public static void Randomize(this ref Vector3 vector)
         {
-            // Vector3 is a struct passed by value, so the caller's vector stays the same.
+            // Vector3 is passed by reference, so the caller's vector changes.
             vector.x = (Random.value * 2.0f) - 1.0f;
             vector.y = (Random.value * 2.0f) - 1.0f;
             vector.z = (Random.value * 2.0f) - 1.0f;
@@ -78,7 +77,7 @@ namespace Teldelix.Combustion.Extensions
         /// Randomizes the vector values to be between -1 and 1
         /// </summary>
         /// <param name="vector"></param>
-        public static void Randomize(this Vector3 vector, bool normalize)
+        public static void Randomize(this ref Vector3 vector, bool normalize)
         {
             vector.x = (Random.value * 2.0f) - 1.0f;
             vector.y = (Random.value * 2.0f) - 1.0f;
@@ -94,9 +93,9 @@ namespace Teldelix.Combustion.Extensions
         /// </summary>
         /// <param name="vector">The vector to modify.</param>
         /// <param name="normalIndex">The value to omit.</param>
-        public static void ConvertToRandomPlaneUnitVector(this Vector3 vector, int normalIndex)
+        public static void ConvertToRandomPlaneUnitVector(this ref Vector3 vector, int normalIndex)
         {
-            // As in Randomize, these assignments change only the local copy of the struct.
+            // As in Randomize, these assignments change the caller's vector.
             vector.x = (Random.value * 2.0f) - 1.0f;
             vector.y = (Random.value * 2.0f) - 1.0f;
             vector.z = (Random.value * 2.0f) - 1.0f;

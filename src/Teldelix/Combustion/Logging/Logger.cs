@@ -47,57 +47,57 @@ namespace Teldelix.Combustion.Logging
         /// </summary>
         /// <param name="message"></param>
         [Conditional(@"FY_LOGGING")]
-        public static void LogInfo(object message) { }
+        public static void LogInfo(object message) { Write(LogLevel.Info, message); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogInfo(string format, object arg0) { }
+        public static void LogInfo(string format, object arg0) { Write(LogLevel.Info, string.Format(format, arg0)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogInfo(string format, object arg0, object arg1) { }
+        public static void LogInfo(string format, object arg0, object arg1) { Write(LogLevel.Info, string.Format(format, arg0, arg1)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogInfo(string format, object arg0, object arg1, object arg2) { }
+        public static void LogInfo(string format, object arg0, object arg1, object arg2) { Write(LogLevel.Info, string.Format(format, arg0, arg1, arg2)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogInfo(string format, object[] args) { }
+        public static void LogInfo(string format, object[] args) { Write(LogLevel.Info, string.Format(format, args)); }
 
         /// <summary>
         /// WARNING
         /// </summary>
         /// <param name="message"></param>
         [Conditional(@"FY_LOGGING")]
-        public static void LogWarn(object message) { }
+        public static void LogWarn(object message) { Write(LogLevel.Warning, message); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogWarn(string format, object arg0) { }
+        public static void LogWarn(string format, object arg0) { Write(LogLevel.Warning, string.Format(format, arg0)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogWarn(string format, object arg0, object arg1) { }
+        public static void LogWarn(string format, object arg0, object arg1) { Write(LogLevel.Warning, string.Format(format, arg0, arg1)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogWarn(string format, object arg0, object arg1, object arg2) { }
+        public static void LogWarn(string format, object arg0, object arg1, object arg2) { Write(LogLevel.Warning, string.Format(format, arg0, arg1, arg2)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogWarn(string format, object[] args) { }
+        public static void LogWarn(string format, object[] args) { Write(LogLevel.Warning, string.Format(format, args)); }
 
         /// <summary>
         /// ERROR
         /// </summary>
         /// <param name="message"></param>
         [Conditional(@"FY_LOGGING")]
-        public static void LogError(object message) { }
+        public static void LogError(object message) { Write(LogLevel.Error, message); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogError(string format, object arg0) { }
+        public static void LogError(string format, object arg0) { Write(LogLevel.Error, string.Format(format, arg0)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogError(string format, object arg0, object arg1) { }
+        public static void LogError(string format, object arg0, object arg1) { Write(LogLevel.Error, string.Format(format, arg0, arg1)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogError(string format, object arg0, object arg1, object arg2) { }
+        public static void LogError(string format, object arg0, object arg1, object arg2) { Write(LogLevel.Error, string.Format(format, arg0, arg1, arg2)); }
 
         [Conditional(@"FY_LOGGING")]
-        public static void LogError(string format, object[] args) { }
+        public static void LogError(string format, object[] args) { Write(LogLevel.Error, string.Format(format, args)); }
 
         /// <summary>
         /// Base logging method...
@@ -167,6 +167,14 @@ namespace Teldelix.Combustion.Logging
             Action<object> loggingMethod = GetLoggingMethod(ref level);
             string formatted = string.Format(format, args);
             loggingMethod(@"[" + LogLevelStrings[(int)level] + @"] - " + formatted);
+        }
+
+        // The wrappers write through this: a call to the conditional Log from inside this file
+        // would be compiled out here, where FY_LOGGING is not defined.
+        private static void Write(LogLevel level, object message)
+        {
+            if (IsEnabled(level))
+                GetLoggingMethod(ref level)(@"[" + LogLevelStrings[(int)level] + @"] - " + message);
         }
 
         private static Action<object> GetLoggingMethod(ref LogLevel level)

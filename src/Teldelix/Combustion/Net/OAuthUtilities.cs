@@ -66,9 +66,9 @@ namespace Teldelix.Combustion.Net
             string nonce = strippedID.Substring(0, 10);
             vals.Add(new KeyValuePair<string, string>("oauth_nonce", nonce));
 
-            // Pairs are sorted by key only, with culture-sensitive comparison; equal keys keep no
-            // defined order.
-            vals.Sort((l, r) => { return l.Key.CompareTo(r.Key); });
+            // Pairs are sorted by key only, in ordinal order as RFC 5849 asks (a culture-sensitive
+            // order would put "Page" after "oauth_nonce"); equal keys keep no defined order.
+            vals.Sort((l, r) => { return string.CompareOrdinal(l.Key, r.Key); });
 
             int size         = vals.Count;
             int endIndexBase = size - 1;
@@ -85,12 +85,12 @@ namespace Teldelix.Combustion.Net
             }
             string vString = sb.ToString();
             string sigParam = string.Format("{0}&{1}&{2}", Uri.EscapeDataString(httpMethod), Uri.EscapeDataString(apiURL), Uri.EscapeDataString(vString));
-            // The signing key is "consumerSecret&tokenSecret", with the token part empty when no
-            // token secret exists.
-            string keyString = consumerSecret + "&";
+            // The signing key is "consumerSecret&tokenSecret", each percent-encoded, with the token
+            // part empty when no token secret exists.
+            string keyString = Uri.EscapeDataString(consumerSecret ?? string.Empty) + "&";
             if (!string.IsNullOrEmpty(tokenSecret))
             {
-                keyString += tokenSecret;
+                keyString += Uri.EscapeDataString(tokenSecret);
             }
 
             byte[] key        = Encoding.UTF8.GetBytes(keyString);

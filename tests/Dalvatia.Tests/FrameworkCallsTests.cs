@@ -1,0 +1,716 @@
+#define FY_LOGGING
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Teldelix.Combustion;
+using Teldelix.Combustion.Cache;
+using Teldelix.Combustion.Collections;
+using Teldelix.Combustion.CommandLine;
+using Teldelix.Combustion.Extensions;
+using Teldelix.Combustion.Input;
+using Teldelix.Combustion.Logging;
+using Teldelix.Combustion.Managers;
+using Teldelix.Combustion.Net;
+using Teldelix.Combustion.Utilities;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using AssetBundleRequest = Teldelix.Combustion.AssetBundleRequest;
+
+namespace Dalvatia.Tests
+{
+	/// <summary>An HTTP server on 127.0.0.1 (a free port) answering each request with what the handler returns.</summary>
+	sealed class TestServer : IDisposable
+	{
+		readonly HttpListener _listener = new HttpListener();
+		readonly Func<HttpListenerRequest, byte[], (int status, string type, byte[] body)> _handle;
+		public readonly string Url;
+
+		public TestServer(Func<HttpListenerRequest, byte[], (int, string, byte[])> handle)
+		{
+			_handle = handle;
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			_listener.Prefixes.Add(Url);
+			_listener.Start();
+			Task.Run(Serve);
+		}
+
+		async Task Serve()
+		{
+			while (_listener.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = await _listener.GetContextAsync(); }
+				catch (Exception) { return; }
+				var body = new MemoryStream();
+				context.Request.InputStream.CopyTo(body);
+				var (status, type, data) = _handle(context.Request, body.ToArray());
+				context.Response.StatusCode = status;
+				context.Response.ContentType = type;
+				context.Response.AddHeader("X-Served", "yes");
+				context.Response.OutputStream.Write(data, 0, data.Length);
+				context.Response.Close();
+			}
+		}
+
+		public void Dispose() => _listener.Close();
+	}
+
+	public class FrameworkCallsTests
+	{
+		public FrameworkCallsTests() => Engine.Fresh();
+
+		/// <summary>Runs frames until done() holds; HTTP answers come on other threads, so this is bounded in wall time.</summary>
+		static void Wait(Func<bool> done)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
+				EngineLoop.Frame();
+				Thread.Sleep(1);
+			}
+		}
+
+		static byte[] Png(Color first)
+		{
+			var texture = new Texture2D(2, 1, TextureFormat.RGBA32, false);
+			texture.SetPixels(new[] { first, Color.blue });
+			return texture.EncodeToPNG();
+		}
+
+		static byte[] Text(string s) => Encoding.UTF8.GetBytes(s);
+
+		static byte[] Zip(params string[] nameAndText)
+		{
+			var data = new MemoryStream();
+			using (var zip = new ZipArchive(data, ZipArchiveMode.Create, true))
+				for (int i = 0; i < nameAndText.Length; i += 2)
+					using (var writer = new StreamWriter(zip.CreateEntry(nameAndText[i]).Open()))
+						writer.Write(nameAndText[i + 1]);
+			return data.ToArray();
+		}
+
+		[Fact]
+		public void AssetManagerDownloadsOverHttpAndTypesAssetsByExtension()
+		{
+			using var server = new TestServer((request, body) => request.Url.AbsolutePath switch
+			{
+				"/a.txt" => (200, "text/plain", Text("hello")),
+				"/b.png" => (200, "image/png", Png(Color.red)),
+				"/c.bytes" => (200, "application/octet-stream", new byte[] { 1, 2, 3 }),
+				"/d.mp4" => (200, "video/mp4", new byte[] { 0 }),
+				_ => (404, "text/plain", new byte[0]),
+			});
+			AssetManager assets = AppController.Instance.RegisterManager<AssetManager>();
+			Uri At(string path) => new Uri(server.Url + path);
+			Asset[] got = null;
+			float progress = 0f;
+			assets.DownloadAssets(new[] { At("a.txt"), At("b.png"), At("c.bytes"), At("d.mp4"), At("gone.txt"), At("a.txt") }, a => got = a, p => progress = p);
+			Wait(() => got != null);
+
+			Assert.Equal(1f, progress);
+			Assert.Equal(new[] { "a.txt", "b.png", "c.bytes" }, got.Select(a => a.Path.Substring(server.Url.Length)));
+			Assert.Equal("hello", got[0].Data);
+			Assert.Equal(Color.red, got[1].CastTo<Texture2D>().GetPixels()[0]);
+			Assert.Equal(new byte[] { 1, 2, 3 }, got[2].Data);
+			Assert.True(assets.GetAssetGroup("master").Contains(At("a.txt").AbsoluteUri));
+			Assert.Equal(AssetType.Texture, KnownExtensionTypes.ToArray().Single(k => k.Extension == ".png").Type);
+			Assert.Throws<NullReferenceException>(() => assets.DownloadAssets(new[] { new Uri("a.txt", UriKind.Relative) }, a => { }));
+		}
+
+		[Fact]
+		public void AssetManagerLoadsStreamingAssets()
+		{
+			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "docs"));
+			File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "docs", "read me.txt"), "streamed");
+			File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, "pic.png"), Png(Color.green));
+			AssetManager assets = AppController.Instance.RegisterManager<AssetManager>();
+			AssetGroup group = assets.GetAssetGroup("Streamed");
+			Asset[] got = null;
+			assets.LoadStreamingAssets(new[] { "docs/read me.txt", "pic.png", "none.txt" }, group, a => got = a);
+			Wait(() => got != null);
+
+			Assert.Equal(2, got.Length);
+			Assert.Equal("streamed", group.GetAsset("docs/read me.txt").Data);
+			Assert.Equal(Color.green, got[1].CastTo<Texture2D>().GetPixels()[0]);
+			Assert.Throws<ArgumentNullException>(() => assets.LoadStreamingAssets(new string[0], a => { }));
+		}
+
+		[Fact]
+		public void AssetManagerLoadsAssetsFromDisk()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "dalvatia calls " + Environment.ProcessId);
+			Directory.CreateDirectory(dir);
+			string json = Path.Combine(dir, "level.json"), blob = Path.Combine(dir, "save.bin");
+			File.WriteAllText(json, "{\"level\": 3}");
+			File.WriteAllBytes(blob, new byte[] { 9, 8 });
+			AssetManager assets = AppController.Instance.RegisterManager<AssetManager>();
+			Asset[] got = null;
+			assets.LoadAssetsFromDisk(new[] { json, blob, Path.Combine(dir, "missing.txt") }, a => got = a);
+			Wait(() => got != null);
+
+			Assert.Equal(new object[] { "{\"level\": 3}", new byte[] { 9, 8 } }, got.Select(a => a.Data));
+			Assert.Throws<NullReferenceException>(() => assets.LoadAssetsFromDisk(new[] { json, "" }, a => { }));
+		}
+
+		[Fact]
+		public void AssetManagerDownloadsAssetBundlesAndLoadsTheirAssets()
+		{
+			byte[] pack = Zip("Coin.json", "{ \"children\": [ { \"name\": \"Face\" } ] }", "note.json", "{ \"$type\": \"TextAsset\", \"text\": \"hello\" }");
+			byte[] scenes = Zip("Levels/Arena.unity", "");
+			using var server = new TestServer((request, body) => (200, "application/octet-stream", request.Url.AbsolutePath == "/scenes.bundle" ? scenes : pack));
+			AssetManager assets = AppController.Instance.RegisterManager<AssetManager>();
+			Asset[] got = null;
+			assets.DownloadAssetBundles(new[]
+			{
+				new AssetBundleRequest(new Uri(server.Url + "pack.bundle"), 1, false),
+				new AssetBundleRequest(new Uri(server.Url + "pack.bundle?copy"), 0, true),
+				new AssetBundleRequest(new Uri(server.Url + "scenes.bundle"), 2, false),
+			}, a => got = a);
+			Wait(() => got != null);
+			BundleAsset bundle = (BundleAsset)got[0], copy = (BundleAsset)got[1], sceneBundle = (BundleAsset)got[2];
+			Assert.Equal(new[] { "coin.json", "note.json" }, bundle.Names.OrderBy(n => n));
+			Assert.True(sceneBundle.IsScenesBundle);
+			Assert.Equal(new[] { "Levels/Arena.unity" }, sceneBundle.Names);
+			Assert.Throws<InvalidOperationException>(() => sceneBundle.LoadAsset("Arena", a => { }));
+
+			// The bundle holds its callbacks weakly: the test keeps them.
+			Asset coin = null, missing = coin, again = null;
+			Asset[] texts = null, all = null;
+			BundleAsset.LoadAssetCompleteHandler onCoin = a => coin = a;
+			BundleAsset.LoadAssetListCompleteHandler onTexts = a => texts = a, onAll = a => all = a;
+			Assert.False(bundle.LoadAsset("absent", a => missing = a));
+			Assert.True(bundle.LoadAsset("Coin", onCoin));
+			Assert.True(bundle.LoadAllAssets<TextAsset>(onTexts));
+			Assert.True(copy.LoadAllAssets(onAll));
+			Wait(() => coin != null && texts != null && all != null);
+
+			Assert.Null(missing);
+			Assert.Equal("Face", coin.CastTo<GameObject>().transform.GetChild(0).name);
+			Assert.Equal("hello", texts.Single().CastTo<TextAsset>().text);
+			Assert.Equal(2, all.Length);
+			bundle.LoadAsset("Coin", a => again = a);
+			Assert.Same(coin, again);
+			GC.KeepAlive(onCoin);
+			GC.KeepAlive(onTexts);
+			GC.KeepAlive(onAll);
+
+			var invalid = Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { new AssetBundleRequest(new Uri("x.bundle", UriKind.Relative), 1, false) }, a => { }));
+			Assert.Contains("Url=x.bundle, Version=1", invalid.Message);
+			Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { default(AssetBundleRequest) }, a => { }));
+		}
+
+		[Fact]
+		public void CacheManagerKeepsTextBytesAndImagesEvictsAndReadsItsIndexAfterARestart()
+		{
+			string folder = Path.Combine(Application.persistentDataPath, "cache");
+			if (Directory.Exists(folder))
+				Directory.Delete(folder, true);
+			AppController app = AppController.Instance;
+			CacheManager cache = app.RegisterManager<CacheManager>();
+			Assert.False(cache.Contains("text"));
+			Engine.Frames();
+			Assert.True(cache.IsReady);
+			var image = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+			image.SetPixel(1, 1, Color.red);
+			cache.Add("text", "hello");
+			cache.Add("bytes", new byte[] { 1, 2, 3 });
+			cache.Add("image", image, true);
+			var got = new Dictionary<string, object>();
+			CacheManager.GetCallback keep = (id, data) => got[id] = data;
+			foreach (string id in new[] { "text", "bytes", "image", "none" })
+				cache.Get(id, keep);
+			Assert.Equal("hello", got["text"]);
+			Assert.Equal(new byte[] { 1, 2, 3 }, got["bytes"]);
+			Assert.Equal(Color.red, ((Texture2D)got["image"]).GetPixels()[3]);
+			Assert.Null(got["none"]);
+			cache.Remove("bytes");
+			Assert.False(cache.Contains("bytes"));
+
+			Assert.True(app.RemoveManager<CacheManager>());
+			cache = app.RegisterManager<CacheManager>();
+			Engine.Frames();
+			Assert.True(cache.Contains("text") && cache.Contains("image") && !cache.Contains("bytes"));
+			got.Clear();
+			cache.Get("text", keep);
+			Assert.Equal("hello", got["text"]);
+
+			cache.Clear();
+			Assert.Equal(new[] { "cachefile" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+			cache.RequestedCacheSize = 10;
+			cache.Add("first", new byte[6]);
+			Thread.Sleep(5);
+			cache.Add("second", new byte[6]);
+			cache.Add("huge", new byte[11]);
+			Assert.False(cache.Contains("first"));
+			Assert.True(cache.Contains("second"));
+			Assert.False(cache.Contains("huge"));
+			Assert.Equal(6UL, cache.SpaceUsed);
+			Assert.Equal(2, Directory.GetFiles(folder).Length);
+			app.RemoveManager<CacheManager>();
+		}
+
+		[Fact]
+		public void RestServiceSendsMethodsQueriesHeadersAndEachContentType()
+		{
+			using var server = new TestServer((request, body) => request.Url.AbsolutePath switch
+			{
+				"/api/missing" => (404, "text/plain", new byte[0]),
+				"/api/image" => (200, "image/png", body),
+				_ => (200, "text/plain", Text($"{request.HttpMethod} {request.Headers["X-HTTP-Method-Override"]} {request.Url.PathAndQuery} " +
+					$"{request.ContentType} {request.Headers["X-Token"]} {request.Headers["Accept"]}|{Encoding.UTF8.GetString(body)}")),
+			});
+			var service = new RESTService(new Uri(server.Url + "api/"));
+			var answers = new ConcurrentDictionary<string, RESTResponse>();
+			int completed = 0;
+			service.CallCompleted += r => completed++;
+			var picture = new Texture2D(2, 1, TextureFormat.RGBA32, false);
+			picture.SetPixel(0, 0, Color.green);
+			void Send(string label, string route, ContentType content, HttpMethod method) =>
+				service.Call(RESTRequest.Create(route, content, method), r => answers[label] = r);
+			// A call is sent when made, so requests with fields are filled before their call.
+			RESTRequest get = RESTRequest.Create("items", ContentType.QueryString, AcceptType.ApplicationJson, HttpMethod.Get);
+			get.SetQueryParameter("page", "2");
+			get.SetQueryParameter("q", "red fox");
+			get.SetHeader("X-Token", "abc");
+			service.Call(get, r => answers["get"] = r);
+			RESTRequest form = RESTRequest.Create("items", ContentType.FormUrlEncoded, HttpMethod.Post);
+			form.SetValueField("name", "Ann");
+			form.SetValueField("count", 3.0);
+			form.SetValueField("ok", true);
+			service.Call(form, r => answers["post"] = r);
+			RESTRequest json = RESTRequest.Create("items/7", ContentType.ApplicationJson, HttpMethod.Put);
+			json.SetValueField("name", "Bo");
+			json.SetValueField("vip", false);
+			service.Call(json, r => answers["put"] = r);
+			RESTRequest xml = RESTRequest.Create("items/7", ContentType.ApplicationXml, HttpMethod.Post);
+			xml.SetValueField("xml", "<item/>");
+			service.Call(xml, r => answers["xml"] = r);
+			RESTRequest multipart = RESTRequest.Create("upload", ContentType.MultipartFormData, HttpMethod.Post);
+			multipart.SetValueField("title", "Trip");
+			multipart.SetBinaryField("blob", new RequestBinaryData(Text("AB"), "application/octet-stream"));
+			multipart.SetBinaryField("photo", new RequestImageData(picture));
+			service.Call(multipart, r => answers["multipart"] = r);
+			RESTRequest png = RESTRequest.Create("image", ContentType.ImagePng, AcceptType.ImagePng, HttpMethod.Post);
+			png.SetBinaryField("image", new RequestImageData(picture));
+			service.Call(png, r => answers["png"] = r);
+			Send("delete", "items/7", ContentType.QueryString, HttpMethod.Delete);
+			Send("missing", "missing", ContentType.QueryString, HttpMethod.Get);
+			Send("no xml", "items", ContentType.ApplicationXml, HttpMethod.Post);
+			Send("no fields", "items", ContentType.FormUrlEncoded, HttpMethod.Post);
+			Assert.StartsWith("Could not locate the 'xml' field", answers["no xml"].ErrorMessage);
+			Assert.True(answers["no fields"].HasError);
+			Wait(() => answers.Count == 10);
+
+			Assert.Equal("GET GET /api/items?page=2&q=red%20fox  abc application/json|", answers["get"].Text);
+			Assert.Equal("yes", answers["get"].Headers["X-Served"]);
+			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&ok=True", answers["post"].Text);
+			Assert.Matches("^POST PUT /api/items/7 application/json  \\|\\{\\s*\"name\": \"Bo\",\\s*\"vip\": false\\s*\\}\\s*$", answers["put"].Text);
+			Assert.Equal("POST POST /api/items/7 application/xml  |<item/>", answers["xml"].Text);
+			string sent = answers["multipart"].Text;
+			Assert.StartsWith("POST POST /api/upload multipart/form-data; boundary=", sent);
+			Assert.Contains("name=\"title\"\r\n\r\nTrip\r\n", sent);
+			Assert.Contains("Content-Type: application/octet-stream\r\nContent-Disposition: form-data; name=\"blob\"", sent);
+			Assert.Contains("Content-Type: image/png\r\nContent-Disposition: form-data; name=\"photo\"; filename=\"Image.png\"", sent);
+			Assert.Equal(Color.green, answers["png"].Texture.GetPixels()[0]);
+			Assert.Equal("GET DELETE /api/items/7   |", answers["delete"].Text);
+			Assert.Equal("404 Not Found", answers["missing"].ErrorMessage);
+			Assert.Equal(10, completed);
+		}
+
+		[Fact]
+		public void RestServiceLocalDispatchersServeFromResources()
+		{
+			var service = new RESTService(new Uri("http://unused.invalid/"), true);
+			RESTResponse text = default, bytes = default, picture = default, missing = default;
+			float progress = 0f;
+			service.Call<LocalTextAssetDispatcher>(RESTRequest.Create("Calls/note", ContentType.QueryString), r => text = r, (q, p) => progress = p);
+			service.Call<LocalBytesDispatcher>(RESTRequest.Create("Calls/note", ContentType.QueryString), r => bytes = r);
+			service.Call<LocalTexture2DDispatcher>(RESTRequest.Create("Calls/pic", ContentType.QueryString), r => picture = r);
+			service.Call<LocalTextAssetDispatcher>(RESTRequest.Create("Calls/none", ContentType.QueryString), r => missing = r);
+
+			Assert.Equal("local note", text.Text);
+			Assert.Equal(1f, progress);
+			Assert.Equal(Text("local note"), bytes.Bytes);
+			Assert.Equal(4, picture.Texture.width);
+			Assert.Equal("Could not load TextAsset from Resources path: Calls/none", missing.ErrorMessage);
+		}
+
+		// RFC 5849 percent-encoding: all but ALPHA, DIGIT, '-', '.', '_' and '~', as %XX of the UTF-8 bytes.
+		static string Encode(string s) => string.Concat(Encoding.UTF8.GetBytes(s).Select(b =>
+			char.IsAsciiLetterOrDigit((char)b) || "-._~".IndexOf((char)b) >= 0 ? ((char)b).ToString() : "%" + b.ToString("X2")));
+
+		/// <summary>Checks the Authorization header as a server would: the signature base string of RFC 5849 section 3.4.1, HMAC-SHA1.</summary>
+		static void CheckSignature(string method, Uri url, string authorization, string consumerSecret, string tokenSecret)
+		{
+			Assert.StartsWith("OAuth ", authorization);
+			var oauth = Regex.Matches(authorization, "(\\w+)=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => Uri.UnescapeDataString(m.Groups[2].Value));
+			var parameters = url.Query.TrimStart('?').Split('&', StringSplitOptions.RemoveEmptyEntries)
+				.Select(p => p.Split('=')).Select(p => (Uri.UnescapeDataString(p[0]), Uri.UnescapeDataString(p[1])))
+				.Concat(oauth.Where(p => p.Key != "oauth_signature").Select(p => (p.Key, p.Value)))
+				.Select(p => (name: Encode(p.Item1), value: Encode(p.Item2)))
+				.OrderBy(p => p.name, StringComparer.Ordinal).ThenBy(p => p.value, StringComparer.Ordinal);
+			string baseString = method + "&" + Encode(url.GetLeftPart(UriPartial.Path)) + "&" + Encode(string.Join("&", parameters.Select(p => p.name + "=" + p.value)));
+			using var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(Encode(consumerSecret) + "&" + Encode(tokenSecret ?? "")));
+			Assert.Equal(Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(baseString))), oauth["oauth_signature"]);
+			Assert.Equal("HMAC-SHA1", oauth["oauth_signature_method"]);
+			Assert.Equal("1.0", oauth["oauth_version"]);
+		}
+
+		[Fact]
+		public void RestRequestIsSignedWithOAuth10a()
+		{
+			var seen = new ConcurrentDictionary<string, (string method, Uri url, string authorization)>();
+			using var server = new TestServer((request, body) =>
+			{
+				seen[request.Url.AbsolutePath] = (request.HttpMethod, request.Url, request.Headers["Authorization"]);
+				return (200, "text/plain", Text("ok"));
+			});
+			var service = new RESTService(new Uri(server.Url + "api/"));
+			RESTRequest feed = RESTRequest.Create("feed", ContentType.QueryString, HttpMethod.Get);
+			feed.SetQueryParameter("q", "red fox!");
+			feed.SetQueryParameter("Page", "10");
+			feed.OAuthRequestData = new OAuth1aRequest("app-key", "app secret", "user-token", "user~secret");
+			RESTRequest post = RESTRequest.Create("status", ContentType.ApplicationJson, HttpMethod.Post);
+			post.SetValueField("text", "hi");
+			post.OAuthRequestData = new OAuth1aRequest("app-key", "app secret");
+			int answered = 0;
+			service.Call(feed, r => answered++);
+			service.Call(post, r => answered++);
+			Wait(() => answered == 2);
+
+			var (method, url, authorization) = seen["/api/feed"];
+			Assert.Contains("oauth_consumer_key=\"app-key\"", authorization);
+			Assert.Contains("oauth_token=\"user-token\"", authorization);
+			CheckSignature(method, url, authorization, "app secret", "user~secret");
+			(method, url, authorization) = seen["/api/status"];
+			Assert.DoesNotContain("oauth_token", authorization);
+			CheckSignature(method, url, authorization, "app secret", null);
+		}
+
+		static CommandLineParser Parser()
+		{
+			var parser = new CommandLineParser();
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.Integer, "count", "how many"));
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.Boolean, "verbose"));
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.Float, "scale", "zoom"));
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.String, "name", "player name", true));
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.File, "input"));
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.Directory, "out"));
+			parser.AddOption(new CommandLineOption(CommandLineOptionType.Flag, "fast"));
+			return parser;
+		}
+
+		[Fact]
+		public void CommandLineParserReadsEveryOptionTypeAndReportsErrors()
+		{
+			CommandLineParser parser = Parser();
+			Assert.False(parser.AddOption(new CommandLineOption(CommandLineOptionType.Flag, "fast")));
+			Assert.True(parser.Parse(new[] { "--count", "3", "-verbose", "true", "--scale", "1.5", "--name", "Ann", "--input", "maps/a.txt", "--out", "/tmp/out", "--fast" }));
+			Assert.Equal("", parser.ErrorMessage);
+			CommandLineOption Option(string name) => parser.Options.Single(o => o.Name == name);
+			Assert.Equal(3, Option("count").IntValue);
+			Assert.True(Option("verbose").BoolValue);
+			Assert.Equal(1.5f, Option("scale").FloatValue);
+			Assert.Equal("Ann", Option("name").StringValue);
+			Assert.Equal("a.txt", Option("input").FileValue.Name);
+			Assert.Equal("/tmp/out", Option("out").DirectoryValue.FullName);
+			Assert.True(Option("fast").IsValid && Option("fast").BoolValue);
+
+			parser = Parser();
+			Assert.True(parser.Parse(new[] { "--name", "Bo", "--count", "--scale", "x", "--fast" }));
+			Assert.False(Option("count").IsValid);
+			Assert.False(Option("scale").IsValid);
+			Assert.False(Option("verbose").WasFound);
+
+			parser = Parser();
+			Assert.False(parser.Parse(new[] { "--count", "many", "--name" }));
+			Assert.Equal("Invalid or missing options:\n- 'count': how many\n- 'verbose': \n- 'scale': zoom\n- 'name': player name\n- 'input': \n- 'out': \n- 'fast': \n",
+				parser.ErrorMessage.Replace(Environment.NewLine, "\n"));
+			Assert.False(Parser().Parse(new[] { "--count", "1" }));
+		}
+
+		[Fact]
+		public void SceneManagerLoadsLevelsAndAdditiveLevels()
+		{
+			SceneManager scenes = AppController.Instance.RegisterManager<SceneManager>();
+			var log = new List<string>();
+			scenes.LoadStarted += level => log.Add("start " + level);
+			scenes.LoadComplete += level => log.Add("done " + level);
+			SceneManager.LevelLoadedDelegate loaded = (level, ok) => log.Add(level + " " + ok);
+			Assert.True(scenes.LoadLevel("Arena", loaded));
+			Assert.True(scenes.LoadLevel("Arena", loaded));
+			Assert.Equal("Arena", Application.loadedLevelName);
+			Engine.Frames();
+			Assert.Equal(new[] { "start Arena", "Arena True", "Arena True", "done Arena" }, log);
+
+			log.Clear();
+			Assert.False(scenes.LoadLevelAdditive("Arena", loaded));
+			Assert.True(scenes.LoadLevelsAdditive(new[] { "Hud", "Hud", "Extras" }, loaded));
+			Assert.False(scenes.LoadLevelsAdditive(new[] { "More", "" }, loaded));
+			Engine.Frames();
+			Assert.Equal(new[] { "Arena False", "start Hud", "start Extras", " False", "Hud True", "done Hud", "Extras True", "done Extras" }, log);
+			Assert.Equal("Arena", Application.loadedLevelName);
+			GC.KeepAlive(loaded);
+		}
+
+		[Fact]
+		public void LoggerWritesEnabledLevelsWhenFyLoggingIsDefined()
+		{
+			TextWriter output = Console.Out, errors = Console.Error;
+			var written = new StringWriter();
+			Console.SetOut(written);
+			Console.SetError(written);
+			try
+			{
+				Logger.Log(LogLevel.Info, "turn {0}", 1);
+				Logger.LogInfo("coins {0} and {1}", 2, 3);
+				Logger.LogWarn("low {0}", "money");
+				Logger.LogError(new[] { "x" }.Length);
+				Logger.SetLevelEnabled(LogLevel.Warning, false);
+				Assert.False(Logger.IsEnabled(LogLevel.Warning));
+				Logger.LogWarn("hidden");
+				Logger.ToggleSystemEnabled(false);
+				Assert.False(Logger.IsEnabled(LogLevel.Error));
+				Logger.Log(LogLevel.Error, "hidden");
+			}
+			finally
+			{
+				Logger.ToggleSystemEnabled(true);
+				Logger.SetLevelEnabled(LogLevel.Warning, true);
+				Console.SetOut(output);
+				Console.SetError(errors);
+			}
+			Assert.Equal(new[] { "[INFO] - turn 1", "[INFO] - coins 2 and 3", "Warning: [WARNING] - low money", "Error: [ERROR] - 1" },
+				written.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		[Fact]
+		public void FpsCounterMeasuresTheFrameRateUnderTheMainCamera()
+		{
+			var camera = new GameObject("Main").AddComponent<Camera>();
+			camera.tag = "MainCamera";
+			Type counter = typeof(AppController).Assembly.GetType("Teldelix.Combustion.Debugging.FPSCounter");
+			Component fps = new GameObject("FPS").AddComponent(counter);
+			Assert.NotNull(camera.GetComponent<GUILayer>());
+			EngineLoop.RunFor(0.6f);
+			Assert.Equal(Application.targetFrameRate + " fps", counter.GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fps));
+		}
+
+		[Fact]
+		public void ScreenshotUtilityRendersTheCameraIntoATexture()
+		{
+			var shooter = new GameObject("Shot").AddComponent<ScreenshotUtility>();
+			var camera = shooter.GetComponent<Camera>();
+			var taken = new List<Texture2D>();
+			bool warned = false;
+			shooter.ScreenshotAboutToBeTaken += () => warned = camera.targetTexture != null;
+			shooter.ScreenshotTaken += t => taken.Add(t);
+			shooter.UseAlpha = false;
+			shooter.TakeScreenshot();
+			shooter.TakeScreenshot();
+			Assert.True(warned);
+			Engine.Frames();
+			Assert.Single(taken);
+			Assert.Equal((Screen.width, Screen.height, TextureFormat.RGB24), (taken[0].width, taken[0].height, taken[0].format));
+			Assert.Null(camera.targetTexture);
+
+			RenderTexture target = RenderTexture.GetTemporary(64, 32, 24, RenderTextureFormat.ARGB32);
+			camera.targetTexture = target;
+			shooter.UseCameraTargetTexture = true;
+			shooter.UseAlpha = true;
+			shooter.TakeScreenshot();
+			Engine.Frames();
+			Assert.Equal((64, 32, TextureFormat.ARGB32), (taken[1].width, taken[1].height, taken[1].format));
+			Assert.Same(target, camera.targetTexture);
+		}
+
+		[Fact]
+		public void GameObjectPoolHandsOutGrowsAndTakesBackInstances()
+		{
+			var pool = new GameObject("Pool").AddComponent<GameObjectPool>();
+			pool.Prefab = new GameObject("Coin");
+			pool.Capacity = 2;
+			Assert.Throws<InvalidOperationException>(() => pool.Prefab = new GameObject("Other"));
+			Engine.Frames();
+			Assert.Equal(2, pool.TotalSize);
+			Assert.Throws<InvalidOperationException>(() => pool.Capacity = 3);
+
+			GameObject first = pool.GetObject();
+			Assert.True(first.activeSelf);
+			Assert.Equal("Coin", first.name);
+			Assert.Same(pool.transform, first.transform.parent);
+			Assert.Single(pool.GetObjects(3));
+			Assert.Null(pool.GetObject());
+			Assert.Equal(3, pool.GetObjects(3, true).Length);
+			Assert.NotNull(pool.GetObject(true));
+			Assert.Equal((6, 6, 6), (pool.ActiveCount, pool.TotalSize, pool.Capacity));
+
+			pool.ReturnObject(first);
+			Assert.False(first.activeSelf);
+			Assert.Throws<ArgumentException>(() => pool.ReturnObject(first));
+			pool.ReturnAllActiveObjects();
+			Assert.Equal((0, 6), (pool.ActiveCount, pool.TotalSize));
+			Assert.Same(first, pool.GetObject());
+		}
+
+		[Fact]
+		public void SwipeInputProcessorReportsACompletedSwipe()
+		{
+			new GameObject("Events").AddComponent<EventSystem>();
+			InputManager input = AppController.Instance.RegisterManager<InputManager>();
+			SwipeInputProcessor swipe = input.RegisterProcessor<SwipeInputProcessor>();
+			var swipes = new List<SwipeEventArgs>();
+			swipe.Subscribe(SwipeEventArgs.SwipeType.Complete, (s, e) => swipes.Add((SwipeEventArgs)e));
+			Touch Finger(float x, TouchPhase phase) => new Touch { fingerId = 0, position = new Vector2(x, 10), phase = phase };
+			try
+			{
+				Input.SetTouches(Finger(100, TouchPhase.Began));
+				Engine.Frames();
+				Input.SetTouches(Finger(200, TouchPhase.Moved));
+				Engine.Frames();
+				Input.SetTouches(Finger(400, TouchPhase.Ended));
+				Engine.Frames();
+			}
+			finally
+			{
+				Input.SetTouches();
+			}
+			SwipeEventArgs done = swipes.Single();
+			Assert.Equal((100f, 400f, 300f), (done.StartPosition.x, done.EndPosition.x, done.Delta.x));
+			Assert.Equal(2 * Time.unscaledDeltaTime, done.Duration, 4);
+			Assert.Equal(300f / done.Duration, done.Speed, 1);
+		}
+
+		[Fact]
+		public void KeyboardInputProcessorReportsTypingDoneAndCancel()
+		{
+			InputManager input = AppController.Instance.RegisterManager<InputManager>();
+			KeyboardInputProcessor keys = input.RegisterProcessor<KeyboardInputProcessor>();
+			var seen = new List<string>();
+			EventHandler record = (s, e) => seen.Add(e is KeyboardEventArgs k ? $"{k.EventType} {k.InputString} {k.WasCancelled}" : "");
+			keys.Subscribe(5, record);
+			keys.Subscribe(6, record);
+			TouchScreenKeyboard Keyboard() => (TouchScreenKeyboard)typeof(KeyboardInputProcessor).GetField("_keyboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keys);
+
+			Assert.True(keys.OpenKeyboard("Ann", TouchScreenKeyboardType.Default, "name"));
+			Assert.False(keys.OpenKeyboard("again", TouchScreenKeyboardType.Default));
+			Engine.Frames();
+			Keyboard().text = "Anna";
+			Engine.Frames(2);
+			Keyboard().text = "Annabel";
+			Keyboard().done = true;
+			Engine.Frames();
+			Assert.Null(Keyboard());
+			keys.OpenKeyboard("", TouchScreenKeyboardType.Default);
+			TouchScreenKeyboard open = Keyboard();
+			open.text = "Bo";
+			keys.CancelKeyboard();
+			Assert.False(open.active);
+			Assert.Equal(new[] { "6 Ann False", "6 Anna False", "5 Annabel False", "5 Bo True" }, seen);
+		}
+
+		[Fact]
+		public void ExtensionHelpersConvertColoursPathsTexturesTransformsAndVectors()
+		{
+			Assert.Equal("FF8000", new Color32(255, 128, 0, 255).ToHex());
+			Assert.Equal("00FF00", Color.green.ToHex());
+			Assert.True(new Color32(10, 20, 30, 0).ApproximatelyRGB(new Color32(12, 18, 30, 255), 2));
+			Assert.Equal(new Color32(255, 128, 0, 255), (Color32)"FF8000".ToColorRGB());
+			Assert.Equal(new Color32(255, 128, 0, 64), (Color32)"40FF8000".ToColorARGB());
+			Assert.Equal(Color.white, "".ToColorRGB());
+			Assert.Equal(new Color(0.5f, 0.5f, 0f), new[] { Color.red, Color.green }.GetAverageColor());
+			Assert.Equal("R: 1, G: 0, B: 0, A: 1", ColorExtensions.ToString(Color.red));
+			Assert.Equal("Paris", "paris".UppercaseFirst());
+
+			var root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "calls"));
+			FileInfo file = root.GetFileInfo("maps/world.map");
+			Assert.Equal("world", file.GetNameWithoutExtension());
+			Assert.Equal("maps/world.map", file.GetPathRelativeUnderDirectory(root));
+			Assert.Equal("maps", new DirectoryInfo(Path.Combine(root.FullName, "maps")).GetPathRelativeUnderDirectory(root));
+			Assert.Null(root.GetPathRelativeUnderDirectory(new DirectoryInfo("/elsewhere")));
+			Assert.Equal(root.FullName, root.ToPathString());
+
+			var holder = new GameObject("Holder").AddComponent<GameObjectPool>();
+			GameObject child = holder.CreateChild("Panel", typeof(Camera));
+			Assert.True(child.transform.parent == holder.transform && child.GetComponent<Camera>() != null);
+			Assert.Equal("Copy", holder.CreateChild(child, "Copy").name);
+			Assert.Equal("Camera", holder.CreateChild<Camera>().name);
+			child.transform.localPosition = new Vector3(1, 2, 3);
+			child.transform.localScale = new Vector3(2, 2, 2);
+			child.transform.ResetLocalTransforms();
+			Assert.Equal((Vector3.zero, Vector3.one), (child.transform.localPosition, child.transform.localScale));
+
+			var bottom = new Texture2D(2, 2, TextureFormat.RGB24, false);
+			bottom.SetPixels(Enumerable.Repeat(Color.white, 4).ToArray());
+			var top = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+			top.SetPixels(Enumerable.Repeat(new Color(1f, 0f, 0f, 0.5f), 4).ToArray());
+			Assert.True(top.UsesAlphaChannel());
+			Assert.False(bottom.UsesAlphaChannel());
+			Assert.Equal(new Rect(0, 0, 2, 2), bottom.GetFullRect());
+			Color blended = bottom.CombineTextures(top).GetPixels()[0];
+			Assert.Equal((1f, 0.5f, 0.5f), (blended.r, blended.g, blended.b));
+			Assert.Equal(Color.red, bottom.CombineTextures(new Texture2D(1, 1, TextureFormat.RGBA32, false)).GetPixels()[0]);
+			var stripes = new Texture2D(4, 1, TextureFormat.RGB24, false);
+			stripes.SetPixels(new[] { Color.black, Color.white, Color.black, Color.white });
+			Assert.Equal(new Color(2f / 3f, 2f / 3f, 2f / 3f), stripes.BlurImage(4, 1, false).GetPixels()[2]);
+			Assert.Equal(new Color(0.5f, 0.5f, 0.5f), stripes.GetAverageColor(1));
+
+			Assert.Equal(new Vector2(1, 2), new Vector3(1, 2, 3).ToVector2());
+			Assert.Equal(new[] { new Vector3(1, 2, 0) }, new[] { new Vector2(1, 2) }.ToVector3Array());
+			Assert.Equal(new[] { new Vector2(1, 2) }, new[] { new Vector3(1, 2, 3) }.ToVector2Array());
+			Vector3 random = Vector3.zero;
+			random.Randomize(true);
+			Assert.Equal(1f, random.magnitude, 4);
+			random.ConvertToRandomPlaneUnitVector(2);
+			Assert.Equal((0f, 1f), (random.z, random.magnitude), new ToleranceComparer());
+			Vector2 flat = Vector2.zero;
+			flat.Randomize();
+			Assert.NotEqual(Vector2.zero, flat);
+			Assert.InRange(flat.x, -1f, 1f);
+
+			var animation = new GameObject("Anim").AddComponent<Animation>();
+			animation.AddClip(new AnimationClip { length = 2f }, "Open");
+			animation.SampleEndOfClip("Open");
+			animation.SampleClipAtTime("Missing", 1f);
+			Assert.False(animation.isPlaying);
+			Assert.Equal(1f, animation["Open"].speed);
+		}
+
+		sealed class ToleranceComparer : IEqualityComparer<(float, float)>
+		{
+			public bool Equals((float, float) a, (float, float) b) => Math.Abs(a.Item1 - b.Item1) < 1e-4 && Math.Abs(a.Item2 - b.Item2) < 1e-4;
+			public int GetHashCode((float, float) v) => 0;
+		}
+
+		enum Stamp { Paris, Tokyo, Lima }
+
+		[Fact]
+		public void EnumUtilsListsCountsAndParsesValues()
+		{
+			Assert.Equal(new[] { Stamp.Paris, Stamp.Tokyo, Stamp.Lima }, EnumUtils.GetValues<Stamp>());
+			Assert.Equal(new[] { "Paris", "Tokyo", "Lima" }, EnumUtils.GetValuesAsStrings<Stamp>());
+			Assert.Equal(3, EnumUtils.GetCount<Stamp>());
+			Assert.True(EnumUtils.TryParse("tokyo", true, out Stamp stamp) && stamp == Stamp.Tokyo);
+			Assert.False(EnumUtils.TryParse("tokyo", false, out stamp));
+			Assert.True(EnumUtils.TryParse("Lima", false, out stamp) && stamp == Stamp.Lima);
+			Assert.False(EnumUtils.TryParse("Oslo", true, out stamp));
+			Assert.False(EnumUtils.TryParse("1", false, out int notAnEnum));
+		}
+	}
+}
