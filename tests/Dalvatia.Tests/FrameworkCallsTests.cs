@@ -59,11 +59,9 @@ namespace Dalvatia.Tests
 				var body = new MemoryStream();
 				context.Request.InputStream.CopyTo(body);
 				var (status, type, data) = _handle(context.Request, body.ToArray());
-				context.Response.StatusCode = status;
-				context.Response.ContentType = type;
+				(context.Response.StatusCode, context.Response.ContentType) = (status, type);
 				context.Response.AddHeader("X-Served", "yes");
-				context.Response.OutputStream.Write(data, 0, data.Length);
-				context.Response.Close();
+				context.Response.Close(data, false);
 			}
 		}
 
@@ -122,12 +120,9 @@ namespace Dalvatia.Tests
 			float progress = 0f;
 			assets.DownloadAssets(new[] { At("a.txt"), At("b.png"), At("c.bytes"), At("d.mp4"), At("gone.txt"), At("a.txt") }, a => got = a, p => progress = p);
 			Wait(() => got != null);
-
 			Assert.Equal(1f, progress);
 			Assert.Equal(new[] { "a.txt", "b.png", "c.bytes" }, got.Select(a => a.Path.Substring(server.Url.Length)));
-			Assert.Equal("hello", got[0].Data);
-			Assert.Equal(Color.red, got[1].CastTo<Texture2D>().GetPixels()[0]);
-			Assert.Equal(new byte[] { 1, 2, 3 }, got[2].Data);
+			Assert.Equal(new object[] { "hello", Color.red, new byte[] { 1, 2, 3 } }, new[] { got[0].Data, got[1].CastTo<Texture2D>().GetPixels()[0], got[2].Data });
 			Assert.True(assets.GetAssetGroup("master").Contains(At("a.txt").AbsoluteUri));
 			Assert.Equal(AssetType.Texture, KnownExtensionTypes.ToArray().Single(k => k.Extension == ".png").Type);
 			Assert.Throws<NullReferenceException>(() => assets.DownloadAssets(new[] { new Uri("a.txt", UriKind.Relative) }, a => { }));
@@ -144,10 +139,8 @@ namespace Dalvatia.Tests
 			Asset[] got = null;
 			assets.LoadStreamingAssets(new[] { "docs/read me.txt", "pic.png", "none.txt" }, group, a => got = a);
 			Wait(() => got != null);
-
 			Assert.Equal(2, got.Length);
-			Assert.Equal("streamed", group.GetAsset("docs/read me.txt").Data);
-			Assert.Equal(Color.green, got[1].CastTo<Texture2D>().GetPixels()[0]);
+			Assert.Equal(("streamed", Color.green), (group.GetAsset("docs/read me.txt").Data, got[1].CastTo<Texture2D>().GetPixels()[0]));
 			Assert.Throws<ArgumentNullException>(() => assets.LoadStreamingAssets(new string[0], a => { }));
 		}
 
@@ -163,7 +156,6 @@ namespace Dalvatia.Tests
 			Asset[] got = null;
 			assets.LoadAssetsFromDisk(new[] { json, blob, Path.Combine(dir, "missing.txt") }, a => got = a);
 			Wait(() => got != null);
-
 			Assert.Equal(new object[] { "{\"level\": 3}", new byte[] { 9, 8 } }, got.Select(a => a.Data));
 			Assert.Throws<NullReferenceException>(() => assets.LoadAssetsFromDisk(new[] { json, "" }, a => { }));
 		}
@@ -185,31 +177,22 @@ namespace Dalvatia.Tests
 			Wait(() => got != null);
 			BundleAsset bundle = (BundleAsset)got[0], copy = (BundleAsset)got[1], sceneBundle = (BundleAsset)got[2];
 			Assert.Equal(new[] { "coin.json", "note.json" }, bundle.Names.OrderBy(n => n));
-			Assert.True(sceneBundle.IsScenesBundle);
-			Assert.Equal(new[] { "Levels/Arena.unity" }, sceneBundle.Names);
+			Assert.True(sceneBundle.IsScenesBundle && sceneBundle.Names.Single() == "Levels/Arena.unity");
 			Assert.Throws<InvalidOperationException>(() => sceneBundle.LoadAsset("Arena", a => { }));
-
 			// The bundle holds its callbacks weakly: the test keeps them.
-			Asset coin = null, missing = coin, again = null;
+			Asset coin = null, again = null;
 			Asset[] texts = null, all = null;
+			bool missed = false;
 			BundleAsset.LoadAssetCompleteHandler onCoin = a => coin = a;
 			BundleAsset.LoadAssetListCompleteHandler onTexts = a => texts = a, onAll = a => all = a;
-			Assert.False(bundle.LoadAsset("absent", a => missing = a));
-			Assert.True(bundle.LoadAsset("Coin", onCoin));
-			Assert.True(bundle.LoadAllAssets<TextAsset>(onTexts));
-			Assert.True(copy.LoadAllAssets(onAll));
+			Assert.False(bundle.LoadAsset("absent", a => missed = a == null));
+			Assert.True(bundle.LoadAsset("Coin", onCoin) && bundle.LoadAllAssets<TextAsset>(onTexts) && copy.LoadAllAssets(onAll));
 			Wait(() => coin != null && texts != null && all != null);
-
-			Assert.Null(missing);
-			Assert.Equal("Face", coin.CastTo<GameObject>().transform.GetChild(0).name);
-			Assert.Equal("hello", texts.Single().CastTo<TextAsset>().text);
-			Assert.Equal(2, all.Length);
+			Assert.True(missed);
+			Assert.Equal(("Face", "hello", 2), (coin.CastTo<GameObject>().transform.GetChild(0).name, texts.Single().CastTo<TextAsset>().text, all.Length));
 			bundle.LoadAsset("Coin", a => again = a);
 			Assert.Same(coin, again);
-			GC.KeepAlive(onCoin);
-			GC.KeepAlive(onTexts);
-			GC.KeepAlive(onAll);
-
+			GC.KeepAlive((onCoin, onTexts, onAll));
 			var invalid = Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { new AssetBundleRequest(new Uri("x.bundle", UriKind.Relative), 1, false) }, a => { }));
 			Assert.Contains("Url=x.bundle, Version=1", invalid.Message);
 			Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { default(AssetBundleRequest) }, a => { }));
@@ -235,13 +218,9 @@ namespace Dalvatia.Tests
 			CacheManager.GetCallback keep = (id, data) => got[id] = data;
 			foreach (string id in new[] { "text", "bytes", "image", "none" })
 				cache.Get(id, keep);
-			Assert.Equal("hello", got["text"]);
-			Assert.Equal(new byte[] { 1, 2, 3 }, got["bytes"]);
-			Assert.Equal(Color.red, ((Texture2D)got["image"]).GetPixels()[3]);
-			Assert.Null(got["none"]);
+			Assert.Equal(new object[] { "hello", new byte[] { 1, 2, 3 }, Color.red, null }, new[] { got["text"], got["bytes"], ((Texture2D)got["image"]).GetPixels()[3], got["none"] });
 			cache.Remove("bytes");
 			Assert.False(cache.Contains("bytes"));
-
 			Assert.True(app.RemoveManager<CacheManager>());
 			cache = app.RegisterManager<CacheManager>();
 			Engine.Frames();
@@ -249,7 +228,6 @@ namespace Dalvatia.Tests
 			got.Clear();
 			cache.Get("text", keep);
 			Assert.Equal("hello", got["text"]);
-
 			cache.Clear();
 			Assert.Equal(new[] { "cachefile" }, Directory.GetFiles(folder).Select(Path.GetFileName));
 			cache.RequestedCacheSize = 10;
@@ -257,11 +235,8 @@ namespace Dalvatia.Tests
 			Thread.Sleep(5);
 			cache.Add("second", new byte[6]);
 			cache.Add("huge", new byte[11]);
-			Assert.False(cache.Contains("first"));
-			Assert.True(cache.Contains("second"));
-			Assert.False(cache.Contains("huge"));
-			Assert.Equal(6UL, cache.SpaceUsed);
-			Assert.Equal(2, Directory.GetFiles(folder).Length);
+			Assert.Equal((false, true, false), (cache.Contains("first"), cache.Contains("second"), cache.Contains("huge")));
+			Assert.Equal((6UL, 2), (cache.SpaceUsed, Directory.GetFiles(folder).Length));
 			app.RemoveManager<CacheManager>();
 		}
 
@@ -281,34 +256,29 @@ namespace Dalvatia.Tests
 			service.CallCompleted += r => completed++;
 			var picture = new Texture2D(2, 1, TextureFormat.RGBA32, false);
 			picture.SetPixel(0, 0, Color.green);
-			void Send(string label, string route, ContentType content, HttpMethod method) =>
-				service.Call(RESTRequest.Create(route, content, method), r => answers[label] = r);
-			// A call is sent when made, so requests with fields are filled before their call.
-			RESTRequest get = RESTRequest.Create("items", ContentType.QueryString, AcceptType.ApplicationJson, HttpMethod.Get);
-			get.SetQueryParameter("page", "2");
-			get.SetQueryParameter("q", "red fox");
-			get.SetHeader("X-Token", "abc");
-			service.Call(get, r => answers["get"] = r);
-			RESTRequest form = RESTRequest.Create("items", ContentType.FormUrlEncoded, HttpMethod.Post);
-			form.SetValueField("name", "Ann");
-			form.SetValueField("count", 3.0);
-			form.SetValueField("ok", true);
-			service.Call(form, r => answers["post"] = r);
-			RESTRequest json = RESTRequest.Create("items/7", ContentType.ApplicationJson, HttpMethod.Put);
-			json.SetValueField("name", "Bo");
-			json.SetValueField("vip", false);
-			service.Call(json, r => answers["put"] = r);
-			RESTRequest xml = RESTRequest.Create("items/7", ContentType.ApplicationXml, HttpMethod.Post);
-			xml.SetValueField("xml", "<item/>");
-			service.Call(xml, r => answers["xml"] = r);
-			RESTRequest multipart = RESTRequest.Create("upload", ContentType.MultipartFormData, HttpMethod.Post);
-			multipart.SetValueField("title", "Trip");
-			multipart.SetBinaryField("blob", new RequestBinaryData(Text("AB"), "application/octet-stream"));
-			multipart.SetBinaryField("photo", new RequestImageData(picture));
-			service.Call(multipart, r => answers["multipart"] = r);
-			RESTRequest png = RESTRequest.Create("image", ContentType.ImagePng, AcceptType.ImagePng, HttpMethod.Post);
-			png.SetBinaryField("image", new RequestImageData(picture));
-			service.Call(png, r => answers["png"] = r);
+			// A call is sent when made: its request is filled first.
+			void Send(string label, string route, ContentType content, HttpMethod method, Action<RESTRequest> fill = null, AcceptType accept = AcceptType.DontCare)
+			{
+				RESTRequest request = RESTRequest.Create(route, content, accept, method);
+				fill?.Invoke(request);
+				service.Call(request, r => answers[label] = r);
+			}
+			Send("get", "items", ContentType.QueryString, HttpMethod.Get, r =>
+			{
+				r.SetQueryParameter("page", "2");
+				r.SetQueryParameter("q", "red fox");
+				r.SetHeader("X-Token", "abc");
+			}, AcceptType.ApplicationJson);
+			Send("post", "items", ContentType.FormUrlEncoded, HttpMethod.Post, r => { r.SetValueField("name", "Ann"); r.SetValueField("count", 3.0); r.SetValueField("ok", true); });
+			Send("put", "items/7", ContentType.ApplicationJson, HttpMethod.Put, r => { r.SetValueField("name", "Bo"); r.SetValueField("vip", false); });
+			Send("xml", "items/7", ContentType.ApplicationXml, HttpMethod.Post, r => r.SetValueField("xml", "<item/>"));
+			Send("multipart", "upload", ContentType.MultipartFormData, HttpMethod.Post, r =>
+			{
+				r.SetValueField("title", "Trip");
+				r.SetBinaryField("blob", new RequestBinaryData(Text("AB"), "application/octet-stream"));
+				r.SetBinaryField("photo", new RequestImageData(picture));
+			});
+			Send("png", "image", ContentType.ImagePng, HttpMethod.Post, r => r.SetBinaryField("image", new RequestImageData(picture)), AcceptType.ImagePng);
 			Send("delete", "items/7", ContentType.QueryString, HttpMethod.Delete);
 			Send("missing", "missing", ContentType.QueryString, HttpMethod.Get);
 			Send("no xml", "items", ContentType.ApplicationXml, HttpMethod.Post);
@@ -316,7 +286,6 @@ namespace Dalvatia.Tests
 			Assert.StartsWith("Could not locate the 'xml' field", answers["no xml"].ErrorMessage);
 			Assert.True(answers["no fields"].HasError);
 			Wait(() => answers.Count == 10);
-
 			Assert.Equal("GET GET /api/items?page=2&q=red%20fox  abc application/json|", answers["get"].Text);
 			Assert.Equal("yes", answers["get"].Headers["X-Served"]);
 			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&ok=True", answers["post"].Text);
@@ -343,11 +312,7 @@ namespace Dalvatia.Tests
 			service.Call<LocalBytesDispatcher>(RESTRequest.Create("Calls/note", ContentType.QueryString), r => bytes = r);
 			service.Call<LocalTexture2DDispatcher>(RESTRequest.Create("Calls/pic", ContentType.QueryString), r => picture = r);
 			service.Call<LocalTextAssetDispatcher>(RESTRequest.Create("Calls/none", ContentType.QueryString), r => missing = r);
-
-			Assert.Equal("local note", text.Text);
-			Assert.Equal(1f, progress);
-			Assert.Equal(Text("local note"), bytes.Bytes);
-			Assert.Equal(4, picture.Texture.width);
+			Assert.Equal(("local note", 1f, "local note", 4), (text.Text, progress, Encoding.UTF8.GetString(bytes.Bytes), picture.Texture.width));
 			Assert.Equal("Could not load TextAsset from Resources path: Calls/none", missing.ErrorMessage);
 		}
 
@@ -393,7 +358,6 @@ namespace Dalvatia.Tests
 			service.Call(feed, r => answered++);
 			service.Call(post, r => answered++);
 			Wait(() => answered == 2);
-
 			var (method, url, authorization) = seen["/api/feed"];
 			Assert.Contains("oauth_consumer_key=\"app-key\"", authorization);
 			Assert.Contains("oauth_token=\"user-token\"", authorization);
@@ -424,20 +388,12 @@ namespace Dalvatia.Tests
 			Assert.True(parser.Parse(new[] { "--count", "3", "-verbose", "true", "--scale", "1.5", "--name", "Ann", "--input", "maps/a.txt", "--out", "/tmp/out", "--fast" }));
 			Assert.Equal("", parser.ErrorMessage);
 			CommandLineOption Option(string name) => parser.Options.Single(o => o.Name == name);
-			Assert.Equal(3, Option("count").IntValue);
-			Assert.True(Option("verbose").BoolValue);
-			Assert.Equal(1.5f, Option("scale").FloatValue);
-			Assert.Equal("Ann", Option("name").StringValue);
-			Assert.Equal("a.txt", Option("input").FileValue.Name);
-			Assert.Equal("/tmp/out", Option("out").DirectoryValue.FullName);
+			Assert.Equal((3, true, 1.5f, "Ann"), (Option("count").IntValue, Option("verbose").BoolValue, Option("scale").FloatValue, Option("name").StringValue));
+			Assert.Equal(("a.txt", "/tmp/out"), (Option("input").FileValue.Name, Option("out").DirectoryValue.FullName));
 			Assert.True(Option("fast").IsValid && Option("fast").BoolValue);
-
 			parser = Parser();
 			Assert.True(parser.Parse(new[] { "--name", "Bo", "--count", "--scale", "x", "--fast" }));
-			Assert.False(Option("count").IsValid);
-			Assert.False(Option("scale").IsValid);
-			Assert.False(Option("verbose").WasFound);
-
+			Assert.Equal((false, false, false), (Option("count").IsValid, Option("scale").IsValid, Option("verbose").WasFound));
 			parser = Parser();
 			Assert.False(parser.Parse(new[] { "--count", "many", "--name" }));
 			Assert.Equal("Invalid or missing options:\n- 'count': how many\n- 'verbose': \n- 'scale': zoom\n- 'name': player name\n- 'input': \n- 'out': \n- 'fast': \n",
@@ -458,7 +414,6 @@ namespace Dalvatia.Tests
 			Assert.Equal("Arena", Application.loadedLevelName);
 			Engine.Frames();
 			Assert.Equal(new[] { "start Arena", "Arena True", "Arena True", "done Arena" }, log);
-
 			log.Clear();
 			Assert.False(scenes.LoadLevelAdditive("Arena", loaded));
 			Assert.True(scenes.LoadLevelsAdditive(new[] { "Hud", "Hud", "Extras" }, loaded));
@@ -472,30 +427,24 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void LoggerWritesEnabledLevelsWhenFyLoggingIsDefined()
 		{
-			TextWriter output = Console.Out, errors = Console.Error;
-			var written = new StringWriter();
+			TextWriter output = Console.Out, errors = Console.Error, written = new StringWriter();
 			Console.SetOut(written);
 			Console.SetError(written);
-			try
-			{
-				Logger.Log(LogLevel.Info, "turn {0}", 1);
-				Logger.LogInfo("coins {0} and {1}", 2, 3);
-				Logger.LogWarn("low {0}", "money");
-				Logger.LogError(new[] { "x" }.Length);
-				Logger.SetLevelEnabled(LogLevel.Warning, false);
-				Assert.False(Logger.IsEnabled(LogLevel.Warning));
-				Logger.LogWarn("hidden");
-				Logger.ToggleSystemEnabled(false);
-				Assert.False(Logger.IsEnabled(LogLevel.Error));
-				Logger.Log(LogLevel.Error, "hidden");
-			}
-			finally
-			{
-				Logger.ToggleSystemEnabled(true);
-				Logger.SetLevelEnabled(LogLevel.Warning, true);
-				Console.SetOut(output);
-				Console.SetError(errors);
-			}
+			Logger.Log(LogLevel.Info, "turn {0}", 1);
+			Logger.LogInfo("coins {0} and {1}", 2, 3);
+			Logger.LogWarn("low {0}", "money");
+			Logger.LogError(new[] { "x" }.Length);
+			Logger.SetLevelEnabled(LogLevel.Warning, false);
+			bool warnings = Logger.IsEnabled(LogLevel.Warning);
+			Logger.LogWarn("hidden");
+			Logger.ToggleSystemEnabled(false);
+			bool errorsOn = Logger.IsEnabled(LogLevel.Error);
+			Logger.Log(LogLevel.Error, "hidden");
+			Logger.ToggleSystemEnabled(true);
+			Logger.SetLevelEnabled(LogLevel.Warning, true);
+			Console.SetOut(output);
+			Console.SetError(errors);
+			Assert.False(warnings || errorsOn);
 			Assert.Equal(new[] { "[INFO] - turn 1", "[INFO] - coins 2 and 3", "Warning: [WARNING] - low money", "Error: [ERROR] - 1" },
 				written.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
 		}
@@ -526,14 +475,9 @@ namespace Dalvatia.Tests
 			shooter.TakeScreenshot();
 			Assert.True(warned);
 			Engine.Frames();
-			Assert.Single(taken);
-			Assert.Equal((Screen.width, Screen.height, TextureFormat.RGB24), (taken[0].width, taken[0].height, taken[0].format));
-			Assert.Null(camera.targetTexture);
-
-			RenderTexture target = RenderTexture.GetTemporary(64, 32, 24, RenderTextureFormat.ARGB32);
-			camera.targetTexture = target;
-			shooter.UseCameraTargetTexture = true;
-			shooter.UseAlpha = true;
+			Assert.Equal((1, Screen.width, Screen.height, TextureFormat.RGB24, null), (taken.Count, taken[0].width, taken[0].height, taken[0].format, camera.targetTexture));
+			RenderTexture target = camera.targetTexture = RenderTexture.GetTemporary(64, 32, 24, RenderTextureFormat.ARGB32);
+			shooter.UseCameraTargetTexture = shooter.UseAlpha = true;
 			shooter.TakeScreenshot();
 			Engine.Frames();
 			Assert.Equal((64, 32, TextureFormat.ARGB32), (taken[1].width, taken[1].height, taken[1].format));
@@ -550,17 +494,12 @@ namespace Dalvatia.Tests
 			Engine.Frames();
 			Assert.Equal(2, pool.TotalSize);
 			Assert.Throws<InvalidOperationException>(() => pool.Capacity = 3);
-
 			GameObject first = pool.GetObject();
-			Assert.True(first.activeSelf);
-			Assert.Equal("Coin", first.name);
-			Assert.Same(pool.transform, first.transform.parent);
-			Assert.Single(pool.GetObjects(3));
-			Assert.Null(pool.GetObject());
+			Assert.True(first.activeSelf && first.name == "Coin" && first.transform.parent == pool.transform);
+			Assert.True(pool.GetObjects(3).Length == 1 && pool.GetObject() == null);
 			Assert.Equal(3, pool.GetObjects(3, true).Length);
 			Assert.NotNull(pool.GetObject(true));
 			Assert.Equal((6, 6, 6), (pool.ActiveCount, pool.TotalSize, pool.Capacity));
-
 			pool.ReturnObject(first);
 			Assert.False(first.activeSelf);
 			Assert.Throws<ArgumentException>(() => pool.ReturnObject(first));
@@ -578,19 +517,12 @@ namespace Dalvatia.Tests
 			var swipes = new List<SwipeEventArgs>();
 			swipe.Subscribe(SwipeEventArgs.SwipeType.Complete, (s, e) => swipes.Add((SwipeEventArgs)e));
 			Touch Finger(float x, TouchPhase phase) => new Touch { fingerId = 0, position = new Vector2(x, 10), phase = phase };
-			try
+			foreach (Touch finger in new[] { Finger(100, TouchPhase.Began), Finger(200, TouchPhase.Moved), Finger(400, TouchPhase.Ended) })
 			{
-				Input.SetTouches(Finger(100, TouchPhase.Began));
-				Engine.Frames();
-				Input.SetTouches(Finger(200, TouchPhase.Moved));
-				Engine.Frames();
-				Input.SetTouches(Finger(400, TouchPhase.Ended));
+				Input.SetTouches(finger);
 				Engine.Frames();
 			}
-			finally
-			{
-				Input.SetTouches();
-			}
+			Input.SetTouches();
 			SwipeEventArgs done = swipes.Single();
 			Assert.Equal((100f, 400f, 300f), (done.StartPosition.x, done.EndPosition.x, done.Delta.x));
 			Assert.Equal(2 * Time.unscaledDeltaTime, done.Duration, 4);
@@ -607,7 +539,6 @@ namespace Dalvatia.Tests
 			keys.Subscribe(5, record);
 			keys.Subscribe(6, record);
 			TouchScreenKeyboard Keyboard() => (TouchScreenKeyboard)typeof(KeyboardInputProcessor).GetField("_keyboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keys);
-
 			Assert.True(keys.OpenKeyboard("Ann", TouchScreenKeyboardType.Default, "name"));
 			Assert.False(keys.OpenKeyboard("again", TouchScreenKeyboardType.Default));
 			Engine.Frames();
@@ -628,40 +559,28 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void ExtensionHelpersConvertColoursPathsTexturesTransformsAndVectors()
 		{
-			Assert.Equal("FF8000", new Color32(255, 128, 0, 255).ToHex());
-			Assert.Equal("00FF00", Color.green.ToHex());
+			Assert.Equal(("FF8000", "00FF00"), (new Color32(255, 128, 0, 255).ToHex(), Color.green.ToHex()));
 			Assert.True(new Color32(10, 20, 30, 0).ApproximatelyRGB(new Color32(12, 18, 30, 255), 2));
-			Assert.Equal(new Color32(255, 128, 0, 255), (Color32)"FF8000".ToColorRGB());
-			Assert.Equal(new Color32(255, 128, 0, 64), (Color32)"40FF8000".ToColorARGB());
-			Assert.Equal(Color.white, "".ToColorRGB());
+			Assert.Equal((new Color32(255, 128, 0, 255), new Color32(255, 128, 0, 64), Color.white), ((Color32)"FF8000".ToColorRGB(), (Color32)"40FF8000".ToColorARGB(), "".ToColorRGB()));
 			Assert.Equal(new Color(0.5f, 0.5f, 0f), new[] { Color.red, Color.green }.GetAverageColor());
-			Assert.Equal("R: 1, G: 0, B: 0, A: 1", ColorExtensions.ToString(Color.red));
-			Assert.Equal("Paris", "paris".UppercaseFirst());
-
+			Assert.Equal(("R: 1, G: 0, B: 0, A: 1", "Paris"), (ColorExtensions.ToString(Color.red), "paris".UppercaseFirst()));
 			var root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "calls"));
 			FileInfo file = root.GetFileInfo("maps/world.map");
-			Assert.Equal("world", file.GetNameWithoutExtension());
-			Assert.Equal("maps/world.map", file.GetPathRelativeUnderDirectory(root));
-			Assert.Equal("maps", new DirectoryInfo(Path.Combine(root.FullName, "maps")).GetPathRelativeUnderDirectory(root));
-			Assert.Null(root.GetPathRelativeUnderDirectory(new DirectoryInfo("/elsewhere")));
-			Assert.Equal(root.FullName, root.ToPathString());
-
+			Assert.Equal(("world", "maps/world.map", "maps", null, root.FullName), (file.GetNameWithoutExtension(), file.GetPathRelativeUnderDirectory(root),
+				file.Directory.GetPathRelativeUnderDirectory(root), root.GetPathRelativeUnderDirectory(new DirectoryInfo("/elsewhere")), root.ToPathString()));
 			var holder = new GameObject("Holder").AddComponent<GameObjectPool>();
 			GameObject child = holder.CreateChild("Panel", typeof(Camera));
 			Assert.True(child.transform.parent == holder.transform && child.GetComponent<Camera>() != null);
-			Assert.Equal("Copy", holder.CreateChild(child, "Copy").name);
-			Assert.Equal("Camera", holder.CreateChild<Camera>().name);
+			Assert.Equal(("Copy", "Camera"), (holder.CreateChild(child, "Copy").name, holder.CreateChild<Camera>().name));
 			child.transform.localPosition = new Vector3(1, 2, 3);
 			child.transform.localScale = new Vector3(2, 2, 2);
 			child.transform.ResetLocalTransforms();
 			Assert.Equal((Vector3.zero, Vector3.one), (child.transform.localPosition, child.transform.localScale));
-
 			var bottom = new Texture2D(2, 2, TextureFormat.RGB24, false);
 			bottom.SetPixels(Enumerable.Repeat(Color.white, 4).ToArray());
 			var top = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 			top.SetPixels(Enumerable.Repeat(new Color(1f, 0f, 0f, 0.5f), 4).ToArray());
-			Assert.True(top.UsesAlphaChannel());
-			Assert.False(bottom.UsesAlphaChannel());
+			Assert.True(top.UsesAlphaChannel() && !bottom.UsesAlphaChannel());
 			Assert.Equal(new Rect(0, 0, 2, 2), bottom.GetFullRect());
 			Color blended = bottom.CombineTextures(top).GetPixels()[0];
 			Assert.Equal((1f, 0.5f, 0.5f), (blended.r, blended.g, blended.b));
@@ -670,32 +589,21 @@ namespace Dalvatia.Tests
 			stripes.SetPixels(new[] { Color.black, Color.white, Color.black, Color.white });
 			Assert.Equal(new Color(2f / 3f, 2f / 3f, 2f / 3f), stripes.BlurImage(4, 1, false).GetPixels()[2]);
 			Assert.Equal(new Color(0.5f, 0.5f, 0.5f), stripes.GetAverageColor(1));
-
-			Assert.Equal(new Vector2(1, 2), new Vector3(1, 2, 3).ToVector2());
-			Assert.Equal(new[] { new Vector3(1, 2, 0) }, new[] { new Vector2(1, 2) }.ToVector3Array());
+			Assert.Equal((new Vector2(1, 2), new Vector3(1, 2, 0)), (new Vector3(1, 2, 3).ToVector2(), new[] { new Vector2(1, 2) }.ToVector3Array()[0]));
 			Assert.Equal(new[] { new Vector2(1, 2) }, new[] { new Vector3(1, 2, 3) }.ToVector2Array());
 			Vector3 random = Vector3.zero;
 			random.Randomize(true);
 			Assert.Equal(1f, random.magnitude, 4);
 			random.ConvertToRandomPlaneUnitVector(2);
-			Assert.Equal((0f, 1f), (random.z, random.magnitude), new ToleranceComparer());
+			Assert.True(random.z == 0f && Math.Abs(random.magnitude - 1f) < 1e-4);
 			Vector2 flat = Vector2.zero;
 			flat.Randomize();
-			Assert.NotEqual(Vector2.zero, flat);
-			Assert.InRange(flat.x, -1f, 1f);
-
+			Assert.True(flat.sqrMagnitude > 0f && flat.x >= -1f && flat.x <= 1f);
 			var animation = new GameObject("Anim").AddComponent<Animation>();
 			animation.AddClip(new AnimationClip { length = 2f }, "Open");
 			animation.SampleEndOfClip("Open");
 			animation.SampleClipAtTime("Missing", 1f);
-			Assert.False(animation.isPlaying);
-			Assert.Equal(1f, animation["Open"].speed);
-		}
-
-		sealed class ToleranceComparer : IEqualityComparer<(float, float)>
-		{
-			public bool Equals((float, float) a, (float, float) b) => Math.Abs(a.Item1 - b.Item1) < 1e-4 && Math.Abs(a.Item2 - b.Item2) < 1e-4;
-			public int GetHashCode((float, float) v) => 0;
+			Assert.True(!animation.isPlaying && animation["Open"].speed == 1f);
 		}
 
 		enum Stamp { Paris, Tokyo, Lima }
@@ -709,8 +617,7 @@ namespace Dalvatia.Tests
 			Assert.True(EnumUtils.TryParse("tokyo", true, out Stamp stamp) && stamp == Stamp.Tokyo);
 			Assert.False(EnumUtils.TryParse("tokyo", false, out stamp));
 			Assert.True(EnumUtils.TryParse("Lima", false, out stamp) && stamp == Stamp.Lima);
-			Assert.False(EnumUtils.TryParse("Oslo", true, out stamp));
-			Assert.False(EnumUtils.TryParse("1", false, out int notAnEnum));
+			Assert.False(EnumUtils.TryParse("Oslo", true, out stamp) || EnumUtils.TryParse("1", false, out int notAnEnum));
 		}
 	}
 }
