@@ -280,12 +280,14 @@ namespace Dalvatia.Tests
 			});
 			Send("png", "image", ContentType.ImagePng, HttpMethod.Post, r => r.SetBinaryField("image", new RequestImageData(picture)), AcceptType.ImagePng);
 			Send("delete", "items/7", ContentType.QueryString, HttpMethod.Delete);
+			Send("inferred put", "photo", ContentType.ImageJpg, HttpMethod.Inferred, r => r.SetBinaryField("image", new RequestImageData(picture, RequestImageData.RequestImageDataType.JPEG, 90)));
+			Send("inferred get", "items", ContentType.QueryString, HttpMethod.Inferred);
 			Send("missing", "missing", ContentType.QueryString, HttpMethod.Get);
 			Send("no xml", "items", ContentType.ApplicationXml, HttpMethod.Post);
 			Send("no fields", "items", ContentType.FormUrlEncoded, HttpMethod.Post);
 			Assert.StartsWith("Could not locate the 'xml' field", answers["no xml"].ErrorMessage);
 			Assert.True(answers["no fields"].HasError);
-			Wait(() => answers.Count == 10);
+			Wait(() => answers.Count == 12);
 			Assert.Equal("GET GET /api/items?page=2&q=red%20fox  abc application/json|", answers["get"].Text);
 			Assert.Equal("yes", answers["get"].Headers["X-Served"]);
 			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&ok=True", answers["post"].Text);
@@ -298,8 +300,10 @@ namespace Dalvatia.Tests
 			Assert.Contains("Content-Type: image/png\r\nContent-Disposition: form-data; name=\"photo\"; filename=\"Image.png\"", sent);
 			Assert.Equal(Color.green, answers["png"].Texture.GetPixels()[0]);
 			Assert.Equal("GET DELETE /api/items/7   |", answers["delete"].Text);
+			Assert.StartsWith("POST PUT /api/photo image/jpeg  |", answers["inferred put"].Text);
+			Assert.Equal("GET GET /api/items   |", answers["inferred get"].Text);
 			Assert.Equal("404 Not Found", answers["missing"].ErrorMessage);
-			Assert.Equal(10, completed);
+			Assert.Equal(12, completed);
 		}
 
 		[Fact]

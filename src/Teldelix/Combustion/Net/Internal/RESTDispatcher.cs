@@ -357,9 +357,13 @@ namespace Teldelix.Combustion.Net.Internal
                 case HttpMethod.Delete:
                     methodOverride = "DELETE";
                     break;
+                case HttpMethod.Inferred:
+                    // The rules of HttpMethod.Inferred: form-data gives POST, binary data alone PUT, else GET.
+                    methodOverride = _request.Fields.Count > 0 ? "POST" : _request.BinaryFields.Count > 0 ? "PUT" : "GET";
+                    break;
             }
 
-            // Any caller override is always removed, and replaced only for the four known methods.
+            // Any caller override is always removed, and replaced by one of the four methods.
             headers.Remove("X-HTTP-Method-Override");
             if (!string.IsNullOrEmpty(methodOverride))
             {
