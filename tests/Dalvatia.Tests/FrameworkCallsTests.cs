@@ -214,6 +214,7 @@ namespace Dalvatia.Tests
 			cache.Add("text", "hello");
 			cache.Add("bytes", new byte[] { 1, 2, 3 });
 			cache.Add("image", image, true);
+			Assert.Contains("image", File.ReadAllText(Path.Combine(folder, "cachefile")));
 			var got = new Dictionary<string, object>();
 			CacheManager.GetCallback keep = (id, data) => got[id] = data;
 			foreach (string id in new[] { "text", "bytes", "image", "none" })

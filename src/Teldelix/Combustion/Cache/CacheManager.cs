@@ -347,7 +347,8 @@ namespace Teldelix.Combustion.Cache
             _cacheMap.Add(id, cacheEntry);
             // make sure we do not go over cache size
             PerformCleanupLRU();
-            // write cache contents to disk
+            // write cache contents to disk; the index is saved when the write completes
+            _writeFileMap[relativePath] = id;
             FileService.WriteToFile(relativePath, contents, STORAGE_LOCATION);
         }
         public void Remove(string id)
