@@ -1,6 +1,7 @@
 // Stand-in for the Google Cast Remote Display plug-in (Google.Cast.RemoteDisplay): the scene's display
-// manager. Devices come from the setting DALVATIA_CAST_DEVICES ("id1=Living Room TV;id2=Kitchen", none by
-// default); selecting one starts a session a frame later, stopping ends it.
+// manager. Devices come from the setting DALVATIA_CAST_DEVICES ("id1=Living Room TV;id2=Kitchen=offline", none by
+// default; a third part is the device's status); selecting one starts a session a frame later, unless the device is
+// offline (it never answers); stopping ends it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,9 +58,9 @@ namespace Google.Cast.RemoteDisplay
 			string setting = Environment.GetEnvironmentVariable("DALVATIA_CAST_DEVICES") ?? string.Empty;
 			foreach (string entry in setting.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				string[] parts = entry.Split(new[] { '=' }, 2);
+				string[] parts = entry.Split(new[] { '=' }, 3);
 				string id = parts[0].Trim();
-				if (id.Length > 0) _devices.Add(new CastDevice(id, parts.Length > 1 ? parts[1].Trim() : id, string.Empty));
+				if (id.Length > 0) _devices.Add(new CastDevice(id, parts.Length > 1 ? parts[1].Trim() : id, parts.Length > 2 ? parts[2].Trim() : string.Empty));
 			}
 		}
 
@@ -99,7 +100,7 @@ namespace Google.Cast.RemoteDisplay
 			}
 			StopRemoteDisplaySession();
 			_selected = device;
-			StartCoroutine(StartSession(device));
+			if (device.Status != "offline") StartCoroutine(StartSession(device));
 		}
 
 		IEnumerator StartSession(CastDevice device)

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Application, Screen, SleepTimeout, SystemInfo and Handheld (Unity engine): an Android phone's
 // paths, screen and device facts. The data folder comes from the DALVATIA_DATA_PATH environment variable
-// (default: "dalvatia" under the system temp folder).
+// (default: "dalvatia" under the system temp folder); the phone's model and system from DALVATIA_DEVICE_MODEL and
+// DALVATIA_DEVICE_OS.
 using System;
 using System.IO;
 
@@ -62,8 +63,8 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceModel => "Dalvatia Headless Phone";
-		public static string operatingSystem => "Android OS 7.0 / API-24";
+		public static string deviceModel => Environment.GetEnvironmentVariable("DALVATIA_DEVICE_MODEL") ?? "Dalvatia Headless Phone";
+		public static string operatingSystem => Environment.GetEnvironmentVariable("DALVATIA_DEVICE_OS") ?? "Android OS 7.0 / API-24";
 	}
 
 	public static class Handheld

@@ -217,6 +217,8 @@ namespace Teldelix.Dalvatia.UI.Controls
 		private void OnCastingTimedOut()
 		{
 			UpdateCastState(NOT_CONNECTED);
+			// The request raised RequestToCast; the time-out takes it back.
+			if (Casting != null) Casting(CastingAction.CastingEnded);
 		}
 
         private void OnStopCasting()

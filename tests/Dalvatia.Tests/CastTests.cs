@@ -1,0 +1,179 @@
+using System;
+using System.Linq;
+using DalvatiaPlayer;
+using Teldelix.Dalvatia;
+using Teldelix.Dalvatia.Managers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Dalvatia.Tests
+{
+	/// <summary>J16: the cast button's paths through the Google Cast stand-in, with the devices and phone a test sets.</summary>
+	public class CastTests : IDisposable
+	{
+		public void Dispose() => Input.multiTouchEnabled = true;
+
+		/// <summary>Boots a returning install to the menu, its upsell closed, with these cast devices and this phone.</summary>
+		static GameController Boot(string devices, string model = null, string os = null)
+		{
+			var settings = new[] { ("DALVATIA_CAST_DEVICES", devices), ("DALVATIA_DEVICE_MODEL", model), ("DALVATIA_DEVICE_OS", os) };
+			var was = Array.ConvertAll(settings, s => Environment.GetEnvironmentVariable(s.Item1));
+			try
+			{
+				foreach (var (name, value) in settings)
+					Environment.SetEnvironmentVariable(name, value);
+				Start.Returning();
+				GameController game = Start.Boot();
+				Start.Tap("UpsellModal/Close");
+				return game;
+			}
+			finally
+			{
+				for (int i = 0; i < settings.Length; i++)
+					Environment.SetEnvironmentVariable(settings[i].Item1, was[i]);
+			}
+		}
+
+		static string Icon(string button) => new[] { "not connected", "connecting", "connected" }.Single(s =>
+			Taps.Find<Button>(button).transform.Find("Icon").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(s));
+
+		static Camera Camera(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<Camera>();
+
+		/// <summary>Casts to the first device from the main menu.</summary>
+		static void CastFromTheMenu()
+		{
+			Start.Tap("MainMenuView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+		}
+
+		[Fact]
+		public void NoDeviceFound()
+		{
+			Boot(null);
+			Start.Tap("MainMenuView/Cast");
+			Assert.True(Start.Shows("UIViews/CastNoDeviceFoundView"));
+			Assert.Contains("OpenURL: http://cast.google.com", Start.Output(() => Start.Tap("CastNoDeviceFoundView/LearnMore")));
+			Start.Tap("CastNoDeviceFoundView/Retry");
+			Assert.True(Start.Shows("UIViews/CastNoDeviceFoundView"));
+			Start.Tap("CastNoDeviceFoundView/Close");
+			Assert.False(Start.Shows("CastNoDeviceFoundView"));
+		}
+
+		[Theory]
+		[InlineData("LG-D820", "Android OS 5.0.1 / API-21")]
+		[InlineData("Nexus 7", "Android OS 6.0 / API-23")]
+		public void DeviceNotSupported(string model, string os)
+		{
+			Boot("tv1=Living Room TV", model, os);
+			Start.Tap("MainMenuView/Cast");
+			Assert.True(Start.Shows("UIViews/CastDeviceNotSupportedView"));
+			Start.Tap("CastDeviceNotSupportedView/Ok");
+			Assert.False(Start.Shows("CastDeviceNotSupportedView"));
+			Assert.False(Start.Shows("CastSelectionView"));
+		}
+
+		[Fact]
+		public void ProblemDeviceIsWarnedThenSelects()
+		{
+			Boot("tv1=Living Room TV", "SM-T310", "Android OS 6.0 / API-23");
+			Start.Tap("MainMenuView/Cast");
+			Assert.True(Start.Shows("UIViews/CastDeviceNotSupportedView"));
+			Start.Tap("CastDeviceNotSupportedView/Ok");
+			Assert.False(Start.Shows("CastDeviceNotSupportedView"));
+			Assert.True(Start.Shows("UIViews/CastSelectionView"));
+		}
+
+		[Fact]
+		public void SelectionListsTheDevices()
+		{
+			Boot("tv1=Living Room TV;tv2=Kitchen=Busy");
+			Start.Tap("MainMenuView/Settings");
+			Start.Tap("SettingsView/Cast");
+			string list = Taps.List();
+			Assert.Contains("\"LIVING ROOM TV\"", list);
+			Assert.Contains("\"CHROMECAST\"", list);
+			Assert.Contains("\"KITCHEN\"", list);
+			Assert.Contains("\"BUSY\"", list);
+			Start.Tap("CastSelectionView/Close");
+			Assert.False(Start.Shows("CastSelectionView"));
+			Assert.False(GameController.Instance.CastManager.IsCasting);
+		}
+
+		[Fact]
+		public void CastingStarts()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			float effects = game.AudioManager.GetFloatValue("sfxVolume");
+			string output = Start.Output(CastFromTheMenu);
+			Assert.Contains("PlayonTV_Success", output);
+			Assert.True(game.CastManager.IsCasting);
+			Assert.Equal("Living Room TV", game.CastManager.CurrentCastDevice.DeviceName);
+			Assert.Equal("connected", Icon("MainMenuView/Cast"));
+			Assert.True(Game.inst.StateData.IsSomeoneCasting);
+			Assert.True(Camera("RemoteDisplayCamera").enabled);
+			Assert.False(Camera("GameplayCamera").enabled);
+			Assert.True(game.AudioManager.GetFloatValue("sfxVolume") < effects);
+		}
+
+		[Fact]
+		public void CastSettingsSetVolumeAndSafeZone()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			CastFromTheMenu();
+			Start.Tap("MainMenuView/Cast");
+			Assert.Contains("CastSettingsView/DeviceName  \"Living Room TV\"", Taps.List());
+			Taps.Slide("CastSettingsView/Volume", -30f);
+			Assert.Equal(-30f, game.AudioManager.GetFloatValue("musicVolume"));
+			Assert.Equal(-30f, game.AudioManager.GetFloatValue("gameplaySfxVolume"));
+			Taps.Slide("CastSettingsView/SafeZone", 0.9f);
+			foreach (string layer in new[] { "CastHUD", "CastLoading", "CastModals", "CastScreens" })
+				Assert.Equal(0.9f, game.ViewManager.GetLayer(layer).transform.localScale.x);
+			Start.Tap("CastSettingsView/Close");
+			Assert.False(Start.Shows("CastSettingsView"));
+			Assert.Equal(0.9f, PlayerPrefs.GetFloat(GameDefines.UserData.CAST_SAFE_ZONE));
+			Assert.True(game.CastManager.IsCasting);
+		}
+
+		[Fact]
+		public void CastingStops()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			CastFromTheMenu();
+			Start.Tap("MainMenuView/Cast");
+			Assert.Contains("session ended", Start.Output(() => Start.Tap("CastSettingsView/Stop")));
+			Assert.False(game.CastManager.IsCasting);
+			Assert.False(Start.Shows("CastSettingsView"));
+			Assert.Equal("not connected", Icon("MainMenuView/Cast"));
+			Assert.False(Game.inst.StateData.IsSomeoneCasting);
+			Assert.False(Camera("RemoteDisplayCamera").enabled);
+			Assert.Equal(game.AudioManager.GetFloatValue("gameplaySfxVolume"), game.AudioManager.GetFloatValue("sfxVolume"));
+		}
+
+		[Fact]
+		public void CastingTimesOut()
+		{
+			GameController game = Boot("tv1=Old TV=offline");
+			CastFromTheMenu();
+			Assert.Equal("connecting", Icon("MainMenuView/Cast"));
+			Assert.True(Game.inst.StateData.IsSomeoneCasting);
+			EngineLoop.RunFor(10f);
+			Assert.False(game.CastManager.IsCasting);
+			Assert.Equal("not connected", Icon("MainMenuView/Cast"));
+			Assert.False(Game.inst.StateData.IsSomeoneCasting);
+			Assert.False(Camera("RemoteDisplayCamera").enabled);
+			Start.Tap("MainMenuView/Cast");
+			Assert.True(Start.Shows("UIViews/CastSelectionView"));
+		}
+
+		[Fact]
+		public void LoadingShowsOnTheTV()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			CastFromTheMenu();
+			Taps.Click("MainMenuView/Host");
+			Assert.NotNull(game.ViewManager.GetLayer("UILoading").GetView("LoadingView"));
+			Assert.Contains("RemoteDisplayCamera/CastCanvas/CastLoading/LoadingCastView/Message  \"Loading...\"", Taps.List());
+		}
+	}
+}
