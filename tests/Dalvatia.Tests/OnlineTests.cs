@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using DalvatiaPlayer;
+using ExitGames.Client.Photon;
+using ExitGames.Client.Photon.LoadBalancing;
+using PhotonRelay;
+using Teldelix.Dalvatia;
+using Teldelix.Dalvatia.Gameplay;
+using Teldelix.Dalvatia.Networking;
+using ClientState = ExitGames.Client.Photon.LoadBalancing.ClientState;
+using Host = Teldelix.Dalvatia.Defines.GameEvents.Host;
+using Lobby = Teldelix.Dalvatia.Defines.GameEvents.Lobby;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Dalvatia.Tests
+{
+	/// <summary>J14 and J15: online play over the relay on loopback; other devices are raw Photon clients.</summary>
+	public class OnlineTests : IDisposable
+	{
+		readonly Relay _relay = Relay.Start(0);
+		/// <summary>The second phone, whose frames run while this one waits.</summary>
+		static Device _other;
+
+		public OnlineTests()
+		{
+			_relay.Log = false;
+			LoadBalancingClient.RelayAddress = "127.0.0.1:" + _relay.Port;
+		}
+
+		public void Dispose()
+		{
+			_other?.Dispose();
+			_other = null;
+			_relay.Stop();
+			Input.multiTouchEnabled = true;
+		}
+
+		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
+		static void Online(Func<bool> done, params LoadBalancingClient[] devices)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
+				EngineLoop.Frame();
+				foreach (var device in devices)
+					device.Service();
+				if (_other != null)
+					_other.Do("wait 0.1");
+				else
+					Thread.Sleep(2);
+			}
+		}
+
+		static void Settle(float seconds, params LoadBalancingClient[] devices)
+		{
+			double end = Time.unscaledTime + seconds;
+			Online(() => Time.unscaledTime >= end, devices);
+		}
+
+		/// <summary>Another phone in the room: a Photon client sending and keeping the game's events as the game's PhotonClient does.</summary>
+		sealed class Phone : LoadBalancingClient
+		{
+			public readonly Guid Id = Guid.NewGuid();
+			public readonly List<NetworkEvent> Events = new List<NetworkEvent>();
+
+			public Phone(string room, bool create = false) : base(ConnectionProtocol.Udp)
+			{
+				LocalPlayer.CustomProperties["_cid"] = Id.ToString();
+				ConnectToRegionMaster("us");
+				Online(() => State == ClientState.JoinedLobby, this);
+				if (create)
+					OpCreateRoom(room, new RoomOptions { MaxPlayers = 4 }, TypedLobby.Default);
+				else
+					OpJoinRoom(room);
+				Online(() => State == ClientState.Joined, this);
+			}
+
+			public void Raise(NetworkEventType type, int id, IDictionary<string, object> data = null)
+			{
+				var e = new NetworkEvent(data) { EventType = type, PlayerID = Id, EventID = id };
+				OpRaiseEvent(0, e.Serialize(), true, new RaiseEventOptions { Receivers = type == NetworkEventType.Host ? ReceiverGroup.MasterClient : ReceiverGroup.All });
+				Service();
+			}
+
+			public bool Got(NetworkEventType type, int id) => Events.Exists(e => e.EventType == type && e.EventID == id);
+
+			public override void OnEvent(EventData photonEvent)
+			{
+				base.OnEvent(photonEvent);
+				if (photonEvent.Code == 0)
+				{
+					var e = new NetworkEvent();
+					e.Deserialize((IDictionary<string, object>)photonEvent[ParameterCode.CustomEventContent]);
+					Events.Add(e);
+				}
+			}
+		}
+
+		/// <summary>A second phone: the start (player/) in its own process on the relay, driven through its standard input.</summary>
+		sealed class Device : IDisposable
+		{
+			readonly Process _process;
+			readonly StringBuilder _output = new StringBuilder();
+			int _marks;
+
+			public Device(int port)
+			{
+				var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+				{
+					RedirectStandardInput = true,
+					RedirectStandardOutput = true,
+					UseShellExecute = false
+				};
+				start.Environment["DALVATIA_RELAY"] = "127.0.0.1:" + port;
+				start.Environment["DALVATIA_DATA_PATH"] = Path.Combine(Path.GetTempPath(), "dalvatia-device-" + Guid.NewGuid());
+				_process = Process.Start(start);
+				_process.OutputDataReceived += (sender, e) => { lock (_output) _output.AppendLine(e.Data); };
+				_process.BeginOutputReadLine();
+			}
+
+			/// <summary>Types a line and returns what the start printed for it, once it and its second of game time have run.</summary>
+			public string Do(string line)
+			{
+				string mark = "> mark " + ++_marks;
+				int from;
+				lock (_output)
+					from = _output.Length;
+				_process.StandardInput.WriteLine(line);
+				_process.StandardInput.WriteLine(mark.Substring(2));
+				var clock = Stopwatch.StartNew();
+				while (true)
+				{
+					lock (_output)
+					{
+						string said = _output.ToString(from, _output.Length - from);
+						if (said.Contains(mark))
+							return said.Substring(0, said.IndexOf(mark));
+					}
+					Assert.True(clock.Elapsed.TotalSeconds < 60, "the other phone did not answer '" + line + "'");
+					Thread.Sleep(5);
+				}
+			}
+
+			/// <summary>Lists until the list shows that text (frames run meanwhile), and returns the list.</summary>
+			public string Until(string text)
+			{
+				for (int i = 0; i < 30; i++)
+				{
+					string list = Do("list");
+					if (list.Contains(text))
+						return list;
+				}
+				throw new Xunit.Sdk.XunitException("the other phone does not show " + text);
+			}
+
+			public void Dispose()
+			{
+				if (!_process.HasExited)
+					_process.Kill();
+			}
+		}
+
+		static void Join(string code, params LoadBalancingClient[] devices)
+		{
+			Taps.Type("JoinRoomView/Code", code);
+			Taps.Click("JoinRoomView/Join");
+			Online(() => (Start.Shows("JoinFailedModal/Ok") || Start.Shows("LobbyView")) && !Loading, devices);
+		}
+
+		/// <summary>What a player taps in a turn: roll, and the plain answer to each question a space asks.</summary>
+		static readonly string[] Choices = { "RollDiceView/Roll", "BuyLocationView/Buy", "AirportChoiceView/Pass", "PayVisitorFeeView/Pay", "RollChoiceView/Move", "ShowCardView/OK", "AuctionBidView/Pass", "FlyConfirmView/No" };
+
+		static bool MyTurn => Teldelix.Dalvatia.Managers.Game.inst.StateData.CurrentPlayersTurn == Teldelix.Dalvatia.Managers.Game.inst.playerId;
+
+		/// <summary>Whether that button is there to tap.</summary>
+		static bool Can(string path)
+		{
+			try
+			{
+				Taps.Find<Button>(path);
+				return true;
+			}
+			catch (InvalidOperationException)
+			{
+				return false;
+			}
+		}
+
+		static bool Loading => GameController.Instance.LoadingTransitionManager.IsLoading;
+
+		static void ToJoinRoom()
+		{
+			Start.Returning();
+			Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Taps.Click("MainMenuView/Join");
+			Online(() => Start.Shows("JoinRoomView/Code") && !Loading);
+		}
+
+		[Fact]
+		public void JoinByCodeFailsForAWrongCodeAFullGameAndAGameUnderWay()
+		{
+			ToJoinRoom();
+			var phones = new List<Phone> { new Phone("FULL", true), new Phone("FULL"), new Phone("FULL"), new Phone("FULL"), new Phone("PLAY", true) };
+			phones[4].CurrentRoom.SetCustomProperties(new GameStateData { InGame = true }.Serialize());
+			phones[4].Service();
+			Thread.Sleep(50);
+
+			foreach (var (code, title) in new[] { ("zzzz", "INVALID GAME CODE"), ("FULL", "GAME IS FULL"), ("PLAY", "JOIN FAILED") })
+			{
+				Join(code, phones.ToArray());
+				Assert.Contains("JoinFailedModal/Title  \"" + title + "\"", Taps.List());
+				Start.Tap("JoinFailedModal/Ok");
+				Assert.False(Start.Shows("JoinFailedModal"));
+				Assert.True(Start.Shows("JoinRoomView/Back"));
+			}
+			Online(() => phones[4].CurrentRoom.PlayerCount == 1, phones.ToArray());
+			Assert.Equal(4, phones[0].CurrentRoom.PlayerCount);
+		}
+
+		[Fact]
+		public void HostingOnlineShowsTheRoomCodeThatAnotherPhoneJoinsWith()
+		{
+			Start.Returning();
+			GameController game = Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Taps.Click("MainMenuView/Host");
+			Online(() => Start.Shows("LobbyView/Back") && !Loading);
+			string code = game.NetworkManager.RoomName;
+			Assert.True(game.NetworkManager.IsHost);
+			Assert.Matches("^[A-Z0-9]{4}$", code);
+			Assert.Contains("LobbyView/JoinCode/Code  \"" + code + "\"", Taps.List());
+
+			var phone = new Phone(code);
+			Online(() => Start.Shows("LobbyView/Players/Count  \"2\"") && phone.Got(NetworkEventType.Lobby, (int)Lobby.PLAYER_JOINED), phone);
+		}
+	}
+}
