@@ -45,8 +45,8 @@ namespace Teldelix.Dalvatia.UI.Controls
 			_tokenButton.interactable = !IsFromCastView;
 			if (!IsFromCastView)
 			{
-				_selectAsTokenButton.GetComponentInChildren<Text>().text = LocalizationService.GetText(LocaleStringNames.LOBBY_SELECTASTOKEN);
-				_addComputerButton.GetComponentInChildren<Text>().text = LocalizationService.GetText(LocaleStringNames.LOBBY_ADDCOMPUTERPLAYER);
+				_selectAsTokenButton.GetComponentInChildren<Text>(true).text = LocalizationService.GetText(LocaleStringNames.LOBBY_SELECTASTOKEN);
+				_addComputerButton.GetComponentInChildren<Text>(true).text = LocalizationService.GetText(LocaleStringNames.LOBBY_ADDCOMPUTERPLAYER);
 				_tokenButton.onClick.AddListener(OnTokenClicked);
 				_selectAsTokenButton.onClick.AddListener(OnSelectAsTokenClicked);
 				_addComputerButton.onClick.AddListener(OnAddComputerClicked);

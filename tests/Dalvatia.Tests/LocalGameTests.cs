@@ -1,0 +1,77 @@
+using System.Linq;
+using DalvatiaPlayer;
+using Teldelix.Dalvatia;
+using Teldelix.Dalvatia.Managers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Dalvatia.Tests
+{
+	/// <summary>J4, J5: a local game against AI players, from the menu with no relay, driven by taps as the start does.</summary>
+	public class LocalGameTests
+	{
+		const string Slot = "LobbyView/Pieces/{0}/PlayerPieceSelector(Clone)/";
+
+		/// <summary>Hosts from the menu (no relay: local play), takes the Eiffel tower and adds an AI player on each other named slot.</summary>
+		static GameController Lobby(params string[] aiSlots)
+		{
+			Start.Returning();
+			GameController game = Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Start.Tap("MainMenuView/Host");
+			Engine.Until(() => Start.Shows("LobbyView/Start"));
+			Start.Tap(string.Format(Slot, "Eiffel") + "Token");
+			Start.Tap(string.Format(Slot, "Eiffel") + "Popup/SelectAsToken");
+			foreach (string slot in aiSlots)
+			{
+				Start.Tap(string.Format(Slot, slot) + "Token");
+				Start.Tap(string.Format(Slot, slot) + "Popup/AddComputer");
+			}
+			return game;
+		}
+
+		/// <summary>Starts the game from the lobby and runs until the first turn's roll button is up.</summary>
+		static GameController Game(params string[] aiSlots)
+		{
+			GameController game = Lobby(aiSlots);
+			Start.Tap("LobbyView/Start");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/RollDiceView/Roll"), 60f);
+			return game;
+		}
+
+		[Fact]
+		public void LobbyTakesATokenAndAddsAiPlayers()
+		{
+			Lobby("Easter", "Sphinx");
+			PlayerManager players = Teldelix.Dalvatia.Managers.Game.inst.playerManager;
+			Assert.Equal(3, players.Count);
+			Assert.Equal(2, players.Players.Count(p => p.isAI));
+			Assert.Equal(0, Teldelix.Dalvatia.Managers.Game.inst.player.tokenIndex);
+			Assert.Equal("3", Taps.Find<Button>("LobbyView/Start").transform.parent.Find("Players/Count").GetComponent<Text>().text);
+			Assert.Contains("\"Computer\"", Taps.List());
+		}
+
+		[Fact]
+		public void StartLoadsTheGameAndAFirstTurnRollsAndMoves()
+		{
+			GameController game = Game("Easter", "Sphinx");
+			Assert.Equal("GameMode", game.ModeManager.CurrentMode.GetType().Name);
+			foreach (string view in new[] { "UIHUD/GameplayHud", "UIViews/GameplayView", "UIScreens/RollDiceView", "UIScreens/DeviceBackgroundCastView" })
+				Assert.Contains("MainCamera/UICanvas/" + view, Taps.List() + string.Join("\n", Object.FindObjectsOfType<Transform>().Select(Taps.Path)));
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			Assert.Equal(0, me.PositionId);
+
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIViews/IntroductionView/Close"), 20f);
+			Random.seed = 3;
+			Start.Tap("IntroductionView/Close");
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => me.PositionId != 0 || Start.Shows("RollChoiceView"), 30f);
+			if (Start.Shows("RollChoiceView"))
+				Start.Tap("RollChoiceView/Move");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/ShowCardView/OK"), 30f);
+			Assert.Equal(7, me.PositionId);
+			Assert.Contains("EIFFEL TOWER LANDED ON CHANCE", Taps.List());
+		}
+	}
+}
