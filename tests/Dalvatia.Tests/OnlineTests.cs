@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using DalvatiaPlayer;
@@ -11,8 +13,11 @@ using ExitGames.Client.Photon.LoadBalancing;
 using PhotonRelay;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.Gameplay;
+using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Networking;
-using ClientState = ExitGames.Client.Photon.LoadBalancing.ClientState;
+using Teldelix.Dalvatia.UI.Modals;
+using ClientState = Teldelix.Dalvatia.Networking.ClientState;
+using PhotonState = ExitGames.Client.Photon.LoadBalancing.ClientState;
 using Host = Teldelix.Dalvatia.Defines.GameEvents.Host;
 using Lobby = Teldelix.Dalvatia.Defines.GameEvents.Lobby;
 using UnityEngine;
@@ -75,12 +80,12 @@ namespace Dalvatia.Tests
 			{
 				LocalPlayer.CustomProperties["_cid"] = Id.ToString();
 				ConnectToRegionMaster("us");
-				Online(() => State == ClientState.JoinedLobby, this);
+				Online(() => State == PhotonState.JoinedLobby, this);
 				if (create)
 					OpCreateRoom(room, new RoomOptions { MaxPlayers = 4 }, TypedLobby.Default);
 				else
 					OpJoinRoom(room);
-				Online(() => State == ClientState.Joined, this);
+				Online(() => State == PhotonState.Joined, this);
 			}
 
 			public void Raise(NetworkEventType type, int id, IDictionary<string, object> data = null)
@@ -176,9 +181,9 @@ namespace Dalvatia.Tests
 		}
 
 		/// <summary>What a player taps in a turn: roll, and the plain answer to each question a space asks.</summary>
-		static readonly string[] Choices = { "RollDiceView/Roll", "BuyLocationView/Buy", "AirportChoiceView/Pass", "PayVisitorFeeView/Pay", "RollChoiceView/Move", "ShowCardView/OK", "AuctionBidView/Pass", "FlyConfirmView/No" };
+		static readonly string[] Choices = { "RollDiceView/Roll", "BuyLocationView/Auction", "AirportChoiceView/Pass", "PayVisitorFeeView/Pay", "RollChoiceView/Move", "ShowCardView/OK", "AuctionBidView/Pass", "FlyConfirmView/No" };
 
-		static bool MyTurn => Teldelix.Dalvatia.Managers.Game.inst.StateData.CurrentPlayersTurn == Teldelix.Dalvatia.Managers.Game.inst.playerId;
+		static bool MyTurn => Game.inst.StateData.CurrentPlayersTurn == Game.inst.playerId;
 
 		/// <summary>Whether that button is there to tap.</summary>
 		static bool Can(string path)
@@ -195,6 +200,71 @@ namespace Dalvatia.Tests
 		}
 
 		static bool Loading => GameController.Instance.LoadingTransitionManager.IsLoading;
+
+		/// <summary>This phone's own network: a pass-through to the relay that can go down (connections cut, new ones refused) and come back.</summary>
+		sealed class Line
+		{
+			readonly int _relay;
+			readonly List<TcpClient> _open = new List<TcpClient>();
+			TcpListener _listener;
+
+			public Line(int relay)
+			{
+				_relay = relay;
+				Up();
+			}
+
+			public int Port { get; private set; }
+
+			public void Up()
+			{
+				_listener = new TcpListener(IPAddress.Loopback, Port);
+				_listener.Start();
+				Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
+				var listener = _listener;
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							TcpClient phone = listener.AcceptTcpClient(), relay = new TcpClient("127.0.0.1", _relay);
+							lock (_open)
+								_open.AddRange(new[] { phone, relay });
+							Pipe(phone, relay);
+							Pipe(relay, phone);
+						}
+					}
+					catch (SocketException)
+					{
+						// Down.
+					}
+				}) { IsBackground = true }.Start();
+			}
+
+			public void Down()
+			{
+				_listener.Stop();
+				lock (_open)
+				{
+					_open.ForEach(c => c.Close());
+					_open.Clear();
+				}
+			}
+
+			static void Pipe(TcpClient from, TcpClient to) => new Thread(() =>
+			{
+				try
+				{
+					from.GetStream().CopyTo(to.GetStream());
+				}
+				catch (Exception)
+				{
+					// Cut.
+				}
+				to.Close();
+			}) { IsBackground = true }.Start();
+		}
 
 		static void ToJoinRoom()
 		{
@@ -241,6 +311,68 @@ namespace Dalvatia.Tests
 
 			var phone = new Phone(code);
 			Online(() => Start.Shows("LobbyView/Players/Count  \"2\"") && phone.Got(NetworkEventType.Lobby, (int)Lobby.PLAYER_JOINED), phone);
+		}
+
+		/// <summary>The other phone (another process) hosts, this one joins with the code its lobby shows; both take a token, the host starts.</summary>
+		static Device InAGame(int port)
+		{
+			var other = new Device(port);
+			other.Do("click Enter");
+			other.Do("click PlayOnCastModal/Okay");
+			other.Do("click MainMenuView/Host");
+			string list = other.Until("JoinCode/Code  \"");
+			string code = list.Substring(list.IndexOf("JoinCode/Code  \"") + 16, 4);
+			_other = other;
+
+			ToJoinRoom();
+			Join(code);
+			Start.Tap("Pieces/Easter/PlayerPieceSelector(Clone)/Token");
+			Taps.Click("Easter/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			Settle(1f);
+			other.Do("click Pieces/Eiffel/PlayerPieceSelector(Clone)/Token");
+			other.Do("click Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			other.Do("click LobbyView/Start");
+			Online(() => Can("IntroductionView/Close"));
+			Start.Tap("IntroductionView/Close");
+			other.Do("click IntroductionView/Close");
+			return other;
+		}
+
+		[Fact]
+		public void ConnectionLostRejoinsThenTheHostLeavesAndTheOtherTakesOverAndRemovesIt()
+		{
+			var line = new Line(_relay.Port);
+			LoadBalancingClient.RelayAddress = "127.0.0.1:" + line.Port;
+			Device other = InAGame(_relay.Port);
+			NetworkManager network = GameController.Instance.NetworkManager;
+			Guid me = network.ClientId;
+			Assert.Equal(me, Game.inst.ClientId);
+			Assert.False(network.IsHost);
+
+			// This phone loses its connection: it sees connection lost, and its first try fails while the line is down.
+			line.Down();
+			Online(() => Can("ConnectionLostModal/TryAgain"));
+			Settle(1f);
+			Assert.True(UnityEngine.Object.FindObjectOfType<ConnectionLostModal>().transform.Find("_failedPanel").gameObject.activeSelf);
+			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Easter Island head to come back...\"", other.Until("PlayerDisconnectedModal/Remove"));
+
+			// The line is back: trying again rejoins the room with the stored client id, and both modals close.
+			line.Up();
+			Taps.Click("ConnectionLostModal/TryAgain");
+			Online(() => !Start.Shows("ConnectionLostModal") && network.CurrentState == ClientState.JoinedGame);
+			Settle(1f);
+			Assert.Equal(new[] { me, me }, new[] { network.ClientId, Game.inst.playerId });
+			Assert.DoesNotContain("PlayerDisconnectedModal", other.Do("list"));
+
+			// The host quits: this phone takes over hosting, sees it disconnected, removes it, and it plays on as an AI.
+			other.Dispose();
+			_other = null;
+			Online(() => Can("PlayerDisconnectedModal/Remove"));
+			Assert.True(network.IsHost);
+			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Eiffel Tower to come back...\"", Taps.List());
+			Taps.Click("PlayerDisconnectedModal/Remove");
+			Online(() => Can("RollDiceView/Roll") && !Start.Shows("PlayerDisconnectedModal"));
+			Assert.True(Game.inst.playerManager.Players.Single(p => p.id != me).isAI);
 		}
 	}
 }

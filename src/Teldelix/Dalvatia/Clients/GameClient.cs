@@ -703,7 +703,7 @@ namespace Teldelix.Dalvatia.Clients {
                                         TakeOverHosting();
                                     }
                                 }
-                                _network.RaiseEvent(NetworkEventType.System, 18, new Dictionary<string, object>(){
+                                _network.RaiseEvent(NetworkEventType.Game, 18, new Dictionary<string, object>(){
                                     { "PLAYER", player.Serialize() }
                                 }, evt.PlayerID);
                             }
