@@ -40,6 +40,29 @@ namespace Dalvatia.Tests
 
 		static Camera Camera(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<Camera>();
 
+		/// <summary>Hosts a local game (no relay) and takes the Eiffel tower, with an AI player on the Easter island head.</summary>
+		static void Lobby()
+		{
+			Start.Tap("MainMenuView/Host");
+			Engine.Until(() => Start.Shows("LobbyView/Start"));
+			Start.Tap("Eiffel/PlayerPieceSelector(Clone)/Token");
+			Start.Tap("Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			Start.Tap("Easter/PlayerPieceSelector(Clone)/Token");
+			Start.Tap("Easter/PlayerPieceSelector(Clone)/Popup/AddComputer");
+		}
+
+		/// <summary>Starts the game from the lobby and runs until the first turn's roll button is up, the introduction closed.</summary>
+		static void Play()
+		{
+			Start.Tap("LobbyView/Start");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIViews/IntroductionView/Close"), 60f);
+			Start.Tap("IntroductionView/Close");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/RollDiceView/Roll"), 60f);
+		}
+
+		static bool DeviceBackground(GameController game) =>
+			game.ViewManager.GetLayer("UIScreens").GetView("DeviceBackgroundCastView").transform.Find("_backgroundImage").gameObject.activeSelf;
+
 		/// <summary>Casts to the first device from the main menu.</summary>
 		static void CastFromTheMenu()
 		{
@@ -174,6 +197,66 @@ namespace Dalvatia.Tests
 			Taps.Click("MainMenuView/Host");
 			Assert.NotNull(game.ViewManager.GetLayer("UILoading").GetView("LoadingView"));
 			Assert.Contains("RemoteDisplayCamera/CastCanvas/CastLoading/LoadingCastView/Message  \"Loading...\"", Taps.List());
+		}
+
+		[Fact]
+		public void CastingFromTheLobbyReachesTheHostAndTheRoom()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Assert.True(Game.inst.playerManager.AreAnyPlayersCasting());
+			Assert.True(Game.inst.StateData.IsSomeoneCasting);
+			Assert.Equal(true, game.NetworkManager.RoomProperties["_cst"]);
+			Assert.Contains("RemoteDisplayCamera/CastCanvas/CastScreens/LobbyCastView/", Taps.List());
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSettingsView/Stop");
+			Assert.False(Game.inst.playerManager.AreAnyPlayersCasting());
+			Assert.Equal(false, game.NetworkManager.RoomProperties["_cst"]);
+		}
+
+		[Fact]
+		public void ACastGameShowsOnTheTV()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Play();
+			string tv = "RemoteDisplayCamera/CastCanvas/CastScreens/GameplayCastView/";
+			Assert.Contains(tv + "Tokens/P1/EiffelToken(Clone)/Name  \"Eiffel Tower\"", Taps.List());
+			Assert.Contains(tv + "Tokens/P2/EasterToken(Clone)/AiBadge/Label  \"AI\"", Taps.List());
+			Assert.True(DeviceBackground(game));
+			Assert.True(Camera("RemoteDisplayCamera").enabled);
+			Assert.False(Camera("GameplayCamera").enabled);
+
+			Start.Tap("GameplayHud/Settings");
+			Start.Tap("SettingsView/Cast");
+			Assert.True(Start.Shows("UIHUD/CastSettingsView"));
+			Start.Tap("CastSettingsView/Stop");
+			Assert.False(Game.inst.StateData.IsSomeoneCasting);
+			Assert.False(DeviceBackground(game));
+			Assert.True(Camera("GameplayCamera").enabled);
+			Assert.False(Camera("RemoteDisplayCamera").enabled);
+		}
+
+		[Fact]
+		public void CastingStartsInGame()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Play();
+			Assert.False(DeviceBackground(game));
+			Start.Tap("GameplayHud/Settings");
+			Start.Tap("SettingsView/Cast");
+			Assert.True(Start.Shows("UIHUD/CastSelectionView"));
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Assert.True(game.CastManager.IsCasting);
+			Assert.True(Game.inst.playerManager.AreAnyPlayersCasting());
+			Assert.Equal(true, game.NetworkManager.RoomProperties["_cst"]);
+			Assert.True(DeviceBackground(game));
+			Assert.False(Camera("GameplayCamera").enabled);
 		}
 	}
 }
