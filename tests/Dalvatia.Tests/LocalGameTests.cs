@@ -40,6 +40,18 @@ namespace Dalvatia.Tests
 			return game;
 		}
 
+		/// <summary>Closes the introduction and rolls with the random source at seed (the dice of seed N are known: see each test).</summary>
+		static Player Roll(int seed)
+		{
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIViews/IntroductionView/Close"), 20f);
+			Start.Tap("IntroductionView/Close");
+			Random.seed = seed;
+			Start.Tap("RollDiceView/Roll");
+			return Teldelix.Dalvatia.Managers.Game.inst.player;
+		}
+
+		static bool Button(string path) => Start.Shows("button  MainCamera/UICanvas/" + path + "\n") || Taps.List().EndsWith("button  MainCamera/UICanvas/" + path);
+
 		[Fact]
 		public void LobbyTakesATokenAndAddsAiPlayers()
 		{
@@ -72,6 +84,20 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/ShowCardView/OK"), 30f);
 			Assert.Equal(7, me.PositionId);
 			Assert.Contains("EIFFEL TOWER LANDED ON CHANCE", Taps.List());
+		}
+	
+		[Fact]
+		public void BuyingALocationStampsThePassportAndTheAiPlayersTakeTheirTurns()
+		{
+			Game("Easter", "Sphinx");
+			Player me = Roll(15); // 4 + 2: London, space 6, passport 3
+			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
+			Start.Tap("BuyLocationView/Buy");
+			Engine.Until(() => me.passports.Contains(3), 30f);
+			Assert.Equal(1500 - 100, me.money);
+			// Both AI players roll, move and end their turns; then it is this player's turn again.
+			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 180f);
+			Assert.All(Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Where(p => p.isAI), p => Assert.NotEqual(0, p.PositionId));
 		}
 	}
 }
