@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using DalvatiaPlayer;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.Managers;
@@ -17,6 +18,8 @@ namespace Dalvatia.Tests
 		static GameController Lobby(params string[] aiSlots)
 		{
 			Start.Returning();
+			// A new process: the stamp table the first passport builds is static.
+			typeof(PassportController).GetField("_stamps", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			GameController game = Start.Boot();
 			Start.Tap("UpsellModal/Close");
 			Start.Tap("MainMenuView/Host");
