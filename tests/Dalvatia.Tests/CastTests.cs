@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
 using DalvatiaPlayer;
+using ExitGames.Client.Photon.LoadBalancing;
+using PhotonRelay;
+using Teldelix.Combustion.UI;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.Managers;
 using UnityEngine;
@@ -257,6 +260,71 @@ namespace Dalvatia.Tests
 			Assert.Equal(true, game.NetworkManager.RoomProperties["_cst"]);
 			Assert.True(DeviceBackground(game));
 			Assert.False(Camera("GameplayCamera").enabled);
+		}
+
+		[Fact]
+		public void TheTVShowsTheDrawnCard()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Play();
+			Layer tv = game.ViewManager.GetLayer("CastScreens");
+			UnityEngine.Random.seed = 3;
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => tv.GetView("ShowCardCastView") != null, 30f);
+			Assert.True(tv.GetView("ShowCardCastView").gameObject.activeInHierarchy);
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/ShowCardView/OK"), 30f);
+			Start.Tap("ShowCardView/OK");
+			Assert.Null(tv.GetView("ShowCardCastView"));
+		}
+
+		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
+		static void Online(Func<bool> done, LoadBalancingClient phone = null)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
+				EngineLoop.Frame();
+				phone?.Service();
+				System.Threading.Thread.Sleep(2);
+			}
+		}
+
+		[Fact]
+		public void CastingReachesTheOtherPlayersOverTheRelay()
+		{
+			Relay relay = Relay.Start(0);
+			string was = LoadBalancingClient.RelayAddress;
+			try
+			{
+				relay.Log = false;
+				LoadBalancingClient.RelayAddress = "127.0.0.1:" + relay.Port;
+				GameController game = Boot("tv1=Living Room TV");
+				Taps.Click("MainMenuView/Host");
+				Online(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
+				var phone = new LoadBalancingClient(ExitGames.Client.Photon.ConnectionProtocol.Udp);
+				phone.LocalPlayer.CustomProperties["_cid"] = Guid.NewGuid().ToString();
+				phone.ConnectToRegionMaster("us");
+				Online(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby, phone);
+				phone.OpJoinRoom(game.NetworkManager.RoomName);
+				Online(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.Joined, phone);
+
+				Taps.Click("LobbyView/Cast");
+				Taps.Click("CastSelectionButton(Clone)/Select");
+				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], true), phone);
+				Assert.True(Game.inst.playerManager[Game.inst.playerId].isCasting);
+				Taps.Click("LobbyView/Cast");
+				Taps.Click("CastSettingsView/Stop");
+				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], false), phone);
+			}
+			finally
+			{
+				LoadBalancingClient.RelayAddress = was;
+				relay.Stop();
+			}
 		}
 	}
 }
