@@ -27,6 +27,8 @@ namespace Dalvatia.Tests
 				foreach (var (name, value) in settings)
 					Environment.SetEnvironmentVariable(name, value);
 				Start.Returning();
+				// A new process: the stamp table the first passport builds is static.
+				typeof(PassportController).GetField("_stamps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 				GameController game = Start.Boot();
 				Start.Tap("UpsellModal/Close");
 				return game;
@@ -278,6 +280,31 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/ShowCardView/OK"), 30f);
 			Start.Tap("ShowCardView/OK");
 			Assert.Null(tv.GetView("ShowCardCastView"));
+		}
+
+		[Fact]
+		public void TheTVShowsTheMoneyOfABuyThenTheAiTurns()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Play();
+			var seen = new System.Collections.Generic.HashSet<string>();
+			Func<bool> watch = () =>
+			{
+				foreach (string layer in new[] { "CastScreens", "CastHUD", "CastModals" })
+					foreach (Transform view in game.ViewManager.GetLayer(layer).transform)
+						if (view.gameObject.activeInHierarchy)
+							seen.Add(view.name);
+				return false;
+			};
+			UnityEngine.Random.seed = 15;
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => watch() || Start.Shows("button  MainCamera/UICanvas/UIScreens/BuyLocationView/Buy"), 30f);
+			Taps.Click("BuyLocationView/Buy");
+			Engine.Until(() => watch() || Start.Shows("button  MainCamera/UICanvas/UIScreens/RollDiceView/Roll"), 180f);
+			Assert.Contains("MoneyCastView", seen);
 		}
 
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
