@@ -282,8 +282,8 @@ namespace Dalvatia.Tests
 			Assert.Null(tv.GetView("ShowCardCastView"));
 		}
 
-		[Fact]
-		public void TheTVShowsTheMoneyOfABuyThenTheAiTurns()
+		/// <summary>Rolls at seed 15 in a cast game (4 + 2: London, for sale), answers with that button, and gives the views the TV showed until this player's next roll.</summary>
+		static System.Collections.Generic.HashSet<string> OnTheTVAfter(string answer)
 		{
 			GameController game = Boot("tv1=Living Room TV");
 			Lobby();
@@ -291,21 +291,27 @@ namespace Dalvatia.Tests
 			Start.Tap("CastSelectionButton(Clone)/Select");
 			Play();
 			var seen = new System.Collections.Generic.HashSet<string>();
-			Func<bool> watch = () =>
+			Func<string, bool> watch = button =>
 			{
 				foreach (string layer in new[] { "CastScreens", "CastHUD", "CastModals" })
 					foreach (Transform view in game.ViewManager.GetLayer(layer).transform)
 						if (view.gameObject.activeInHierarchy)
 							seen.Add(view.name);
-				return false;
+				return Start.Shows("button  MainCamera/UICanvas/UIScreens/" + button);
 			};
 			UnityEngine.Random.seed = 15;
 			Start.Tap("RollDiceView/Roll");
-			Engine.Until(() => watch() || Start.Shows("button  MainCamera/UICanvas/UIScreens/BuyLocationView/Buy"), 30f);
-			Taps.Click("BuyLocationView/Buy");
-			Engine.Until(() => watch() || Start.Shows("button  MainCamera/UICanvas/UIScreens/RollDiceView/Roll"), 180f);
-			Assert.Contains("MoneyCastView", seen);
+			Engine.Until(() => watch("BuyLocationView/" + answer), 30f);
+			Taps.Click("BuyLocationView/" + answer);
+			Engine.Until(() => watch("RollDiceView/Roll"), 180f);
+			return seen;
 		}
+
+		[Fact]
+		public void TheTVShowsTheMoneyOfABuy() => Assert.Contains("MoneyCastView", OnTheTVAfter("Buy"));
+
+		[Fact]
+		public void TheTVShowsTheMessagesOfAnAuction() => Assert.Contains("GameplayMessageCastTray", OnTheTVAfter("Auction"));
 
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
 		static void Online(Func<bool> done, LoadBalancingClient phone = null)
