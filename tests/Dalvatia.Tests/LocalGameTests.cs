@@ -102,5 +102,34 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 180f);
 			Assert.All(Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Where(p => p.isAI), p => Assert.NotEqual(0, p.PositionId));
 		}
+	
+		[Fact]
+		public void AnAirportFlightIsPickedOnTheBoardMap()
+		{
+			Game("Easter");
+			Player me = Roll(5); // 3 + 2: the airport, space 5
+			Engine.Until(() => Button("UIScreens/AirportChoiceView/Fly"), 30f);
+			Start.Tap("AirportChoiceView/Fly");
+			Engine.Until(() => Button("UIViews/BoardMapView/Map/Space13"), 30f);
+			Start.Tap("BoardMapView/Map/Space13");
+			Engine.Until(() => Button("UIScreens/FlyConfirmView/Yes"), 30f);
+			Start.Tap("FlyConfirmView/Yes");
+			Engine.Until(() => me.PositionId == 13, 30f);
+			Assert.Equal(1500 - GameDefines.Costs.AIRPORT_COST, me.money);
+		}
+
+		[Fact]
+		public void AFullPassportWinsThePodiumLeadsBackToTheMenu()
+		{
+			GameController game = Game("Easter", "Sphinx");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			me.passports.AddRange(Enumerable.Range(1, 14)); // as if bought over the game
+			Roll(6); // 6 + 4: just visiting, and the turn ends
+			Engine.Until(() => Button("UIScreens/GameEndView/Menu"), 60f);
+			Assert.True(me.isWinner);
+			Assert.Contains("GameEndView/Tokens/P1/EiffelToken(Clone)", string.Join("\n", Object.FindObjectsOfType<Transform>().Select(Taps.Path)));
+			Start.Tap("GameEndView/Menu");
+			Engine.Until(() => game.ModeManager.CurrentMode?.GetType().Name == "MenuMode" && Start.Shows("button  MainCamera/UICanvas/UIScreens/MainMenuView/Host"), 30f);
+		}
 	}
 }
