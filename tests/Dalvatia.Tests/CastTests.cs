@@ -313,6 +313,37 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void TheTVShowsTheMessagesOfAnAuction() => Assert.Contains("GameplayMessageCastTray", OnTheTVAfter("Auction"));
 
+		[Fact]
+		public void TheTVShowsThePodium()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Play();
+			// A passport all but full: the buy at the end of this turn ends the game.
+			Game.inst.player.passports.AddRange(Enumerable.Range(13, 10));
+			UnityEngine.Random.seed = 15;
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/BuyLocationView/Buy"), 30f);
+			Taps.Click("BuyLocationView/Buy");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/GameEndView/Menu"), 60f);
+			string list = Taps.List();
+			Assert.Contains("RemoteDisplayCamera/CastCanvas/CastScreens/GameEndCastView/Tokens/P1/EiffelToken(Clone)/Name  \"Eiffel Tower\"", list);
+			Assert.Contains("RemoteDisplayCamera/CastCanvas/CastScreens/GameEndCastView/Tokens/P2/EasterToken(Clone)/Name", list);
+			// The phone shows only its own place, and keeps its HUD.
+			Assert.Contains("UIScreens/GameEndView/Tokens/CastFirst/EiffelToken(Clone)/Name", list);
+			Assert.Contains("button  MainCamera/UICanvas/UIHUD/GameplayHud/Settings", list);
+			Start.Tap("GameEndView/Menu");
+			Engine.Until(() => game.ModeManager.CurrentMode.GetType().Name == "MenuMode" && Start.Shows("MainMenuView/Host"), 30f);
+			// Still casting; the next lobby tells its host so.
+			Assert.True(game.CastManager.IsCasting);
+			Start.Tap("MainMenuView/Host");
+			Engine.Until(() => Start.Shows("LobbyView/Start"));
+			Assert.True(Game.inst.StateData.IsSomeoneCasting);
+			Assert.True(Game.inst.playerManager.AreAnyPlayersCasting());
+		}
+
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
 		static void Online(Func<bool> done, LoadBalancingClient phone = null)
 		{
