@@ -32,6 +32,8 @@ namespace Dalvatia.Tests
 		readonly Relay _relay = Relay.Start(0);
 		/// <summary>The second phone, whose frames run while this one waits.</summary>
 		static Device _other;
+		static bool _otherHosts;
+		static float _otherRan;
 
 		public OnlineTests()
 		{
@@ -43,6 +45,7 @@ namespace Dalvatia.Tests
 		{
 			_other?.Dispose();
 			_other = null;
+			_otherHosts = false;
 			_relay.Stop();
 			Input.multiTouchEnabled = true;
 		}
@@ -53,12 +56,16 @@ namespace Dalvatia.Tests
 			var clock = Stopwatch.StartNew();
 			while (!done())
 			{
-				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
+				Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out");
 				EngineLoop.Frame();
 				foreach (var device in devices)
 					device.Service();
-				if (_other != null)
-					_other.Do("wait 0.1");
+				// A typed line runs two seconds of the other's game time: it runs that often, or on every frame when it hosts.
+				if (_other != null && (_otherHosts || Time.unscaledTime >= _otherRan + 2f))
+				{
+					_other.Do("wait 0");
+					_otherRan = Time.unscaledTime;
+				}
 				else
 					Thread.Sleep(2);
 			}
@@ -166,6 +173,8 @@ namespace Dalvatia.Tests
 				throw new Xunit.Sdk.XunitException("the other phone does not show " + text);
 			}
 
+			public string All { get { lock (_output) return _output.ToString(); } }
+
 			public void Dispose()
 			{
 				if (!_process.HasExited)
@@ -181,7 +190,7 @@ namespace Dalvatia.Tests
 		}
 
 		/// <summary>What a player taps in a turn: roll, and the plain answer to each question a space asks.</summary>
-		static readonly string[] Choices = { "RollDiceView/Roll", "BuyLocationView/Auction", "AirportChoiceView/Pass", "PayVisitorFeeView/Pay", "RollChoiceView/Move", "ShowCardView/OK", "AuctionBidView/Pass", "FlyConfirmView/No" };
+		static readonly string[] Choices = { "RollDiceView/Roll", "BuyLocationView/Buy", "AirportChoiceView/Pass", "PayVisitorFeeView/Pay", "RollChoiceView/Move", "ShowCardView/OK", "AuctionBidView/Pass", "FlyConfirmView/No" };
 
 		static bool MyTurn => Game.inst.StateData.CurrentPlayersTurn == Game.inst.playerId;
 
@@ -323,6 +332,7 @@ namespace Dalvatia.Tests
 			string list = other.Until("JoinCode/Code  \"");
 			string code = list.Substring(list.IndexOf("JoinCode/Code  \"") + 16, 4);
 			_other = other;
+			_otherHosts = true;
 
 			ToJoinRoom();
 			Join(code);
@@ -336,6 +346,72 @@ namespace Dalvatia.Tests
 			Start.Tap("IntroductionView/Close");
 			other.Do("click IntroductionView/Close");
 			return other;
+		}
+
+		/// <summary>A seed whose first two dice are different and add up to sum (the host's dice come from UnityEngine.Random).</summary>
+		static int Dice(int sum) => Enumerable.Range(0, 1000).First(seed =>
+		{
+			var rng = new System.Random(seed);
+			int a = rng.Next(1, 7), b = rng.Next(1, 7);
+			return a != b && a + b == sum;
+		});
+
+		[Fact]
+		public void HostAndJoinByCodeThenEachPlaysATurnTheOtherSees()
+		{
+			// This phone hosts; the other (another process) joins with the code the lobby shows.
+			Start.Returning();
+			GameController game = Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Taps.Click("MainMenuView/Host");
+			Online(() => Start.Shows("LobbyView/Back") && !Loading);
+			string code = game.NetworkManager.RoomName;
+			var other = new Device(_relay.Port);
+			other.Do("click Enter");
+			other.Do("click PlayOnCastModal/Okay");
+			other.Do("click MainMenuView/Join");
+			other.Until("JoinRoomView/Code");
+			other.Do("type JoinRoomView/Code " + code.ToLowerInvariant());
+			other.Do("click JoinRoomView/Join");
+			_other = other;
+			Assert.Contains("LobbyView/JoinCode/Code  \"" + code + "\"", other.Until("LobbyView/Waiting"));
+			Online(() => Start.Shows("LobbyView/Players/Count  \"2\""));
+
+			// Both take tokens; the host starts.
+			other.Do("click Pieces/Easter/PlayerPieceSelector(Clone)/Token");
+			other.Do("click Easter/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			Start.Tap("Pieces/Eiffel/PlayerPieceSelector(Clone)/Token");
+			Taps.Click("Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			Online(() => Can("LobbyView/Start"));
+			// The other phone waits until this one, the host, is in the game: a phone whose ready comes first is not heard.
+			_other = null;
+			Taps.Click("LobbyView/Start");
+			Online(() => game.ModeManager.CurrentMode?.GetType().Name == "GameMode");
+			Settle(1f);
+			_other = other;
+			Online(() => Can("IntroductionView/Close"));
+			Start.Tap("IntroductionView/Close");
+			other.Until("IntroductionView/Close");
+			other.Do("click IntroductionView/Close");
+			Player mine = Game.inst.player, theirs = Game.inst.playerManager.Players.Single(p => p != mine);
+
+			// The host's turn: 5 to the airport, no flight. The other phone sees it land, and its turn come.
+			Assert.True(MyTurn);
+			UnityEngine.Random.seed = Dice(5);
+			Start.Tap("RollDiceView/Roll");
+			Online(() => Can("AirportChoiceView/Pass"));
+			Assert.Equal(5, mine.PositionId);
+			Assert.Contains("Eiffel Tower landed on", other.Until("landed on"));
+			Taps.Click("AirportChoiceView/Pass");
+			Online(() => !MyTurn);
+
+			// The other's turn: 10, just visiting. This phone sees it move, and its own turn come back.
+			other.Until("RollDiceView/Roll");
+			UnityEngine.Random.seed = Dice(10);
+			other.Do("click RollDiceView/Roll");
+			Online(() => MyTurn && Can("RollDiceView/Roll"));
+			Assert.Equal(10, theirs.PositionId);
+			Assert.Equal(5, mine.PositionId);
 		}
 
 		[Fact]
