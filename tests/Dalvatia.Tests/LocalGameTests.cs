@@ -87,6 +87,28 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/ShowCardView/OK"), 30f);
 			Assert.Equal(7, me.PositionId);
 			Assert.Contains("EIFFEL TOWER LANDED ON CHANCE", Taps.List());
+			// J8: the chance card drawn is accepted and played out.
+			Start.Tap("ShowCardView/OK");
+			Engine.Until(() => !Start.Shows("ShowCardView/OK"), 30f);
+		}
+
+		[Fact]
+		public void TheBoardMapPassportsAndCardsScreensOpenAndClose()
+		{
+			Game("Easter");
+			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
+			Start.Tap("IntroductionView/Close");
+			foreach (string screen in new[] { "Board:BoardMapView", "Passports:PassportView", "Cards:CardsView" })
+			{
+				string[] buttonView = screen.Split(':');
+				Start.Tap("GameplayView/" + buttonView[0]);
+				Engine.Until(() => Button("UIViews/" + buttonView[1] + "/Close"), 20f);
+				if (buttonView[1] == "CardsView")
+					Assert.Equal(2, Object.FindObjectsOfType<CardsViewCardControl>().Length);
+				Start.Tap(buttonView[1] + "/Close");
+				Engine.Until(() => !Start.Shows(buttonView[1] + "/Close"), 20f);
+			}
+			Assert.True(Button("UIScreens/RollDiceView/Roll"));
 		}
 	
 		[Fact]
