@@ -344,6 +344,26 @@ namespace Dalvatia.Tests
 			Assert.True(Game.inst.playerManager.AreAnyPlayersCasting());
 		}
 
+		[Fact]
+		public void TheTVShowsAFullSet()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Play();
+			// Two stamps of London's set (4 and 5): buying London completes it.
+			Game.inst.player.passports.AddRange(new[] { 4, 5 });
+			UnityEngine.Random.seed = 15;
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/BuyLocationView/Buy"), 30f);
+			Taps.Click("BuyLocationView/Buy");
+			Layer tv = game.ViewManager.GetLayer("CastScreens");
+			Engine.Until(() => tv.GetView("FullSetCastView") != null, 30f);
+			Assert.True(tv.GetView("FullSetCastView").gameObject.activeInHierarchy);
+			Assert.NotNull(game.ViewManager.GetLayer("UIViews").GetView("FullSetView"));
+		}
+
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
 		static void Online(Func<bool> done, LoadBalancingClient phone = null)
 		{
