@@ -65,6 +65,17 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/RollDiceView/Roll"), 60f);
 		}
 
+		/// <summary>A local game cast from its lobby, at its first roll.</summary>
+		static GameController CastGame()
+		{
+			GameController game = Boot("tv1=Living Room TV");
+			Lobby();
+			Start.Tap("LobbyView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Play();
+			return game;
+		}
+
 		static bool DeviceBackground(GameController game) =>
 			game.ViewManager.GetLayer("UIScreens").GetView("DeviceBackgroundCastView").transform.Find("_backgroundImage").gameObject.activeSelf;
 
@@ -224,11 +235,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void ACastGameShowsOnTheTV()
 		{
-			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
-			Start.Tap("LobbyView/Cast");
-			Start.Tap("CastSelectionButton(Clone)/Select");
-			Play();
+			GameController game = CastGame();
 			string tv = "RemoteDisplayCamera/CastCanvas/CastScreens/GameplayCastView/";
 			Assert.Contains(tv + "Tokens/P1/EiffelToken(Clone)/Name  \"Eiffel Tower\"", Taps.List());
 			Assert.Contains(tv + "Tokens/P2/EasterToken(Clone)/AiBadge/Label  \"AI\"", Taps.List());
@@ -267,11 +274,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void TheTVShowsTheDrawnCard()
 		{
-			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
-			Start.Tap("LobbyView/Cast");
-			Start.Tap("CastSelectionButton(Clone)/Select");
-			Play();
+			GameController game = CastGame();
 			Layer tv = game.ViewManager.GetLayer("CastScreens");
 			UnityEngine.Random.seed = 3;
 			Start.Tap("RollDiceView/Roll");
@@ -285,11 +288,7 @@ namespace Dalvatia.Tests
 		/// <summary>Rolls at seed 15 in a cast game (4 + 2: London, for sale), answers with that button, and gives the views the TV showed until this player's next roll.</summary>
 		static System.Collections.Generic.HashSet<string> OnTheTVAfter(string answer)
 		{
-			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
-			Start.Tap("LobbyView/Cast");
-			Start.Tap("CastSelectionButton(Clone)/Select");
-			Play();
+			GameController game = CastGame();
 			var seen = new System.Collections.Generic.HashSet<string>();
 			Func<string, bool> watch = button =>
 			{
@@ -316,11 +315,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void TheTVShowsThePodium()
 		{
-			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
-			Start.Tap("LobbyView/Cast");
-			Start.Tap("CastSelectionButton(Clone)/Select");
-			Play();
+			GameController game = CastGame();
 			// A passport all but full: the buy at the end of this turn ends the game.
 			Game.inst.player.passports.AddRange(Enumerable.Range(13, 10));
 			UnityEngine.Random.seed = 15;
@@ -347,11 +342,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void TheTVShowsAFullSet()
 		{
-			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
-			Start.Tap("LobbyView/Cast");
-			Start.Tap("CastSelectionButton(Clone)/Select");
-			Play();
+			GameController game = CastGame();
 			// Two stamps of London's set (4 and 5): buying London completes it.
 			Game.inst.player.passports.AddRange(new[] { 4, 5 });
 			UnityEngine.Random.seed = 15;
@@ -362,6 +353,21 @@ namespace Dalvatia.Tests
 			Engine.Until(() => tv.GetView("FullSetCastView") != null, 30f);
 			Assert.True(tv.GetView("FullSetCastView").gameObject.activeInHierarchy);
 			Assert.NotNull(game.ViewManager.GetLayer("UIViews").GetView("FullSetView"));
+		}
+
+		[Fact]
+		public void TheTVShowsADisconnectedPlayer()
+		{
+			GameController game = CastGame();
+			// What the network says when another player's connection is gone for good.
+			Player ai = Game.inst.playerManager.Players.First(p => p.isAI);
+			game.NetworkManager.RaiseEvent(Teldelix.Dalvatia.Networking.NetworkEventType.Game, (int)Teldelix.Dalvatia.Defines.GameEvents.Game.CLIENT_LOST_CONNECTION, null, ai.id);
+			Engine.Frames(30);
+			Layer tv = game.ViewManager.GetLayer("CastModals");
+			Assert.True(tv.GetView("PlayerDisconnectedCastView").gameObject.activeInHierarchy);
+			Start.Tap("PlayerDisconnectedModal/Remove");
+			Assert.False(Start.Shows("PlayerDisconnectedModal"));
+			Assert.Null(tv.GetView("PlayerDisconnectedCastView"));
 		}
 
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
