@@ -19,7 +19,6 @@ using Teldelix.Dalvatia.UI.Modals;
 using ClientState = Teldelix.Dalvatia.Networking.ClientState;
 using PhotonState = ExitGames.Client.Photon.LoadBalancing.ClientState;
 using Host = Teldelix.Dalvatia.Defines.GameEvents.Host;
-using Lobby = Teldelix.Dalvatia.Defines.GameEvents.Lobby;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -77,11 +76,10 @@ namespace Dalvatia.Tests
 			Online(() => Time.unscaledTime >= end, devices);
 		}
 
-		/// <summary>Another phone in the room: a Photon client sending and keeping the game's events as the game's PhotonClient does.</summary>
+		/// <summary>Another phone in the room: a bare Photon client that sends host events as the game's PhotonClient does.</summary>
 		sealed class Phone : LoadBalancingClient
 		{
 			public readonly Guid Id = Guid.NewGuid();
-			public readonly List<NetworkEvent> Events = new List<NetworkEvent>();
 
 			public Phone(string room, bool create = false) : base(ConnectionProtocol.Udp)
 			{
@@ -95,24 +93,11 @@ namespace Dalvatia.Tests
 				Online(() => State == PhotonState.Joined, this);
 			}
 
-			public void Raise(NetworkEventType type, int id, IDictionary<string, object> data = null)
+			public void Raise(Host id, IDictionary<string, object> data = null)
 			{
-				var e = new NetworkEvent(data) { EventType = type, PlayerID = Id, EventID = id };
-				OpRaiseEvent(0, e.Serialize(), true, new RaiseEventOptions { Receivers = type == NetworkEventType.Host ? ReceiverGroup.MasterClient : ReceiverGroup.All });
+				var e = new NetworkEvent(data) { EventType = NetworkEventType.Host, PlayerID = Id, EventID = (int)id };
+				OpRaiseEvent(0, e.Serialize(), true, new RaiseEventOptions { Receivers = ReceiverGroup.MasterClient });
 				Service();
-			}
-
-			public bool Got(NetworkEventType type, int id) => Events.Exists(e => e.EventType == type && e.EventID == id);
-
-			public override void OnEvent(EventData photonEvent)
-			{
-				base.OnEvent(photonEvent);
-				if (photonEvent.Code == 0)
-				{
-					var e = new NetworkEvent();
-					e.Deserialize((IDictionary<string, object>)photonEvent[ParameterCode.CustomEventContent]);
-					Events.Add(e);
-				}
 			}
 		}
 
@@ -207,6 +192,9 @@ namespace Dalvatia.Tests
 				return false;
 			}
 		}
+
+		/// <summary>Whether the connection-lost modal shows its failure panel.</summary>
+		static bool Failed => UnityEngine.Object.FindObjectOfType<ConnectionLostModal>()?.transform.Find("_failedPanel").gameObject.activeSelf == true;
 
 		static bool Loading => GameController.Instance.LoadingTransitionManager.IsLoading;
 
@@ -306,20 +294,43 @@ namespace Dalvatia.Tests
 		}
 
 		[Fact]
-		public void HostingOnlineShowsTheRoomCodeThatAnotherPhoneJoinsWith()
+		public void TheRelayGoneTryingAgainFailsUntilQuit()
 		{
 			Start.Returning();
 			GameController game = Start.Boot();
 			Start.Tap("UpsellModal/Close");
 			Taps.Click("MainMenuView/Host");
 			Online(() => Start.Shows("LobbyView/Back") && !Loading);
-			string code = game.NetworkManager.RoomName;
-			Assert.True(game.NetworkManager.IsHost);
-			Assert.Matches("^[A-Z0-9]{4}$", code);
-			Assert.Contains("LobbyView/JoinCode/Code  \"" + code + "\"", Taps.List());
+			var phone = new Phone(game.NetworkManager.RoomName);
+			Online(() => Start.Shows("LobbyView/Players/Count  \"2\""), phone);
+			Start.Tap("Pieces/Eiffel/PlayerPieceSelector(Clone)/Token");
+			Taps.Click("Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			phone.Raise(Host.REQUEST_SELECT_TOKEN, new Dictionary<string, object> { { "TOKEN", 1 } });
+			Online(() => Can("LobbyView/Start"), phone);
+			Taps.Click("LobbyView/Start");
+			Online(() => game.ModeManager.CurrentMode?.GetType().Name == "GameMode", phone);
+			phone.Raise(Host.PLAYER_READY);
+			Online(() => Can("IntroductionView/Close"), phone);
 
-			var phone = new Phone(code);
-			Online(() => Start.Shows("LobbyView/Players/Count  \"2\"") && phone.Got(NetworkEventType.Lobby, (int)Lobby.PLAYER_JOINED), phone);
+			// The relay goes away with the room: connection lost; trying again once it is back finds no game, until quit.
+			int port = _relay.Port;
+			_relay.Stop();
+			Online(() => Can("ConnectionLostModal/TryAgain") && Failed);
+			Relay relay = Relay.Start(port);
+			relay.Log = false;
+			try
+			{
+				Taps.Click("ConnectionLostModal/TryAgain");
+				Online(() => game.NetworkManager.CurrentState == ClientState.JoinFailedNoGameExists);
+				Settle(1f);
+				Assert.True(Failed);
+				Taps.Click("ConnectionLostModal/Quit");
+				Online(() => Can("MainMenuView/Host") && !Loading);
+			}
+			finally
+			{
+				relay.Stop();
+			}
 		}
 
 		/// <summary>The other phone (another process) hosts, this one joins with the code its lobby shows; both take a token, the host starts.</summary>
@@ -427,9 +438,7 @@ namespace Dalvatia.Tests
 
 			// This phone loses its connection: it sees connection lost, and its first try fails while the line is down.
 			line.Down();
-			Online(() => Can("ConnectionLostModal/TryAgain"));
-			Settle(1f);
-			Assert.True(UnityEngine.Object.FindObjectOfType<ConnectionLostModal>().transform.Find("_failedPanel").gameObject.activeSelf);
+			Online(() => Can("ConnectionLostModal/TryAgain") && Failed);
 			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Easter Island head to come back...\"", other.Until("PlayerDisconnectedModal/Remove"));
 
 			// The line is back: trying again rejoins the room with the stored client id, and both modals close.

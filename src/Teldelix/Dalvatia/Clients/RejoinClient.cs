@@ -145,6 +145,7 @@ namespace Teldelix.Dalvatia.Clients
 							}
 						}
 							break;
+						case ClientState.JoinFailedNoGameExists:
 						case ClientState.Connected:
 						{
 							if (_sentJoinRoomRequest)
