@@ -16,18 +16,19 @@ using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Networking;
 using Teldelix.Dalvatia.UI.Modals;
-using ClientState = Teldelix.Dalvatia.Networking.ClientState;
-using PhotonState = ExitGames.Client.Photon.LoadBalancing.ClientState;
-using Host = Teldelix.Dalvatia.Defines.GameEvents.Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using ClientState = Teldelix.Dalvatia.Networking.ClientState;
+using Host = Teldelix.Dalvatia.Defines.GameEvents.Host;
+using PhotonState = ExitGames.Client.Photon.LoadBalancing.ClientState;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>J14 and J15: online play over the relay on loopback; other devices are raw Photon clients.</summary>
+	/// <summary>J14 and J15: online play over the relay on loopback; the other phones are bare Photon clients, or the start in another process.</summary>
 	public class OnlineTests : IDisposable
 	{
+		static readonly string RelayAddress = LoadBalancingClient.RelayAddress;
 		readonly Relay _relay = Relay.Start(0);
 		/// <summary>The second phone, whose frames run while this one waits.</summary>
 		static Device _other;
@@ -46,6 +47,7 @@ namespace Dalvatia.Tests
 			_other = null;
 			_otherHosts = false;
 			_relay.Stop();
+			LoadBalancingClient.RelayAddress = RelayAddress;
 			Input.multiTouchEnabled = true;
 		}
 
@@ -158,8 +160,6 @@ namespace Dalvatia.Tests
 				throw new Xunit.Sdk.XunitException("the other phone does not show " + text);
 			}
 
-			public string All { get { lock (_output) return _output.ToString(); } }
-
 			public void Dispose()
 			{
 				if (!_process.HasExited)
@@ -173,9 +173,6 @@ namespace Dalvatia.Tests
 			Taps.Click("JoinRoomView/Join");
 			Online(() => (Start.Shows("JoinFailedModal/Ok") || Start.Shows("LobbyView")) && !Loading, devices);
 		}
-
-		/// <summary>What a player taps in a turn: roll, and the plain answer to each question a space asks.</summary>
-		static readonly string[] Choices = { "RollDiceView/Roll", "BuyLocationView/Buy", "AirportChoiceView/Pass", "PayVisitorFeeView/Pay", "RollChoiceView/Move", "ShowCardView/OK", "AuctionBidView/Pass", "FlyConfirmView/No" };
 
 		static bool MyTurn => Game.inst.StateData.CurrentPlayersTurn == Game.inst.playerId;
 
@@ -450,6 +447,10 @@ namespace Dalvatia.Tests
 			Assert.DoesNotContain("PlayerDisconnectedModal", other.Do("list"));
 
 			// The host quits: this phone takes over hosting, sees it disconnected, removes it, and it plays on as an AI.
+			other.Do("click GameplayHud/Settings");
+			other.Do("click SettingsView/Quit");
+			other.Do("click GenericConfirmModal/Ok");
+			other.Until("MainMenuView/Host");
 			other.Dispose();
 			_other = null;
 			Online(() => Can("PlayerDisconnectedModal/Remove"));
