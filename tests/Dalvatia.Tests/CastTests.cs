@@ -370,6 +370,25 @@ namespace Dalvatia.Tests
 			Assert.Null(tv.GetView("PlayerDisconnectedCastView"));
 		}
 
+		[Fact]
+		public void CastingTimesOutInGame()
+		{
+			GameController game = Boot("tv1=Old TV=offline");
+			Lobby();
+			Play();
+			Start.Tap("GameplayHud/Settings");
+			Start.Tap("SettingsView/Cast");
+			Start.Tap("CastSelectionButton(Clone)/Select");
+			Assert.True(Game.inst.StateData.IsSomeoneCasting);
+			Start.Tap("SettingsView/Back");
+			EngineLoop.RunFor(10f);
+			Assert.False(game.CastManager.IsCasting);
+			Assert.False(Game.inst.playerManager.AreAnyPlayersCasting());
+			Assert.False(Game.inst.StateData.IsSomeoneCasting);
+			Assert.False(DeviceBackground(game));
+			Assert.True(Camera("GameplayCamera").enabled);
+		}
+
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
 		static void Online(Func<bool> done, LoadBalancingClient phone = null)
 		{

@@ -200,6 +200,7 @@ namespace Teldelix.Dalvatia
 
             _castManager.CastingStarted += OnCastingStarted;
             _castManager.CastingEnded += OnCastingEnded;
+            _castManager.CastingTimedOut += OnCastingEnded;
 
             ConnectionData = new PhotonConnectionData
             {
