@@ -153,5 +153,35 @@ namespace Dalvatia.Tests
 			Start.Tap("GameEndView/Menu");
 			Engine.Until(() => game.ModeManager.CurrentMode?.GetType().Name == "MenuMode" && Start.Shows("button  MainCamera/UICanvas/UIScreens/MainMenuView/Host"), 30f);
 		}
+	
+		[Fact]
+		public void AnAuctionRunsWithBidsAndPassesToItsEnd()
+		{
+			Game("Easter", "Sphinx");
+			Player me = Roll(15); // London again
+			Engine.Until(() => Button("UIScreens/BuyLocationView/Auction"), 30f);
+			Start.Tap("BuyLocationView/Auction");
+			Engine.Until(() => Button("UIScreens/AuctionBidView/Bid"), 30f);
+			Start.Tap("AuctionBidView/Bid");
+			Engine.Until(() => Button("UIScreens/AuctionBidView/Pass") || !Start.Shows("AuctionBidView"), 60f);
+			if (Start.Shows("AuctionBidView"))
+				Start.Tap("AuctionBidView/Pass");
+			Engine.Until(() => !Start.Shows("AuctionBidView") && Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Any(p => p.passports.Contains(3)), 60f);
+		}
+	
+		[Fact]
+		public void GoToJailThenPayToGetOut()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			me.PositionId = 25; // as if moved there on earlier turns
+			Roll(5); // 3 + 2: go to jail, space 30
+			Engine.Until(() => me.inJail, 60f);
+			// The AI plays its turn; then the jail choices are offered.
+			Engine.Until(() => Button("UIScreens/RollDiceView/Jail/Pay"), 120f);
+			Start.Tap("RollDiceView/Jail/Pay");
+			Engine.Until(() => !me.inJail, 30f);
+			Assert.Equal(1500 - GameDefines.Costs.JAIL_COST, me.money);
+		}
 	}
 }
