@@ -183,5 +183,22 @@ namespace Dalvatia.Tests
 			Engine.Until(() => !me.inJail, 30f);
 			Assert.Equal(1500 - GameDefines.Costs.JAIL_COST, me.money);
 		}
+	
+		[Fact]
+		public void TheSneakySwapperSwapsStampsWithAPlayerPickedFromThePassports()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			Player ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.First(p => p.isAI);
+			me.passports.Add(1);
+			ai.passports.Add(3); // as if bought on earlier turns
+			Roll(1); // 2 and the swapper
+			Engine.Until(() => Button("UIScreens/RollChoiceView/Swap"), 30f);
+			Start.Tap("RollChoiceView/Swap");
+			Engine.Until(() => Button("UIViews/PassportView/Slots/P2/PassportSpace(Clone)"), 30f);
+			Start.Tap("PassportView/Slots/P2/PassportSpace(Clone)");
+			Start.Tap("PassportView/Swap");
+			Engine.Until(() => me.passports.Contains(3) && ai.passports.Contains(1), 60f);
+		}
 	}
 }
