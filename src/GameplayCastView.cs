@@ -129,6 +129,12 @@ public class GameplayCastView : AnimatedView
         }
     }
 
+    // Hiding the view stops the flags' coroutines (a cast game hides it until its intro ends), so the turn is shown again.
+    private void OnEnable()
+    {
+        OnPlayerTurnChanged(Game.inst.StateData.CurrentPlayersTurn);
+    }
+
     protected override void OnViewDestroy()
     {
         base.OnViewDestroy();

@@ -239,6 +239,10 @@ namespace Dalvatia.Tests
 			string tv = "RemoteDisplayCamera/CastCanvas/CastScreens/GameplayCastView/";
 			Assert.Contains(tv + "Tokens/P1/EiffelToken(Clone)/Name  \"Eiffel Tower\"", Taps.List());
 			Assert.Contains(tv + "Tokens/P2/EasterToken(Clone)/AiBadge/Label  \"AI\"", Taps.List());
+			// Only the player whose turn it is has the flag (the others' go out in half a second).
+			EngineLoop.RunFor(1f);
+			Assert.Contains(tv + "Flags/P1  \"Your turn!\"", Taps.List());
+			Assert.DoesNotContain(tv + "Flags/P2", Taps.List());
 			Assert.True(DeviceBackground(game));
 			Assert.True(Camera("RemoteDisplayCamera").enabled);
 			Assert.False(Camera("GameplayCamera").enabled);
