@@ -419,7 +419,8 @@ namespace Dalvatia.Tests
 				Taps.Click("MainMenuView/Host");
 				Online(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
 				var phone = new LoadBalancingClient(ExitGames.Client.Photon.ConnectionProtocol.Udp);
-				phone.LocalPlayer.CustomProperties["_cid"] = Guid.NewGuid().ToString();
+				Guid id = Guid.NewGuid();
+				phone.LocalPlayer.CustomProperties["_cid"] = id.ToString();
 				phone.ConnectToRegionMaster("us");
 				Online(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby, phone);
 				phone.OpJoinRoom(game.NetworkManager.RoomName);
@@ -432,6 +433,16 @@ namespace Dalvatia.Tests
 				Taps.Click("LobbyView/Cast");
 				Taps.Click("CastSettingsView/Stop");
 				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], false), phone);
+
+				// The other phone casts from its lobby: its request goes to the host, whose room tells everyone.
+				var request = new Teldelix.Dalvatia.Networking.NetworkEvent(new System.Collections.Generic.Dictionary<string, object> { { "CAST_ACTION", (int)Teldelix.Dalvatia.Defines.CastingAction.RequestToCast } })
+				{
+					EventType = Teldelix.Dalvatia.Networking.NetworkEventType.Host, PlayerID = id, EventID = (int)Teldelix.Dalvatia.Defines.GameEvents.Host.CAST_REQUESTED
+				};
+				phone.OpRaiseEvent(0, request.Serialize(), true, new RaiseEventOptions { Receivers = ReceiverGroup.MasterClient });
+				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], true), phone);
+				Assert.True(Game.inst.playerManager[id].isCasting);
+				Assert.True(Game.inst.StateData.IsSomeoneCasting);
 			}
 			finally
 			{
