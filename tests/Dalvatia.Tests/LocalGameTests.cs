@@ -200,5 +200,33 @@ namespace Dalvatia.Tests
 			Start.Tap("PassportView/Swap");
 			Engine.Until(() => me.passports.Contains(3) && ai.passports.Contains(1), 60f);
 		}
+	
+		[Fact]
+		public void AVisitorPaysTheFullSetFeeToTheOwner()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			Player ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.First(p => p.isAI);
+			ai.passports.AddRange(new[] { 3, 4, 5 }); // the whole of London's set, as if bought earlier
+			Roll(15); // London
+			Engine.Until(() => Button("UIScreens/PayVisitorFeeView/Pay"), 30f);
+			Start.Tap("PayVisitorFeeView/Pay");
+			Engine.Until(() => me.money < 1500, 30f);
+			Assert.Equal(1500 - 60, me.money);
+			Assert.Equal(1500 + 60, ai.money);
+		}
+	
+		[Fact]
+		public void BuyingTheLastOfASetShowsTheFullSetAndGivesAFirstClassStamp()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			me.passports.AddRange(new[] { 3, 4 }); // two of the set, as if bought earlier
+			Roll(17); // 4 + 5: space 9, the set's last location
+			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
+			Start.Tap("BuyLocationView/Buy");
+			Engine.Until(() => Start.Shows("UIViews/FullSetView"), 60f);
+			Engine.Until(() => me.passports.Contains(5) && me.passports.Contains(100), 60f);
+		}
 	}
 }
