@@ -458,7 +458,18 @@ namespace Dalvatia.Tests
 			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Eiffel Tower to come back...\"", Taps.List());
 			Taps.Click("PlayerDisconnectedModal/Remove");
 			Online(() => Can("RollDiceView/Roll") && !Start.Shows("PlayerDisconnectedModal"));
-			Assert.True(Game.inst.playerManager.Players.Single(p => p.id != me).isAI);
+			Player ai = Game.inst.playerManager.Players.Single(p => p.id != me);
+			Assert.True(ai.isAI);
+
+			// A turn each: this phone's 5 to the airport, no flight; the AI's 10, just visiting; this phone's turn again.
+			UnityEngine.Random.seed = Dice(5);
+			Start.Tap("RollDiceView/Roll");
+			Online(() => Can("AirportChoiceView/Pass"));
+			Taps.Click("AirportChoiceView/Pass");
+			Online(() => !MyTurn);
+			UnityEngine.Random.seed = Dice(10);
+			Online(() => MyTurn && Can("RollDiceView/Roll"));
+			Assert.Equal(new[] { 5, 10 }, new[] { Game.inst.player.PositionId, ai.PositionId });
 		}
 	}
 }

@@ -111,6 +111,7 @@ namespace Teldelix.Dalvatia.Clients
 				case GameEvents.Game.PLAYER_JOINED:
 				case GameEvents.Game.CARD_PLAYED:
 				case GameEvents.Game.PLAYER_REJOIN:
+				case GameEvents.Game.CLIENT_KICKED:
 					Print ("Doing Nothing for event: " + (GameEvents.Game)e.EventID);
 					break;	
 				// Card piles are loaded only after the intro camera animation ends; the handler is
