@@ -228,5 +228,32 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Start.Shows("UIViews/FullSetView"), 60f);
 			Engine.Until(() => me.passports.Contains(5) && me.passports.Contains(100), 60f);
 		}
+	
+		/// <summary>A turn as typed to the start: every choice a turn may offer, in order; a line whose control is not up just prints an error.</summary>
+		static readonly string[] TypedTurn =
+		{
+			"click RollDiceView/Roll", "click RollDiceView/Jail/Pay", "wait 8", "click RollChoiceView/Move", "wait 6", "click BuyLocationView/Buy",
+			"click PayVisitorFeeView/Pay", "click ShowCardView/OK", "click AirportChoiceView/Pass", "click AuctionBidView/Pass",
+			"click PassportView/Slots/P2/PassportSpace(Clone)", "click PassportView/Slots/P3/PassportSpace(Clone)", "click PassportView/Swap", "wait 10",
+		};
+
+		[Fact]
+		public void ATypedSessionPlaysAGameWithTwoAiPlayersToThePodiumAndBackToTheMenu()
+		{
+			GameController game = Lobby("Easter", "Sphinx");
+			Random.seed = 7;
+			Start.Tap("LobbyView/Start");
+			EngineLoop.RunFor(5f);
+			Taps.Run("click IntroductionView/Close");
+			for (int turn = 0; turn < 150 && !Button("UIScreens/GameEndView/Menu"); turn++)
+				foreach (string line in TypedTurn)
+				{
+					Taps.Run(line);
+					EngineLoop.RunFor(1f);
+				}
+			Assert.True(Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Count(p => p.isWinner) == 1, Taps.List());
+			Start.Tap("GameEndView/Menu");
+			Engine.Until(() => game.ModeManager.CurrentMode?.GetType().Name == "MenuMode" && Start.Shows("MainMenuView/Host"), 30f);
+		}
 	}
 }
