@@ -108,6 +108,7 @@ namespace Dalvatia.Tests
 		{
 			readonly Process _process;
 			readonly StringBuilder _output = new StringBuilder();
+			readonly string _data = Path.Combine(Path.GetTempPath(), "dalvatia-device-" + Guid.NewGuid());
 			int _marks;
 
 			public Device(int port)
@@ -119,7 +120,7 @@ namespace Dalvatia.Tests
 					UseShellExecute = false
 				};
 				start.Environment["DALVATIA_RELAY"] = "127.0.0.1:" + port;
-				start.Environment["DALVATIA_DATA_PATH"] = Path.Combine(Path.GetTempPath(), "dalvatia-device-" + Guid.NewGuid());
+				start.Environment["DALVATIA_DATA_PATH"] = _data;
 				_process = Process.Start(start);
 				_process.OutputDataReceived += (sender, e) => { lock (_output) _output.AppendLine(e.Data); };
 				_process.BeginOutputReadLine();
@@ -164,6 +165,9 @@ namespace Dalvatia.Tests
 			{
 				if (!_process.HasExited)
 					_process.Kill();
+				_process.WaitForExit();
+				if (Directory.Exists(_data))
+					Directory.Delete(_data, true);
 			}
 		}
 
