@@ -48,6 +48,8 @@ namespace DalvatiaPlayer
 				}
 			}
 			EngineLoop.Quit();
+			// The player ends the process, with whatever threads the game still runs.
+			Environment.Exit(0);
 		}
 
 		static void Print(string text)
