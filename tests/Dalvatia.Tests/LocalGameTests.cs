@@ -229,6 +229,26 @@ namespace Dalvatia.Tests
 			Engine.Until(() => me.passports.Contains(5) && me.passports.Contains(100), 60f);
 		}
 	
+		[Fact]
+		public void ACardPlayedFromTheCardsScreenOpensAReactionWindowThenMoves()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			me.cards.Clear();
+			me.cards.Add(106); // move up to 5 spaces, as if dealt
+			me.playableCards.Add(106);
+			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
+			Start.Tap("IntroductionView/Close");
+			Start.Tap("GameplayView/Cards");
+			Engine.Until(() => Button("UIViews/CardsView/_cardsContainer/CardsViewCard(Clone)/Select"), 20f);
+			Start.Tap("CardsView/_cardsContainer/CardsViewCard(Clone)/Select");
+			Engine.Until(() => Button("UIViews/BoardMapView/Map/Space3"), 20f);
+			Start.Tap("BoardMapView/Map/Space3");
+			// The other players get a timed window to answer the card before it moves the player.
+			Engine.Until(() => Start.Shows("UIScreens/TimerView"), 20f);
+			Engine.Until(() => me.PositionId == 3, 60f);
+		}
+
 		/// <summary>A turn as typed to the start: every choice a turn may offer, in order; a line whose control is not up just prints an error.</summary>
 		static readonly string[] TypedTurn =
 		{
