@@ -117,6 +117,11 @@ namespace Teldelix.Dalvatia.Clients
           _network.RaiseEvent(NetworkEventType.Lobby, (int)Teldelix.Dalvatia.Defines.GameEvents.Lobby.TOKENS_UPDATED, new Dictionary<string, object> { { StateDataKeys.PLAYERS_KEY, Game.inst.playerManager.Serialize() } }, e.PlayerID);
           break;
 
+        // A phone that loads the game faster than the host is ready before the game host listens.
+        case Teldelix.Dalvatia.Defines.GameEvents.Host.PLAYER_READY:
+          Game.inst.playerManager[e.PlayerID].isReady = true;
+          break;
+
         case Teldelix.Dalvatia.Defines.GameEvents.Host.REQUEST_START_GAME:
 
           // Not local, need to double check he's not alone
