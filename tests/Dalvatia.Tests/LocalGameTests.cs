@@ -249,6 +249,87 @@ namespace Dalvatia.Tests
 			Engine.Until(() => me.PositionId == 3, 60f);
 		}
 
+		/// <summary>Goes to jail from space 25 (3 + 2) and runs until the AI has played and the jail choices are up.</summary>
+		static Player InJail()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			me.PositionId = 25; // as if moved there on earlier turns
+			Roll(5);
+			Engine.Until(() => me.inJail, 60f);
+			Engine.Until(() => Button("UIScreens/RollDiceView/Jail/Roll"), 120f);
+			return me;
+		}
+
+		[Fact]
+		public void InJailRollingDoublesGetsOut()
+		{
+			Player me = InJail();
+			Random.seed = 9; // 3 + 3
+			Start.Tap("RollDiceView/Jail/Roll");
+			Engine.Until(() => !me.inJail && me.PositionId == 16, 60f);
+			Assert.Equal(1500, me.money);
+		}
+
+		[Fact]
+		public void InJailAGetOutOfJailCardFromTheCardsScreenGetsOut()
+		{
+			Player me = InJail();
+			me.cards.Add(102); // get out of jail free, as if dealt
+			me.playableCards.Add(102);
+			Start.Tap("GameplayView/Cards");
+			Engine.Until(() => Button("UIViews/CardsView/_cardsContainer/CardsViewCard(Clone)/Select"), 20f);
+			Start.Tap("CardsView/_cardsContainer/CardsViewCard(Clone)/Select");
+			Engine.Until(() => !me.inJail && !me.cards.Contains(102), 60f);
+			Assert.Equal(1500, me.money);
+		}
+
+		[Fact]
+		public void AnAiPlaysAStopCardAgainstTheHumansCard()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			Player ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.First(p => p.isAI);
+			ai.passports.Add(3);
+			ai.money = 150; // the 200 the card asks would be more than it has: the AI stops it (AiLogic.GetMoneyEffectiveness)
+			ai.cards.Add(100); // a stop card, as if dealt
+			me.cards.Clear();
+			me.cards.Add(101); // the player with the most passports pays you 200
+			me.playableCards.Add(101);
+			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
+			Start.Tap("IntroductionView/Close");
+			Start.Tap("GameplayView/Cards");
+			Engine.Until(() => Button("UIViews/CardsView/_cardsContainer/CardsViewCard(Clone)/Select"), 20f);
+			Start.Tap("CardsView/_cardsContainer/CardsViewCard(Clone)/Select");
+			Engine.Until(() => Start.Shows("UIScreens/TimerView"), 20f);
+			Engine.Until(() => !ai.cards.Contains(100), 60f);
+			EngineLoop.RunFor(5f);
+			Assert.Equal(150, ai.money);
+			Assert.Equal(1500, me.money);
+		}
+
+		[Fact]
+		public void PinchingTheBoardMapZoomsIt()
+		{
+			Game("Easter");
+			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
+			Start.Tap("IntroductionView/Close");
+			Start.Tap("GameplayView/Board");
+			Engine.Until(() => Button("UIViews/BoardMapView/Close"), 20f);
+			Transform map = Taps.Find<Button>("BoardMapView/Close").transform.parent.Find("Map");
+			Touch Finger(int id, float x, TouchPhase phase) => new Touch { fingerId = id, position = new Vector2(x, 0), phase = phase };
+			Input.SetTouches(Finger(0, 100, TouchPhase.Began), Finger(1, 300, TouchPhase.Began));
+			Engine.Frames();
+			Input.SetTouches(Finger(0, 50, TouchPhase.Moved), Finger(1, 350, TouchPhase.Moved));
+			Engine.Frames(); // the processor's first moved frame still reads as the start
+			Input.SetTouches(Finger(0, 0, TouchPhase.Moved), Finger(1, 400, TouchPhase.Moved));
+			Engine.Frames();
+			Input.SetTouches(Finger(0, 0, TouchPhase.Ended), Finger(1, 400, TouchPhase.Ended));
+			Engine.Frames();
+			Input.SetTouches();
+			Assert.True(map.localScale.x > 1f, map.localScale.ToString());
+		}
+
 		/// <summary>A turn as typed to the start: every choice a turn may offer, in order; a line whose control is not up just prints an error.</summary>
 		static readonly string[] TypedTurn =
 		{
