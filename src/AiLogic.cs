@@ -399,7 +399,7 @@ public class AiLogic {
         // Money equal to the amount falls through to -1.0, the same as being unable to pay.
         if (pRef.money > amount)
         {
-            float percent = amount / pRef.money;
+            float percent = (float)amount / pRef.money;
 
             // A charge above a quarter of the player's money scores -0.5. Smaller charges score 0.
             if (percent > 0.25f)
