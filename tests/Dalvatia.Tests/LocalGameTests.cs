@@ -272,6 +272,23 @@ namespace Dalvatia.Tests
 		}
 
 		[Fact]
+		public void InJailThreeFailedRollsForceThePlayerOutForAFee()
+		{
+			Player me = InJail();
+			for (int i = 0; i < 3; i++)
+			{
+				Engine.Until(() => Button("UIScreens/RollDiceView/Jail/Roll"), 120f);
+				Random.seed = 5; // 3 + 2
+				Start.Tap("RollDiceView/Jail/Roll");
+				Engine.Until(() => !Button("UIScreens/RollDiceView/Jail/Roll"), 20f);
+				Assert.Equal(i < 2, me.inJail);
+			}
+			// The third failed try pays the jail fee and moves by the roll.
+			Engine.Until(() => me.money < 1500, 60f);
+			Assert.False(me.inJail);
+		}
+
+		[Fact]
 		public void InJailAGetOutOfJailCardFromTheCardsScreenGetsOut()
 		{
 			Player me = InJail();
