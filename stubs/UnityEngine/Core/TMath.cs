@@ -1,45 +1,11 @@
-// Stand-in helper for the Unity engine's transform maths (quaternions and Unity's Z-X-Y Euler order).
+// Stand-in helper for the Unity engine's transform maths: the inverse rotation and a look rotation (the rest is Quaternion's).
 using System;
 
 namespace UnityEngine
 {
 	static class TMath
 	{
-		const float Deg = (float)(180.0 / Math.PI), Rad = (float)(Math.PI / 180.0);
-
-		internal static Quaternion Mul(Quaternion a, Quaternion b) => new Quaternion(
-			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-
 		internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-
-		internal static Vector3 Rotate(Quaternion q, Vector3 v)
-		{
-			Quaternion r = Mul(Mul(q, new Quaternion(v.x, v.y, v.z, 0f)), Inverse(q));
-			return new Vector3(r.x, r.y, r.z);
-		}
-
-		internal static Quaternion Euler(Vector3 e)
-		{
-			Quaternion Axis(float a, float x, float y, float z)
-			{
-				float h = a * Rad / 2f, s = (float)Math.Sin(h);
-				return new Quaternion(x * s, y * s, z * s, (float)Math.Cos(h));
-			}
-			return Mul(Mul(Axis(e.y, 0, 1, 0), Axis(e.x, 1, 0, 0)), Axis(e.z, 0, 0, 1));
-		}
-
-		internal static Vector3 ToEuler(Quaternion q)
-		{
-			float sx = 2f * (q.w * q.x - q.y * q.z);
-			float x = (float)Math.Asin(Math.Max(-1f, Math.Min(1f, sx)));
-			float y = (float)Math.Atan2(2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y));
-			float z = (float)Math.Atan2(2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z));
-			return new Vector3(Wrap(x * Deg), Wrap(y * Deg), Wrap(z * Deg));
-		}
-		static float Wrap(float a) => a < 0f ? a + 360f : a >= 360f ? a - 360f : a;
 
 		internal static Quaternion LookRotation(Vector3 f, Vector3 up)
 		{

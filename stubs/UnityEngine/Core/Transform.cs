@@ -19,7 +19,7 @@ namespace UnityEngine
 		public Vector3 localPosition { get => lpos; set => lpos = value; }
 		public Quaternion localRotation { get => lrot; set => lrot = value; }
 		public Vector3 localScale { get => lscale; set => lscale = value; }
-		public Vector3 localEulerAngles { get => TMath.ToEuler(lrot); set => lrot = TMath.Euler(value); }
+		public Vector3 localEulerAngles { get => lrot.eulerAngles; set => lrot = Quaternion.Euler(value); }
 		public Vector3 position
 		{
 			get => parentTr == null ? lpos : parentTr.TransformPoint(lpos);
@@ -27,13 +27,13 @@ namespace UnityEngine
 		}
 		public Quaternion rotation
 		{
-			get => parentTr == null ? lrot : TMath.Mul(parentTr.rotation, lrot);
-			set => lrot = parentTr == null ? value : TMath.Mul(TMath.Inverse(parentTr.rotation), value);
+			get => parentTr == null ? lrot : parentTr.rotation * lrot;
+			set => lrot = parentTr == null ? value : TMath.Inverse(parentTr.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => TMath.ToEuler(rotation); set => rotation = TMath.Euler(value); }
-		public Vector3 forward { get => TMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); set => rotation = TMath.LookRotation(value, new Vector3(0f, 1f, 0f)); }
-		public Vector3 up => TMath.Rotate(rotation, new Vector3(0f, 1f, 0f));
-		public Vector3 right => TMath.Rotate(rotation, new Vector3(1f, 0f, 0f));
+		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 forward { get => rotation * new Vector3(0f, 0f, 1f); set => rotation = TMath.LookRotation(value, new Vector3(0f, 1f, 0f)); }
+		public Vector3 up => rotation * new Vector3(0f, 1f, 0f);
+		public Vector3 right => rotation * new Vector3(1f, 0f, 0f);
 
 		public Transform parent { get => parentTr; set => SetParent(value, true); }
 		public Transform root => parentTr == null ? this : parentTr.root;
@@ -82,14 +82,14 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 s = new Vector3(p.x * lscale.x, p.y * lscale.y, p.z * lscale.z);
-			Vector3 r = TMath.Rotate(lrot, s);
+			Vector3 r = lrot * s;
 			Vector3 local = new Vector3(r.x + lpos.x, r.y + lpos.y, r.z + lpos.z);
 			return parentTr == null ? local : parentTr.TransformPoint(local);
 		}
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 local = parentTr == null ? p : parentTr.InverseTransformPoint(p);
-			Vector3 r = TMath.Rotate(TMath.Inverse(lrot), new Vector3(local.x - lpos.x, local.y - lpos.y, local.z - lpos.z));
+			Vector3 r = TMath.Inverse(lrot) * new Vector3(local.x - lpos.x, local.y - lpos.y, local.z - lpos.z);
 			return new Vector3(Div(r.x, lscale.x), Div(r.y, lscale.y), Div(r.z, lscale.z));
 		}
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
@@ -102,11 +102,11 @@ namespace UnityEngine
 			Vector3 p = position;
 			rotation = TMath.LookRotation(new Vector3(worldPosition.x - p.x, worldPosition.y - p.y, worldPosition.z - p.z), worldUp);
 		}
-		public void Rotate(Vector3 eulers) => lrot = TMath.Mul(lrot, TMath.Euler(eulers));
+		public void Rotate(Vector3 eulers) => lrot = lrot * Quaternion.Euler(eulers);
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 		public void Translate(Vector3 translation)
 		{
-			Vector3 d = TMath.Rotate(rotation, translation), p = position;
+			Vector3 d = rotation * translation, p = position;
 			position = new Vector3(p.x + d.x, p.y + d.y, p.z + d.z);
 		}
 		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
