@@ -218,7 +218,7 @@ namespace Teldelix.Dalvatia
         }
 
         /// <summary>
-        /// Only JoinRoom is handled. The room's properties are deserialised into the shared game
+        /// Only RoomPropertiesChanged is handled. The room's properties are deserialised into the shared game
         /// state, so a joining player adopts the room's state.
         /// </summary>
         private static void OnSystemEvent(NetworkEvent evt)

@@ -9,8 +9,6 @@ public class LocalyticsAnalytics
 	{
 		public string Name;
 		public string[] Attributes;
-		public string[] Dimensions;
-		public long CustomerValueIncrease;
 	}
 
 	static LocalyticsAnalytics _instance;
@@ -38,7 +36,7 @@ public class LocalyticsAnalytics
 
 	public void TagEvent(string eventName, string[] attributes, string[] dimensions, long customerValueIncrease)
 	{
-		Events.Add(new TaggedEvent { Name = eventName, Attributes = attributes, Dimensions = dimensions, CustomerValueIncrease = customerValueIncrease });
+		Events.Add(new TaggedEvent { Name = eventName, Attributes = attributes });
 		Debug.Log("Localytics: event " + eventName
 			+ (attributes != null && attributes.Length > 0 ? " [" + string.Join(", ", attributes) + "]" : string.Empty)
 			+ (dimensions != null && dimensions.Length > 0 ? " dimensions [" + string.Join(", ", dimensions) + "]" : string.Empty)

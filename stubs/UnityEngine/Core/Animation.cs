@@ -32,7 +32,6 @@ namespace UnityEngine
 	{
 		internal string name;
 		public float length { get; internal set; }
-		public float normalizedTime { get; internal set; }
 		public bool IsName(string stateName) => stateName == name || stateName == "Base Layer." + name;
 	}
 
@@ -64,16 +63,13 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
 		public void SetBool(int id, bool value) => parameters[id] = value;
-		public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-		public void SetInteger(int id, int value) => parameters[id] = value;
 		public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
 		public void SetFloat(int id, float value) => parameters[id] = value;
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo
 		{
 			name = current?.name,
-			length = current?.length ?? 0f,
-			normalizedTime = current == null ? 0f : current.length > 0f ? stateTime / current.length : 1f
+			length = current?.length ?? 0f
 		};
 
 		void Enter(RuntimeAnimatorController.State state)

@@ -49,7 +49,6 @@ namespace UnityEngine
 		public Camera worldCamera { get; set; }
 		public bool pixelPerfect { get; set; }
 		public float planeDistance { get; set; } = 100f;
-		public int sortingOrder { get; set; }
 		public float scaleFactor { get; set; } = 1f;
 	}
 

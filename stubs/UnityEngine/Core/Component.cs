@@ -45,9 +45,6 @@ namespace UnityEngine
 					yield return g;
 		}
 
-		public void SendMessage(string methodName) => go.SendMessage(methodName, null);
-		public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-
 		internal void DestroyNow()
 		{
 			if (destroyed || this is Transform)
@@ -83,7 +80,6 @@ namespace UnityEngine
 				}
 			}
 		}
-		public bool isActiveAndEnabled => isEnabled && go != null && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -107,11 +103,5 @@ namespace UnityEngine
 		public void StopAllCoroutines() => Coroutines.StopAll(this);
 
 		public void Invoke(string methodName, float time) => EngineLoop.invokes.Add(new EngineLoop.Invocation { target = this, method = methodName, at = Time.time + time });
-		public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.target == this);
-		public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-		public bool IsInvoking() => EngineLoop.invokes.Any(i => i.target == this);
-		public bool IsInvoking(string methodName) => EngineLoop.invokes.Any(i => i.target == this && i.method == methodName);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
 		float done;
 		public bool isDone { get => done >= 1f; internal set => done = value ? 1f : 0f; }
 		public float progress { get => done; internal set => done = value; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction

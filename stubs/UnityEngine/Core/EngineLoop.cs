@@ -79,7 +79,6 @@ namespace UnityEngine
 
 		/// <summary>Sends OnApplicationPause(paused) to the active scripts, as the device does when the app goes to the background.</summary>
 		public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
-		public static void Focus(bool focused) => Broadcast("OnApplicationFocus", focused);
 		public static void Quit() => Broadcast("OnApplicationQuit");
 
 		/// <summary>

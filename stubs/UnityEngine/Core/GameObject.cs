@@ -36,7 +36,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !destroyed && active && (tr.parent == null ? !template : tr.parent.gameObject.activeInHierarchy);
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{

@@ -48,24 +48,6 @@ namespace UnityEngine
 			return other;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			path = (path ?? "").Replace('\\', '/').Trim('/');
-			var found = new List<Object>();
-			if (Locate(path) != null)
-				found.Add(Load(path, systemTypeInstance));
-			string dir = Path.Combine(RootPath, path);
-			if (Directory.Exists(dir))
-				foreach (string file in Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
-				{
-					string rel = file.Substring(RootPath.Length).Replace('\\', '/').Trim('/');
-					found.Add(Load(rel.Substring(0, rel.Length - 5), systemTypeInstance));
-				}
-			return found.Where(o => o != null).ToArray();
-		}
-
 		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 		public static ResourceRequest LoadAsync(string path, Type type)

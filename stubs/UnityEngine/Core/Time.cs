@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime => FrameLength;
 		public static float time => (float)scaled;
 		public static float unscaledTime => (float)unscaled;
-		public static float realtimeSinceStartup => (float)unscaled;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount => frames;

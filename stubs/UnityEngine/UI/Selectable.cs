@@ -47,20 +47,15 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged = new SliderEvent();
 		public float minValue = 0f;
 		public float maxValue = 1f;
-		public bool wholeNumbers;
 		[SerializeField] private float _value;
 
-		// Kept within minValue..maxValue (rounded when wholeNumbers); a change tells the listeners.
+		// Kept within minValue..maxValue; a change tells the listeners.
 		public float value
 		{
 			get { return _value; }
 			set
 			{
 				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (wholeNumbers)
-				{
-					v = Mathf.Round(v);
-				}
 				if (_value != v)
 				{
 					_value = v;

@@ -133,7 +133,7 @@ namespace Teldelix.Dalvatia.Commands {
 
         private void MoveToken() {
             AiClient.Print("Moving Token");
-            // A normal move is also sent as a CHEAPER_STAMPS_CARD event, with CHOICE 0 meaning "do
+            // A normal move is also sent as a ROLL_DICE_CHOICE event, with CHOICE 0 meaning "do
             // not swap".
             _client.network.RaiseEvent( NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object>() { 
                                     		{ "CHOICE", 0 } 
@@ -444,7 +444,7 @@ namespace Teldelix.Dalvatia.Commands {
         #endregion
 
         private void OnVisitorFeePaid(string data) {
-            // END_TURN is raised for the owner's id, not the visitor's.
+            // PLAYER_TURN_END is raised for the owner's id, not the visitor's.
             _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END, _owner.id);
         }
     }

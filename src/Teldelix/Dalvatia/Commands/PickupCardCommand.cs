@@ -59,7 +59,7 @@ namespace Teldelix.Dalvatia.Commands
 			}
 
 			// A card id of -1 means there is no card to show. The landing player's client reports
-			// SPACE_LANDED directly, so the turn keeps moving.
+			// PLAYER_TURN_END directly, so the turn keeps moving.
 			if (_cardId == -1)
 			{
 				if (gameClient.network.IsThisMe(_gameData.Player.id))

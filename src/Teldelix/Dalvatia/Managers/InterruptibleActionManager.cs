@@ -389,7 +389,7 @@ namespace Teldelix.Dalvatia.Managers
 								_actions[i].cardActionType == Card.eActionType.M_StopActionAgainstYouToronto)
 							{
 								// x = 0 is the stop card and x = 1 is the action it cancels.
-								for (int x = 0; x < 2 && i - x >= 0; ++x)
+								for (int x = 0; x < 2; ++x)
 								{
 									Player curPlayer = Game.inst.playerManager[_actions[i - x].sourcePlayerId];
 									if (curPlayer != null)

@@ -1,5 +1,4 @@
 using System;
-using Teldelix.Combustion.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,7 +27,6 @@ namespace Teldelix.Dalvatia.UI.Views
 		private void OnClicked()
 		{
 			_button.interactable = false;
-			SingletonMonoBehaviour<GameController>.Instance.AudioManager.Play(GameDefines.Audio.GameplaySfx.RollDice_Click, GameDefines.Audio.Channels.SfxChannel, false);
 			LeanTween.scale(gameObject, Vector3.zero, _animateOutTime).setEase(LeanTweenType.easeInBack).setOnComplete(OnAnimatedOut);
 		}
 
