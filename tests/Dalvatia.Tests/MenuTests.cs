@@ -1,5 +1,7 @@
 using System;
 using DalvatiaPlayer;
+using ExitGames.Client.Photon.LoadBalancing;
+using PhotonRelay;
 using Teldelix.Combustion.Localization;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.UI.Views;
@@ -17,6 +19,40 @@ namespace Dalvatia.Tests
 		public void Dispose() => Input.multiTouchEnabled = true;
 
 		static string Pref(string key) => PlayerPrefs.GetInt(key, -1).ToString();
+
+		/// <summary>Runs the test with the Photon stand-in on an in-process relay, or, when up is false, on a port nothing listens on.</summary>
+		static void Relayed(bool up, Action test)
+		{
+			Relay relay = Relay.Start(0);
+			relay.Log = false;
+			string was = LoadBalancingClient.RelayAddress;
+			LoadBalancingClient.RelayAddress = "127.0.0.1:" + relay.Port;
+			if (!up)
+				relay.Stop();
+			try
+			{
+				test();
+			}
+			finally
+			{
+				LoadBalancingClient.RelayAddress = was;
+				relay.Stop();
+			}
+		}
+
+		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
+		static void Online(Func<bool> done)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
+				EngineLoop.Frame();
+				System.Threading.Thread.Sleep(2);
+			}
+		}
+
+		static bool MenuButtons => Start.Shows("button  MainCamera/UICanvas/UIScreens/MainMenuView/Host");
 
 		[Fact]
 		public void BootReachesTheMainMenu()
@@ -128,6 +164,32 @@ namespace Dalvatia.Tests
 			Start.Tap("MainMenuView/Host");
 			Assert.False(Start.Shows("UIModals/UpsellModal"));
 		}
+
+		[Fact]
+		public void BackFromAnOnlineLobbyReachesTheMainMenu() => Relayed(true, () =>
+		{
+			Start.Returning();
+			GameController game = Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Taps.Click("MainMenuView/Host");
+			Online(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
+			Assert.False(game.NetworkManager.IsLocal);
+			Start.Tap("LobbyView/Back");
+			Start.Tap("UpsellModal/Close");
+			Assert.True(MenuButtons);
+		});
+
+		[Fact]
+		public void JoinWithoutTheRelayEndsOnTheMenu() => Relayed(false, () =>
+		{
+			Start.Returning();
+			GameController game = Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Taps.Click("MainMenuView/Join");
+			Online(() => !game.LoadingTransitionManager.IsLoading);
+			EngineLoop.RunFor(20f);
+			Assert.True(MenuButtons);
+		});
 
 		[Theory]
 		[InlineData("Okay", "0", "market://details?id=com.example.boardgame")]

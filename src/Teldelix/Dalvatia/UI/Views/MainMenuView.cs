@@ -188,9 +188,11 @@ namespace Teldelix.Dalvatia.UI.Views
 						
 						OnEnableInput(true);
 
-						// On disconnect the view falls back to a local client, connects it and
-						// creates a room straight away.
+						// A Host press that cannot reach the network falls back to a local client,
+						// connects it and creates a room straight away; any other disconnect (a Join
+						// press, or the Back that led here) leaves the menu as it is.
 						if (_loadingTransitionManager.IsLoading) { _loadingTransitionManager.HideLoading(false); }
+						if (_result != MainMenuResult.HOST) { break; }
 						
 						_netManager.SwitchClientType(Networking.NetworkFactory.ConnectionType.LOCAL);
 						_netManager.Connect(_gameController.ConnectionData);
