@@ -155,10 +155,13 @@ namespace Dalvatia.Tests
 		}
 	
 		[Fact]
-		public void AnAuctionRunsWithBidsAndPassesToItsEnd()
+		public void AnAuctionRunsWithBidsAndPassesToItsEndAndNamesItsWinner()
 		{
 			Game("Easter", "Sphinx");
-			Player me = Roll(15); // London again
+			Player[] ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Where(p => p.isAI).ToArray();
+			ai[0].money = 10;
+			ai[1].money = 90; // both short of London's price: an AI that can't beat the top bid passes
+			Roll(15); // London again
 			Engine.Until(() => Button("UIScreens/BuyLocationView/Auction"), 30f);
 			Start.Tap("BuyLocationView/Auction");
 			Engine.Until(() => Button("UIScreens/AuctionBidView/Bid"), 30f);
@@ -166,7 +169,8 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Button("UIScreens/AuctionBidView/Pass") || !Start.Shows("AuctionBidView"), 60f);
 			if (Start.Shows("AuctionBidView"))
 				Start.Tap("AuctionBidView/Pass");
-			Engine.Until(() => !Start.Shows("AuctionBidView") && Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Any(p => p.passports.Contains(3)), 60f);
+			Engine.Until(() => !Start.Shows("AuctionBidView") && ai[1].passports.Contains(3), 60f);
+			Assert.Contains("GameplayHud/Message  \"Sphinx won the auction\"", Taps.List());
 		}
 	
 		[Fact]

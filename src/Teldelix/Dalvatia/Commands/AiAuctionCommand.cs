@@ -268,7 +268,7 @@ namespace Teldelix.Dalvatia.Commands
 			
 			float percentage = 0.0f; 
 			
-			// Below 0.05 the percentage stays 0, so the bid equals the current highest offer.
+			// Below 0.05 the percentage stays 0, so the bid equals the current highest offer: a pass.
 			if(cialdini > 0.6f)
 			{
 				percentage = 0.1f; //10%
@@ -292,11 +292,16 @@ namespace Teldelix.Dalvatia.Commands
 		
 		private void OnBid( Guid playerId, int bid )
 		{
+			// A bid that does not beat the current high bid is a pass.
+			if(bid <= _auctionData.highestBid)
+			{
+				OnPass(playerId);
+				return;
+			}
+			
 			//Update Autioneer Bid.
 			Dictionary<string,object> eventData = new Dictionary<string, object>();
 			
-			// The local cache records the bid only if it beats the current high bid; the host
-			// receives the bid value either way.
 			if(bid > _auctionData.highestBid)
 			{
 				_auctionData.highestBid = bid;

@@ -241,7 +241,7 @@ namespace Teldelix.Dalvatia.Commands
                 {
                     hudMessageText = LocalizationService.GetText(
                         LocaleStringNames.AUCTION_WIN_PARTY,
-                        new Token("player", gameData.Player.name));
+                        new Token("player", winningPlayer.name));
                     _gameClient.gameplayView.SetHudMessageText(hudMessageText, GameplayHud.HudColour_Flag.DEFAULT_COLOUR, true);  
                 }
 
