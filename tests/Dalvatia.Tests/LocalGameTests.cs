@@ -189,13 +189,14 @@ namespace Dalvatia.Tests
 		}
 	
 		[Fact]
-		public void TheSneakySwapperSwapsStampsWithAPlayerPickedFromThePassports()
+		public void ASwapperRollSwapsStampsWithAPlayerPickedFromThePassportsOrMovesAndEndsTheTurn()
 		{
 			Game("Easter");
 			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
 			Player ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.First(p => p.isAI);
 			me.passports.Add(1);
-			ai.passports.Add(3); // as if bought on earlier turns
+			ai.passports.AddRange(new[] { 100, 3 }); // a First class stamp and London, as if bought on earlier turns
+			me.PositionId = 10; // the roll points at space 12, First class, owned by the AI
 			Roll(1); // 2 and the swapper
 			Engine.Until(() => Button("UIScreens/RollChoiceView/Swap"), 30f);
 			Start.Tap("RollChoiceView/Swap");
@@ -203,6 +204,16 @@ namespace Dalvatia.Tests
 			Start.Tap("PassportView/Slots/P2/PassportSpace(Clone)");
 			Start.Tap("PassportView/Swap");
 			Engine.Until(() => me.passports.Contains(3) && ai.passports.Contains(1), 60f);
+			// Next turn, the same roll moved instead: the player buys First class and the turn ends.
+			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 120f);
+			Random.seed = 1;
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => Button("UIScreens/RollChoiceView/Move"), 30f);
+			Start.Tap("RollChoiceView/Move");
+			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
+			Assert.Equal(12, me.PositionId);
+			Start.Tap("BuyLocationView/Buy");
+			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 120f);
 		}
 	
 		[Fact]

@@ -113,9 +113,9 @@ namespace Teldelix.Dalvatia.UI.Views
             Player owner = Game.inst.playerManager[ownerId];
 
             PropertySetInfo t_psi;
-            // The card shows full-set rent only when the passport has an owner who also owns the
-            // whole property group; otherwise it shows no rent.
-            if (!((Guid.Empty).Equals(ownerId)) && (owner != null) && (gameClient.boardManager.DoesPlayerOwnPropertyGroup(location.Group, owner)))
+            // The card shows full-set rent only for a city whose passport has an owner who also owns
+            // the whole property group; otherwise it shows no rent.
+            if (location.Type == SpaceType.CITY && !((Guid.Empty).Equals(ownerId)) && (owner != null) && (gameClient.boardManager.DoesPlayerOwnPropertyGroup(location.Group, owner)))
             {
                 t_psi = gameClient.boardManager.GetPropertySetInfo(location.Group);
                 newLocationCard.Initialize(gameClient, location, true, t_psi.FullOwnedRent, true, false);
