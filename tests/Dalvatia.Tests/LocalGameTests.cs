@@ -155,10 +155,13 @@ namespace Dalvatia.Tests
 		}
 	
 		[Fact]
-		public void AnAuctionRunsWithBidsAndPassesToItsEnd()
+		public void AnAuctionRunsWithBidsAndPassesToItsEndAndNamesItsWinner()
 		{
 			Game("Easter", "Sphinx");
-			Player me = Roll(15); // London again
+			Player[] ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Where(p => p.isAI).ToArray();
+			ai[0].money = 10;
+			ai[1].money = 90; // both short of London's price: an AI that can't beat the top bid passes
+			Roll(15); // London again
 			Engine.Until(() => Button("UIScreens/BuyLocationView/Auction"), 30f);
 			Start.Tap("BuyLocationView/Auction");
 			Engine.Until(() => Button("UIScreens/AuctionBidView/Bid"), 30f);
@@ -166,7 +169,8 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Button("UIScreens/AuctionBidView/Pass") || !Start.Shows("AuctionBidView"), 60f);
 			if (Start.Shows("AuctionBidView"))
 				Start.Tap("AuctionBidView/Pass");
-			Engine.Until(() => !Start.Shows("AuctionBidView") && Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Any(p => p.passports.Contains(3)), 60f);
+			Engine.Until(() => !Start.Shows("AuctionBidView") && ai[1].passports.Contains(3), 60f);
+			Assert.Contains("GameplayHud/Message  \"Sphinx won the auction\"", Taps.List());
 		}
 	
 		[Fact]
@@ -185,13 +189,14 @@ namespace Dalvatia.Tests
 		}
 	
 		[Fact]
-		public void TheSneakySwapperSwapsStampsWithAPlayerPickedFromThePassports()
+		public void ASwapperRollSwapsStampsWithAPlayerPickedFromThePassportsOrMovesAndEndsTheTurn()
 		{
 			Game("Easter");
 			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
 			Player ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.First(p => p.isAI);
 			me.passports.Add(1);
-			ai.passports.Add(3); // as if bought on earlier turns
+			ai.passports.AddRange(new[] { 100, 3 }); // a First class stamp and London, as if bought on earlier turns
+			me.PositionId = 10; // the roll points at space 12, First class, owned by the AI
 			Roll(1); // 2 and the swapper
 			Engine.Until(() => Button("UIScreens/RollChoiceView/Swap"), 30f);
 			Start.Tap("RollChoiceView/Swap");
@@ -199,6 +204,16 @@ namespace Dalvatia.Tests
 			Start.Tap("PassportView/Slots/P2/PassportSpace(Clone)");
 			Start.Tap("PassportView/Swap");
 			Engine.Until(() => me.passports.Contains(3) && ai.passports.Contains(1), 60f);
+			// Next turn, the same roll moved instead: the player buys First class and the turn ends.
+			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 120f);
+			Random.seed = 1;
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => Button("UIScreens/RollChoiceView/Move"), 30f);
+			Start.Tap("RollChoiceView/Move");
+			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
+			Assert.Equal(12, me.PositionId);
+			Start.Tap("BuyLocationView/Buy");
+			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 120f);
 		}
 	
 		[Fact]
