@@ -243,6 +243,9 @@ namespace Dalvatia.Tests
 			EngineLoop.RunFor(1f);
 			Assert.Contains(tv + "Flags/P1  \"Your turn!\"", Taps.List());
 			Assert.DoesNotContain(tv + "Flags/P2", Taps.List());
+			// No banner stands on the TV, nor on the phone, before one is cued.
+			foreach (View view in new[] { game.ViewManager.GetLayer("CastScreens").GetView("GameplayCastView"), game.ViewManager.GetLayer("UIViews").GetView("GameplayView") })
+				Assert.All(view.transform.Find("Banners").Cast<Transform>(), banner => Assert.False(banner.gameObject.activeSelf));
 			Assert.True(DeviceBackground(game));
 			Assert.True(Camera("RemoteDisplayCamera").enabled);
 			Assert.False(Camera("GameplayCamera").enabled);
