@@ -19,7 +19,7 @@ namespace Dalvatia.Tests
 		static LocalyticsAnalytics Analytics => LocalyticsAnalytics.Instance();
 
 		[Fact]
-		public void Notifications_scheduled_after_a_game_and_cancelled_by_premium_are_tagged()
+		public void NotificationsScheduledAfterAGameAndCancelledByPremiumAreTagged()
 		{
 			EtceteraAndroid.cancelAllNotifications();
 			int events = Analytics.Events.Count, screens = Analytics.Screens.Count;
@@ -68,7 +68,7 @@ namespace Dalvatia.Tests
 		}
 
 		[Fact]
-		public void Debug_object_list_lists_collapses_and_switches_objects()
+		public void DebugObjectListListsCollapsesAndSwitchesObjects()
 		{
 			Engine.Fresh();
 			var board = new GameObject("Board");
@@ -117,7 +117,7 @@ namespace Dalvatia.Tests
 		static ObjectListComponent Row(string name) => Rows().Single(r => r.GO.name == name);
 
 		[Fact]
-		public void Money_test_scene_moves_the_bills_to_the_receiver_on_the_cast_view()
+		public void MoneyTestSceneMovesTheBillsToTheReceiverOnTheCastView()
 		{
 			Engine.Fresh();
 			GameObject scene = Object.Instantiate(Resources.Load<GameObject>("Tools/LorvezaMoneyUnitTest"));
@@ -135,17 +135,14 @@ namespace Dalvatia.Tests
 		}
 
 		[Fact]
-		public void Tutorial_video_plays_and_closes_when_done()
+		public void HowToPlayVideoPlaysTheCodesVideoAndCloses()
 		{
-			Engine.Fresh();
-			Object.Instantiate(Resources.Load<GameObject>("Tools/TutorialVideo"));
-			Engine.Frames(1);
-			string output = Start.Output(() =>
-			{
-				Taps.Click("TutorialVideo(Clone)/PlayVideo");
-				Engine.Frames(3);
-			});
-			Assert.Contains("YouTube: playing http://www.youtube.com/watch?v=yCKSxEgz2XI (medium)", output);
+			Start.Returning();
+			Start.Boot();
+			Start.Tap("UpsellModal/Close");
+			Start.Tap("MainMenuView/HowToPlay");
+			string output = Start.Output(() => Start.Tap("TutorialModal/PlayVideo"));
+			Assert.Contains("YouTube: playing http://www.youtube.com/watch?v=" + Object.FindObjectOfType<IYoutube>().m_youtubeVideoId + " (medium)", output);
 			Assert.Contains("YouTube: player closed", output);
 		}
 	}
