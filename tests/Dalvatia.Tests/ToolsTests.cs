@@ -68,6 +68,25 @@ namespace Dalvatia.Tests
 		}
 
 		[Fact]
+		public void AStartFromANotificationIsTagged()
+		{
+			int events = Analytics.Events.Count;
+			Start.Returning();
+			System.Environment.SetEnvironmentVariable("DALVATIA_LAUNCH_NOTIFICATION", "extraData");
+			try
+			{
+				Start.Boot();
+				Assert.True(LocalNotificationManager.IsFromLaunch);
+				Assert.Contains("Notification_AppLaunch", Analytics.Events.Skip(events).Select(e => e.Name));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("DALVATIA_LAUNCH_NOTIFICATION", null);
+				LocalNotificationManager.IsFromLaunch = false;
+			}
+		}
+
+		[Fact]
 		public void DebugObjectListListsCollapsesAndSwitchesObjects()
 		{
 			Engine.Fresh();

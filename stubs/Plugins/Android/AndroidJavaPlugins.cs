@@ -1,6 +1,7 @@
 // Stand-in for the Android Java classes the game reaches through AndroidJavaClass (UnityPlayer, VolumeUtils,
 // GPSUpdater): the engine stand-in finds these by full name and calls their static members. They answer as a
-// device with Google Play services up to date, launched without a notification.
+// device with Google Play services up to date, launched without a notification unless DALVATIA_LAUNCH_NOTIFICATION
+// gives the extra data of one.
 namespace com.unity3d.player
 {
 	public static class UnityPlayer
@@ -13,10 +14,10 @@ namespace com.teldelix.volumeutils
 {
 	public static class VolumeUtils
 	{
-		// The extra data of the notification that launched the app; none here.
+		// The extra data of the notification that launched the app, from DALVATIA_LAUNCH_NOTIFICATION; none if unset.
 		public static string getExtraDataFromNotification(object activity)
 		{
-			return string.Empty;
+			return System.Environment.GetEnvironmentVariable("DALVATIA_LAUNCH_NOTIFICATION") ?? string.Empty;
 		}
 	}
 }
