@@ -153,7 +153,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			int port = int.Parse(RelayAddress.Substring(colon + 1));
 
 			var link = _link = new Link();
-			_outgoing.Clear();
+			lock (_outgoing)
+				_outgoing.Clear();
 			State = ClientState.ConnectingToMasterserver;
 			Send(OperationCode.Authenticate, new Dictionary<byte, object> { { ParameterCode.AppId, AppId }, { ParameterCode.Region, region } });
 			new Thread(() => Receive(link, host, port)) { IsBackground = true, Name = "Photon relay reader" }.Start();
@@ -188,7 +189,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		{
 			_link.Tcp.Close();
 			_link = null;
-			_outgoing.Clear();
+			lock (_outgoing)
+				_outgoing.Clear();
 			CurrentRoom = null;
 			LocalPlayer.ID = -1;
 			State = ClientState.Disconnected;
@@ -219,7 +221,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
 					{
 						OperationCode = (byte)item.Value["c"],
 						ReturnCode = (short)item.Value["rc"],
-						DebugMessage = (string)item.Value["m"],
 						Parameters = parameters
 					});
 				}
@@ -227,27 +228,32 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			SendOutgoingCommands();
 		}
 
-		/// <summary>Writes the queued operations once the connection is up; false when nothing is left to send.</summary>
+		/// <summary>Writes the queued operations once the connection is up; false when nothing is left to send. Safe from any
+		/// thread: one sender at a time takes from the queue and writes each message whole.</summary>
 		public bool SendOutgoingCommands()
 		{
-			var link = _link;
-			if (link == null || link.Stream == null)
-				return _outgoing.Count > 0;
-			try
+			lock (_outgoing)
 			{
-				while (_outgoing.Count > 0)
-					Wire.Write(link.Stream, _outgoing.Dequeue());
+				var link = _link;
+				if (link == null || link.Stream == null)
+					return _outgoing.Count > 0;
+				try
+				{
+					while (_outgoing.Count > 0)
+						Wire.Write(link.Stream, _outgoing.Dequeue());
+				}
+				catch (Exception)
+				{
+					link.Tcp.Close();
+				}
+				return false;
 			}
-			catch (Exception)
-			{
-				link.Tcp.Close();
-			}
-			return false;
 		}
 
 		bool Send(byte operationCode, Dictionary<byte, object> parameters)
 		{
-			_outgoing.Enqueue(Wire.Message("op", operationCode, parameters));
+			lock (_outgoing)
+				_outgoing.Enqueue(Wire.Message("op", operationCode, parameters));
 			return true;
 		}
 

@@ -34,7 +34,6 @@ namespace ExitGames.Client.Photon
 	{
 		public byte OperationCode;
 		public short ReturnCode;
-		public string DebugMessage;
 		public Dictionary<byte, object> Parameters = new Dictionary<byte, object>();
 
 		public object this[byte key]

@@ -136,7 +136,7 @@ namespace PhotonRelay
 					{
 						if (_rooms.ContainsKey(name))
 						{
-							Respond(peer, op, GameIdAlreadyExists, null, "A room named " + name + " exists.");
+							Respond(peer, op, GameIdAlreadyExists, null);
 							return;
 						}
 						room = _rooms[name] = new Room { Name = name };
@@ -146,12 +146,12 @@ namespace PhotonRelay
 					}
 					else if (!_rooms.TryGetValue(name, out room))
 					{
-						Respond(peer, op, GameDoesNotExist, null, "No room named " + name + ".");
+						Respond(peer, op, GameDoesNotExist, null);
 						return;
 					}
 					else if (room.MaxPlayers > 0 && room.Actors.Count >= room.MaxPlayers)
 					{
-						Respond(peer, op, GameFull, null, "Room " + name + " is full.");
+						Respond(peer, op, GameFull, null);
 						return;
 					}
 					Leave(peer);
@@ -257,8 +257,8 @@ namespace PhotonRelay
 		static JsonNode Table(Dictionary<string, JsonNode[]> table) =>
 			V("H", new JsonArray(table.Values.Select(kv => (JsonNode)new JsonArray(kv[0].DeepClone(), kv[1].DeepClone())).ToArray()));
 
-		static void Respond(Peer peer, byte op, int returnCode, JsonObject parameters, string message = null) =>
-			Write(peer, Frame(new JsonObject { ["k"] = "re", ["c"] = op, ["rc"] = returnCode, ["m"] = message, ["p"] = parameters ?? new JsonObject() }));
+		static void Respond(Peer peer, byte op, int returnCode, JsonObject parameters) =>
+			Write(peer, Frame(new JsonObject { ["k"] = "re", ["c"] = op, ["rc"] = returnCode, ["p"] = parameters ?? new JsonObject() }));
 
 		static void Send(IEnumerable<Peer> peers, byte code, JsonObject parameters)
 		{
