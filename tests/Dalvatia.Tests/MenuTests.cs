@@ -150,17 +150,23 @@ namespace Dalvatia.Tests
 			Start.Returning((GameDefines.UserData.COIN_COUNT, 1), (GameDefines.UserData.COIN_TIMESTAMP, DateTime.Now.AddHours(-13).ToString()));
 			Start.Boot();
 			Assert.Equal("2", Pref(GameDefines.UserData.COIN_COUNT));
-			Assert.True(Start.Shows("Premium/Coins") && !Start.Shows("Premium/Timer"));
+			Assert.True(Start.Shows("Premium/Coins/Count  \"2\"") && !Start.Shows("Premium/Timer"));
 
-			// The countdown reads the wall clock each second of game time.
-			Start.Returning((GameDefines.UserData.COIN_COUNT, 1), (GameDefines.UserData.COIN_TIMESTAMP, DateTime.Now.AddSeconds(2).ToString()));
+			// The saved time is when the next coin is earned: one due 5 hours ago counts, the next is 7 hours away.
+			Start.Returning((GameDefines.UserData.COIN_COUNT, 0), (GameDefines.UserData.COIN_TIMESTAMP, DateTime.Now.AddHours(-5).ToString()));
+			Start.Boot();
+			Assert.Equal("1", Pref(GameDefines.UserData.COIN_COUNT));
+			Assert.Matches("\"(06:59|07:00):[0-5][0-9]\"", Taps.List());
+
+			// The countdown reads the wall clock each second of game time; the coin it grants is not counted again.
+			Start.Returning((GameDefines.UserData.COIN_COUNT, 0), (GameDefines.UserData.COIN_TIMESTAMP, DateTime.Now.AddSeconds(2).ToString()));
 			Start.Boot();
 			Start.Tap("UpsellModal/Close");
 			Assert.True(Start.Shows("Premium/Timer/Time"));
 			System.Threading.Thread.Sleep(2000);
 			EngineLoop.RunFor(2f);
-			Assert.Equal("2", Pref(GameDefines.UserData.COIN_COUNT));
-			Assert.False(Start.Shows("Premium/Timer"));
+			Assert.Equal("1", Pref(GameDefines.UserData.COIN_COUNT));
+			Assert.Matches("\"1[12]:[0-5][0-9]:[0-5][0-9]\"", Taps.List());
 			Start.Tap("MainMenuView/Host");
 			Assert.False(Start.Shows("UIModals/UpsellModal"));
 		}

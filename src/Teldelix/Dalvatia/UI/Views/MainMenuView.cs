@@ -162,6 +162,8 @@ namespace Teldelix.Dalvatia.UI.Views
 			}
 
 			GameController.Instance.PrefsManager.SetInt(GameDefines.UserData.COIN_COUNT, coinCount);
+			// The next token is earned a period after this one, so this one is not counted again.
+			GameController.Instance.PrefsManager.SetString(GameDefines.UserData.COIN_TIMESTAMP, _savedTime.AddHours(GameDefines.Game.COIN_RECHARGE_DELAY).ToString());
 			// Resets the notification index to -1 after a token is granted, as both recharge paths
 			// do.
 			GameController.Instance.PrefsManager.SetInt(GameDefines.UserData.COIN_NOTIFICATION_INDEX, -1);
@@ -472,22 +474,17 @@ namespace Teldelix.Dalvatia.UI.Views
 					}else{
 						TimeSpan diffTime = now - _savedTime;
 						
-						// Elapsed whole hours are divided by COIN_RECHARGE_DELAY, truncating. With
-						// a delay of 2 hours and 5 hours elapsed, 2 tokens are added.
+						// The saved time is when the next token is earned: that token, plus one per
+						// whole COIN_RECHARGE_DELAY since. With a delay of 2 hours and 5 hours
+						// elapsed, 3 tokens are added.
 						int diffHourTotal = (int)diffTime.TotalHours;
-						// Seconds is only the 0–59 seconds component, not the total. The remainder
-						// below is therefore at most 59 and never reaches a full period unless it
-						// is 0.
-						int diffSecTotal = diffTime.Seconds;
+						int diffSecTotal = (int)diffTime.TotalSeconds;
 
 						int seconds = GameDefines.Game.COIN_RECHARGE_DELAY * 60 * 60;
 
-						int diffHour = diffHourTotal / GameDefines.Game.COIN_RECHARGE_DELAY;
-						int remainderSec = diffSecTotal % seconds;
-						if (remainderSec == 0)
-						{
-							remainderSec = seconds;
-						}
+						int diffHour = diffHourTotal / GameDefines.Game.COIN_RECHARGE_DELAY + 1;
+						// What is left of the period running now, 1 to a full period.
+						int remainderSec = seconds - diffSecTotal % seconds;
 
 						tokenCount += diffHour;
 						if (tokenCount > GameDefines.Game.MAX_COIN_COUNT)
@@ -496,14 +493,14 @@ namespace Teldelix.Dalvatia.UI.Views
 						}
 
 						GameController.Instance.PrefsManager.SetInt(GameDefines.UserData.COIN_COUNT, tokenCount);
+						_tokenCountText.text = tokenCount.ToString();
 
 						if (tokenCount == GameDefines.Game.MAX_COIN_COUNT)
 						{
 							SetCoinAvailable();
 						}else{
 
-							// The next recharge is scheduled remainderSec seconds from now, rather
-							// than a full delay period.
+							// The next token is earned at the end of the period running now.
 							DateTime timer = DateTime.Now.AddSeconds(remainderSec);
 							GameController.Instance.PrefsManager.SetString(GameDefines.UserData.COIN_TIMESTAMP, timer.ToString());
 							_savedTime = timer;
