@@ -18,7 +18,7 @@ namespace Dalvatia.Tests
 		public void Dispose() => Input.multiTouchEnabled = true;
 
 		/// <summary>Boots a returning install to the menu, its upsell closed, with these cast devices and this phone.</summary>
-		static GameController Boot(string devices, string model = null, string os = null)
+		internal static GameController Boot(string devices, string model = null, string os = null)
 		{
 			var settings = new[] { ("DALVATIA_CAST_DEVICES", devices), ("DALVATIA_DEVICE_MODEL", model), ("DALVATIA_DEVICE_OS", os) };
 			var was = Array.ConvertAll(settings, s => Environment.GetEnvironmentVariable(s.Item1));
@@ -46,7 +46,7 @@ namespace Dalvatia.Tests
 		static Camera Camera(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<Camera>();
 
 		/// <summary>Hosts a local game (no relay) and takes the Eiffel tower, with an AI player on the Easter island head.</summary>
-		static void Lobby()
+		internal static void Lobby()
 		{
 			Start.Tap("MainMenuView/Host");
 			Engine.Until(() => Start.Shows("LobbyView/Start"));
@@ -57,7 +57,7 @@ namespace Dalvatia.Tests
 		}
 
 		/// <summary>Starts the game from the lobby and runs until the first turn's roll button is up, the introduction closed.</summary>
-		static void Play()
+		internal static void Play()
 		{
 			Start.Tap("LobbyView/Start");
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIViews/IntroductionView/Close"), 60f);

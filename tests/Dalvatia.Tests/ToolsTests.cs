@@ -136,6 +136,18 @@ namespace Dalvatia.Tests
 		static ObjectListComponent Row(string name) => Rows().Single(r => r.GO.name == name);
 
 		[Fact]
+		public void AiDebugConsoleOnceShownHoldsTheComputersLines()
+		{
+			CastTests.Boot(null);
+			CastTests.Lobby();
+			CastTests.Play();
+			Assert.DoesNotContain("AiDebugView/Console", Taps.List());
+			Start.Tap("AiDebugView/ShowHide");
+			string ai = Game.inst.playerManager.Players.Single(p => p.isAI).name;
+			Assert.Contains("UIDebug/AiDebugView/Console/Text  \"AI Client Started. / AI Player: " + ai + " is ready", Taps.List());
+		}
+
+		[Fact]
 		public void MoneyTestSceneMovesTheBillsToTheReceiverOnTheCastView()
 		{
 			Engine.Fresh();

@@ -15,6 +15,7 @@ using Teldelix.Dalvatia.Gameplay.Cards;
 using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Models;
 using Teldelix.Dalvatia.Networking;
+using Teldelix.Dalvatia.UI;
 using Teldelix.Dalvatia.ViewControllers;
 using Object = UnityEngine.Object;
 
@@ -455,7 +456,7 @@ namespace Teldelix.Dalvatia.Clients
 
 		void OnSystemEvent(NetworkEvent evt)
 		{
-			// Don't need to care about connecting.
+			// Don't need to care about room property changes.
 			if(evt.EventID == (System.Byte)SystemEvent.RoomPropertiesChanged)
 				return;
 
@@ -521,6 +522,9 @@ namespace Teldelix.Dalvatia.Clients
 		
 		static public void Print(string text)
 		{
+			AiDebugView view = Object.FindObjectOfType<AiDebugView>();
+			if (view != null)
+				view.Print(text);
 		}
 	}
 }

@@ -116,6 +116,7 @@ namespace Teldelix.Dalvatia.Modes
                         "UIViews",
                         "UIHUD",
                         "UIModals",
+                        "UIDebug",
                         "UILoading",
                 }
             };

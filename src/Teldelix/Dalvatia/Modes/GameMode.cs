@@ -93,7 +93,7 @@ namespace Teldelix.Dalvatia.Modes
 
             string[] layers = new string[]
             {
-                "UIScreens", "UIHUD", "UIModals", "UIViews",
+                "UIScreens", "UIHUD", "UIModals", "UIViews", "UIDebug",
                 "CastHUD", "CastScreens", "CastModals",
             };
 
@@ -161,7 +161,7 @@ namespace Teldelix.Dalvatia.Modes
                 GameDefines.Assets.DEFAULT_CARD_DATA,
                 GameDefines.Assets.VIEW_DEVICE_BACKGROUND, GameDefines.Assets.VIEW_GAMEPLAY_HUD, GameDefines.Assets.VIEW_GAMEPLAY_MESSAGE_TRAY, GameDefines.Assets.VIEW_TIMER, GameDefines.Assets.VIEW_GAMEPLAY,
                 GameDefines.Assets.VIEW_BOARDMAP, GameDefines.Assets.VIEW_PASSPORT_VIEW, GameDefines.Assets.VIEW_INTRODUCTION, GameDefines.Assets.VIEW_ROLL_DICE, GameDefines.Assets.VIEW_ROLL_CHOICE, GameDefines.Assets.VIEW_BUY_LOCATION, GameDefines.Assets.VIEW_PAY_VISITOR_FEE, GameDefines.Assets.VIEW_AUCTION_BID, GameDefines.Assets.VIEW_AIRPORT_CHOICE, GameDefines.Assets.VIEW_FLY_CONFIRM, GameDefines.Assets.VIEW_CARDS, GameDefines.Assets.VIEW_FULL_SET,
-                GameDefines.Assets.VIEW_GAME_END, GameDefines.Assets.WIN_BACKGROUND, GameDefines.Assets.VIEW_SHOWCARD, GameDefines.Assets.VIEW_MONEY,
+                GameDefines.Assets.VIEW_GAME_END, GameDefines.Assets.WIN_BACKGROUND, GameDefines.Assets.VIEW_SHOWCARD, GameDefines.Assets.VIEW_MONEY, GameDefines.Assets.VIEW_AI_DEBUG,
                 GameDefines.Assets.CAST_VIEW_GAMEPLAY_HUD, GameDefines.Assets.CAST_VIEW_GAME_END, GameDefines.Assets.CAST_VIEW_FULL_SET,
                 GameDefines.Assets.DICE_ROLL,
                 GameDefines.Assets.GAME_BOARD_DATA, GameDefines.Assets.GAME_BOARD, GameDefines.Assets.TOKEN_HEAD, GameDefines.Assets.TOKEN_SPHINX, GameDefines.Assets.TOKEN_STATUE, GameDefines.Assets.TOKEN_TOWER,
@@ -253,6 +253,9 @@ namespace Teldelix.Dalvatia.Modes
 
             this._gameClient.TakeOverHosting += this.OnClientTakeOverHosting;
             this._gameClient.PlayerKicked += this.OnPlayerKicked;
+
+            AiDebugView aiDebugView = this._gameController.GetAsset<AiDebugView>(GameDefines.AssetGroups.GAME_GROUP, GameDefines.Assets.VIEW_AI_DEBUG);
+            this._gameController.ViewManager.AddView(aiDebugView, LayerNames.UI_DEBUG);
 
             this._gameAi = new AiClient(this._network, this._boardManager, this._cardManager);
             this._gameAi.StartClient();
