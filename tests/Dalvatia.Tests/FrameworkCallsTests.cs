@@ -118,12 +118,12 @@ namespace Dalvatia.Tests
 			Uri At(string path) => new Uri(server.Url + path);
 			Asset[] got = null;
 			float progress = 0f;
-			assets.DownloadAssets(new[] { At("a.txt"), At("b.png"), At("c.bytes"), At("d.mp4"), At("gone.txt"), At("a.txt") }, a => got = a, p => progress = p);
+			assets.DownloadAssets(new[] { At("a.txt?lang=de"), At("b.png"), At("c.bytes"), At("d.mp4"), At("gone.txt"), At("a.txt?lang=de") }, a => got = a, p => progress = p);
 			Wait(() => got != null);
 			Assert.Equal(1f, progress);
-			Assert.Equal(new[] { "a.txt", "b.png", "c.bytes" }, got.Select(a => a.Path.Substring(server.Url.Length)));
+			Assert.Equal(new[] { "a.txt?lang=de", "b.png", "c.bytes" }, got.Select(a => a.Path.Substring(server.Url.Length)));
 			Assert.Equal(new object[] { "hello", Color.red, new byte[] { 1, 2, 3 } }, new[] { got[0].Data, got[1].CastTo<Texture2D>().GetPixels()[0], got[2].Data });
-			Assert.True(assets.GetAssetGroup("master").Contains(At("a.txt").AbsoluteUri));
+			Assert.True(assets.GetAssetGroup("master").Contains(At("a.txt?lang=de").AbsoluteUri));
 			Assert.Equal(AssetType.Texture, KnownExtensionTypes.ToArray().Single(k => k.Extension == ".png").Type);
 			Assert.Throws<NullReferenceException>(() => assets.DownloadAssets(new[] { new Uri("a.txt", UriKind.Relative) }, a => { }));
 		}
@@ -186,12 +186,16 @@ namespace Dalvatia.Tests
 			BundleAsset.LoadAssetCompleteHandler onCoin = a => coin = a;
 			BundleAsset.LoadAssetListCompleteHandler onTexts = a => texts = a, onAll = a => all = a;
 			Assert.False(bundle.LoadAsset("absent", a => missed = a == null));
-			Assert.True(bundle.LoadAsset("Coin", onCoin) && bundle.LoadAllAssets<TextAsset>(onTexts) && copy.LoadAllAssets(onAll));
+			Assert.True(bundle.LoadAsset("Coin", onCoin) && bundle.LoadAsset("Coin", onCoin) && bundle.LoadAllAssets<TextAsset>(onTexts) && copy.LoadAllAssets(onAll));
 			Wait(() => coin != null && texts != null && all != null);
 			Assert.True(missed);
 			Assert.Equal(("Face", "hello", 2), (coin.CastTo<GameObject>().transform.GetChild(0).name, texts.Single().CastTo<TextAsset>().text, all.Length));
 			bundle.LoadAsset("Coin", a => again = a);
 			Assert.Same(coin, again);
+			all = null;
+			bundle.LoadAllAssets(onAll);
+			Wait(() => all != null);
+			Assert.Same(coin, all.Single(a => a.Path == "Coin"));
 			GC.KeepAlive((onCoin, onTexts, onAll));
 			var invalid = Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { new AssetBundleRequest(new Uri("x.bundle", UriKind.Relative), 1, false) }, a => { }));
 			Assert.Contains("Url=x.bundle, Version=1", invalid.Message);
@@ -271,7 +275,7 @@ namespace Dalvatia.Tests
 				r.SetHeader("X-Token", "abc");
 			}, AcceptType.ApplicationJson);
 			Send("post", "items", ContentType.FormUrlEncoded, HttpMethod.Post, r => { r.SetValueField("name", "Ann"); r.SetValueField("count", 3.0); r.SetValueField("ok", true); });
-			Send("put", "items/7", ContentType.ApplicationJson, HttpMethod.Put, r => { r.SetValueField("name", "Bo"); r.SetValueField("vip", false); });
+			Send("put", "items/7", ContentType.ApplicationJson, HttpMethod.Put, r => { r.SetValueField("name", "Bo \"the\\one\""); r.SetValueField("vip", false); });
 			Send("xml", "items/7", ContentType.ApplicationXml, HttpMethod.Post, r => r.SetValueField("xml", "<item/>"));
 			Send("multipart", "upload", ContentType.MultipartFormData, HttpMethod.Post, r =>
 			{
@@ -292,7 +296,9 @@ namespace Dalvatia.Tests
 			Assert.Equal("GET GET /api/items?page=2&q=red%20fox  abc application/json|", answers["get"].Text);
 			Assert.Equal("yes", answers["get"].Headers["X-Served"]);
 			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&ok=True", answers["post"].Text);
-			Assert.Matches("^POST PUT /api/items/7 application/json  \\|\\{\\s*\"name\": \"Bo\",\\s*\"vip\": false\\s*\\}\\s*$", answers["put"].Text);
+			string[] put = answers["put"].Text.Split('|', 2);
+			using (var json = System.Text.Json.JsonDocument.Parse(put[1]))
+				Assert.Equal(("POST PUT /api/items/7 application/json  ", "Bo \"the\\one\"", false), (put[0], json.RootElement.GetProperty("name").GetString(), json.RootElement.GetProperty("vip").GetBoolean()));
 			Assert.Equal("POST POST /api/items/7 application/xml  |<item/>", answers["xml"].Text);
 			string sent = answers["multipart"].Text;
 			Assert.StartsWith("POST POST /api/upload multipart/form-data; boundary=", sent);
@@ -325,13 +331,14 @@ namespace Dalvatia.Tests
 		static string Encode(string s) => string.Concat(Encoding.UTF8.GetBytes(s).Select(b =>
 			char.IsAsciiLetterOrDigit((char)b) || "-._~".IndexOf((char)b) >= 0 ? ((char)b).ToString() : "%" + b.ToString("X2")));
 
-		/// <summary>Checks the Authorization header as a server would: the signature base string of RFC 5849 section 3.4.1, HMAC-SHA1.</summary>
-		static void CheckSignature(string method, Uri url, string authorization, string consumerSecret, string tokenSecret)
+		/// <summary>Checks the Authorization header as a server would: the signature base string of RFC 5849 section 3.4.1 (query and form
+		/// parameters decoded as application/x-www-form-urlencoded), HMAC-SHA1.</summary>
+		static void CheckSignature(string method, Uri url, string form, string authorization, string consumerSecret, string tokenSecret)
 		{
 			Assert.StartsWith("OAuth ", authorization);
 			var oauth = Regex.Matches(authorization, "(\\w+)=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => Uri.UnescapeDataString(m.Groups[2].Value));
-			var parameters = url.Query.TrimStart('?').Split('&', StringSplitOptions.RemoveEmptyEntries)
-				.Select(p => p.Split('=')).Select(p => (Uri.UnescapeDataString(p[0]), Uri.UnescapeDataString(p[1])))
+			var parameters = (url.Query.TrimStart('?') + "&" + form).Split('&', StringSplitOptions.RemoveEmptyEntries)
+				.Select(p => p.Replace('+', ' ').Split('=')).Select(p => (Uri.UnescapeDataString(p[0]), Uri.UnescapeDataString(p[1])))
 				.Concat(oauth.Where(p => p.Key != "oauth_signature").Select(p => (p.Key, p.Value)))
 				.Select(p => (name: Encode(p.Item1), value: Encode(p.Item2)))
 				.OrderBy(p => p.name, StringComparer.Ordinal).ThenBy(p => p.value, StringComparer.Ordinal);
@@ -345,31 +352,46 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void RestRequestIsSignedWithOAuth10a()
 		{
-			var seen = new ConcurrentDictionary<string, (string method, Uri url, string authorization)>();
+			var seen = new ConcurrentDictionary<string, (string method, Uri url, string form, string authorization)>();
 			using var server = new TestServer((request, body) =>
 			{
-				seen[request.Url.AbsolutePath] = (request.HttpMethod, request.Url, request.Headers["Authorization"]);
+				string form = request.ContentType == "application/x-www-form-urlencoded" ? Encoding.UTF8.GetString(body) : "";
+				seen[request.Url.AbsolutePath] = (request.HttpMethod, request.Url, form, request.Headers["Authorization"]);
 				return (200, "text/plain", Text("ok"));
 			});
-			var service = new RESTService(new Uri(server.Url + "api/"));
-			RESTRequest feed = RESTRequest.Create("feed", ContentType.QueryString, HttpMethod.Get);
+			var service = new RESTService(new Uri(server.Url + "api/"), true);
+			RESTRequest refused = RESTRequest.Create("refused", ContentType.QueryString, HttpMethod.Get);
+			refused.OAuthRequestData = new OAuth1aRequest("app-key", "app secret", "user-token", null);
+			RESTRequest feed = RESTRequest.Create("feed/S%C3%A3o%20Paulo", ContentType.QueryString, HttpMethod.Get);
 			feed.SetQueryParameter("q", "red fox!");
 			feed.SetQueryParameter("Page", "10");
+			feed.SetQueryParameter("tag", "c++&fish");
 			feed.OAuthRequestData = new OAuth1aRequest("app-key", "app secret", "user-token", "user~secret");
 			RESTRequest post = RESTRequest.Create("status", ContentType.ApplicationJson, HttpMethod.Post);
 			post.SetValueField("text", "hi");
 			post.OAuthRequestData = new OAuth1aRequest("app-key", "app secret");
+			RESTRequest form = RESTRequest.Create("form", ContentType.FormUrlEncoded, HttpMethod.Post);
+			form.SetValueField("name", "Ann Lee");
+			form.SetValueField("count", 3.0);
+			form.OAuthRequestData = new OAuth1aRequest("app-key", "app secret");
+			string error = null;
 			int answered = 0;
+			service.Call(refused, r => error = r.ErrorMessage);
 			service.Call(feed, r => answered++);
 			service.Call(post, r => answered++);
-			Wait(() => answered == 2);
-			var (method, url, authorization) = seen["/api/feed"];
+			service.Call(form, r => answered++);
+			Wait(() => answered == 3);
+			Assert.Contains("could not be signed", error);
+			var (method, url, body, authorization) = seen["/api/feed/S%C3%A3o%20Paulo"];
+			Assert.Equal("c++&fish", System.Web.HttpUtility.ParseQueryString(url.Query)["tag"]);
 			Assert.Contains("oauth_consumer_key=\"app-key\"", authorization);
 			Assert.Contains("oauth_token=\"user-token\"", authorization);
-			CheckSignature(method, url, authorization, "app secret", "user~secret");
-			(method, url, authorization) = seen["/api/status"];
+			CheckSignature(method, url, body, authorization, "app secret", "user~secret");
+			(method, url, body, authorization) = seen["/api/status"];
 			Assert.DoesNotContain("oauth_token", authorization);
-			CheckSignature(method, url, authorization, "app secret", null);
+			CheckSignature(method, url, body, authorization, "app secret", null);
+			(method, url, body, authorization) = seen["/api/form"];
+			CheckSignature(method, url, body, authorization, "app secret", null);
 		}
 
 		static CommandLineParser Parser()
@@ -521,14 +543,17 @@ namespace Dalvatia.Tests
 			SwipeInputProcessor swipe = input.RegisterProcessor<SwipeInputProcessor>();
 			var swipes = new List<SwipeEventArgs>();
 			swipe.Subscribe(SwipeEventArgs.SwipeType.Complete, (s, e) => swipes.Add((SwipeEventArgs)e));
-			Touch Finger(float x, TouchPhase phase) => new Touch { fingerId = 0, position = new Vector2(x, 10), phase = phase };
-			foreach (Touch finger in new[] { Finger(100, TouchPhase.Began), Finger(200, TouchPhase.Moved), Finger(400, TouchPhase.Ended) })
+			Touch Finger(int id, float x, TouchPhase phase) => new Touch { fingerId = id, position = new Vector2(x, 10), phase = phase };
+			// A second finger goes down while the first swipes, and is the only one left (at index 0) when the first lifts.
+			foreach (Touch[] fingers in new[] { new[] { Finger(0, 100, TouchPhase.Began) }, new[] { Finger(1, 500, TouchPhase.Began), Finger(0, 200, TouchPhase.Moved) },
+				new[] { Finger(0, 400, TouchPhase.Ended), Finger(1, 600, TouchPhase.Moved) }, new[] { Finger(1, 700, TouchPhase.Ended) } })
 			{
-				Input.SetTouches(finger);
+				Input.SetTouches(fingers);
 				Engine.Frames();
 			}
 			Input.SetTouches();
-			SwipeEventArgs done = swipes.Single();
+			Assert.Equal((2, 1, 500f, 700f), (swipes.Count, swipes[1].PointerId, swipes[1].StartPosition.x, swipes[1].EndPosition.x));
+			SwipeEventArgs done = swipes[0];
 			Assert.Equal((100f, 400f, 300f), (done.StartPosition.x, done.EndPosition.x, done.Delta.x));
 			Assert.Equal(2 * Time.unscaledDeltaTime, done.Duration, 4);
 			Assert.Equal(300f / done.Duration, done.Speed, 1);

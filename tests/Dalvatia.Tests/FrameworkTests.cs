@@ -46,6 +46,13 @@ namespace Dalvatia.Tests
 		protected override void OnDispose() { }
 	}
 
+	public class SlowMode : Mode
+	{
+		public static Action finish;
+		public override void LoadAssets(params object[] args) => finish = MarkAsReady;
+		protected override void OnDispose() => ReadyMode.log.Add("dispose slow");
+	}
+
 	public class Step : FlowStep
 	{
 		public bool fail;
@@ -160,7 +167,12 @@ namespace Dalvatia.Tests
 			Assert.IsType<ReadyMode>(modes.CurrentMode);
 			modes.ChangeMode<OtherMode>();
 			Assert.IsType<OtherMode>(modes.CurrentMode);
-			Assert.Equal(new[] { "load arg", "dispose" }, ReadyMode.log);
+			// A change while the last one is still loading: the loading mode is let go.
+			modes.ChangeMode<SlowMode>();
+			modes.ChangeMode<ReadyMode>("again");
+			SlowMode.finish();
+			Assert.IsType<ReadyMode>(modes.CurrentMode);
+			Assert.Equal(new[] { "load arg", "dispose", "dispose slow", "load again" }, ReadyMode.log);
 		}
 
 		[Fact]
@@ -185,6 +197,10 @@ namespace Dalvatia.Tests
 			failing.Execute();
 			Assert.True(failed);
 			Assert.Equal(0, after.runs);
+			bad.fail = false;
+			failing.Reset();
+			failing.Execute();
+			Assert.Equal((1, 2), (after.runs, bad.runs));
 		}
 
 		[Fact]
@@ -248,7 +264,7 @@ namespace Dalvatia.Tests
 		}
 	
 		[Fact]
-		public void PinchInputProcessorReportsStartMoveAndEndOfATwoFingerPinch()
+		public void PinchInputProcessorEndsAPinchOnItsSecondFrameAndStartsTheNext()
 		{
 			InputManager input = AppController.Instance.RegisterManager<InputManager>();
 			PinchInputProcessor pinch = input.RegisterProcessor<PinchInputProcessor>();
@@ -256,21 +272,18 @@ namespace Dalvatia.Tests
 			Input.multiTouchEnabled = true;
 			var seen = new List<string>();
 			pinch.Subscribe(PinchEventArgs.PinchType.Start, (s, e) => seen.Add("start " + ((PinchEventArgs)e).Size));
-			pinch.Subscribe(PinchEventArgs.PinchType.Move, (s, e) => seen.Add("move " + ((PinchEventArgs)e).Size));
+			pinch.Subscribe(PinchEventArgs.PinchType.Move, (s, e) => seen.Add("move"));
 			pinch.Subscribe(PinchEventArgs.PinchType.End, (s, e) => seen.Add("end"));
 			Touch Finger(int id, float x, TouchPhase phase) => new Touch { fingerId = id, position = new Vector2(x, 0), phase = phase };
 
 			Input.SetTouches(Finger(0, 100, TouchPhase.Began), Finger(1, 300, TouchPhase.Began));
 			Engine.Frames();
-			Input.SetTouches(Finger(0, 50, TouchPhase.Moved), Finger(1, 350, TouchPhase.Moved));
+			Input.SetTouches(Finger(0, 100, TouchPhase.Ended), Finger(1, 300, TouchPhase.Ended));
 			Engine.Frames();
-			Input.SetTouches(Finger(0, 0, TouchPhase.Moved), Finger(1, 400, TouchPhase.Moved));
-			Engine.Frames();
-			Input.SetTouches(Finger(0, 0, TouchPhase.Ended), Finger(1, 400, TouchPhase.Ended));
+			Input.SetTouches(Finger(0, 0, TouchPhase.Began), Finger(1, 60, TouchPhase.Began));
 			Engine.Frames();
 			Input.SetTouches();
-			Assert.Equal("start 100", seen[0]);
-			Assert.Equal(new[] { "move 200", "end" }, seen.GetRange(seen.Count - 2, 2));
+			Assert.Equal(new[] { "start 100", "end", "start 30" }, seen);
 		}
 	}
 }

@@ -310,12 +310,11 @@ namespace Teldelix.Combustion
                     if (request.singleAsset)
                     {
                         Asset asset = null;
-                        if (request.operation.asset != null)
+                        // An asset already in the map (loaded earlier by this path) is kept.
+                        if (request.operation.asset != null && !_assetMap.TryGetValue(request.assetPath, out asset))
                         {
                             asset = new Asset(request.assetPath, request.operation.asset);
                             asset.Disposing += this.OnDisposingAsset;
-                            // Add throws if the same path finished twice, for example when two
-                            // LoadAsset calls for one path were queued before either completed.
                             _assetMap.Add(request.assetPath, asset);
                         }
 
@@ -333,7 +332,12 @@ namespace Teldelix.Combustion
                         {
                             // Bulk-loaded assets are keyed by the object's name, not the bundle
                             // path, so a later LoadAsset by path will not find them in the map.
-                            // Two objects with the same name make Add throw.
+                            // An asset already in the map under that name is kept.
+                            if (_assetMap.TryGetValue(request.operation.allAssets[j].name, out assets[j]))
+                            {
+                                continue;
+                            }
+
                             assets[j] = new Asset(request.operation.allAssets[j].name,
                                 request.operation.allAssets[j]);
 

@@ -168,8 +168,10 @@ namespace Teldelix.Combustion.Flow
 
         private void OnStepFailed()
         {
-            // The failed step's handlers stay attached and the index does not advance. Later steps
-            // never run.
+            // The failed step's handlers are detached, as on completion, and the index does not
+            // advance. Later steps never run.
+            _steps[_currentStepIndex].Completed -= OnStepComplete;
+            _steps[_currentStepIndex].Failed -= OnStepFailed;
             MarkAsFailed();
         }
 

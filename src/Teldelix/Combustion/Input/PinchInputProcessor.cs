@@ -101,7 +101,7 @@ namespace Teldelix.Combustion.Input
 
         /// <summary>
         /// Entries are created lazily, and a new entry starts at the current position with phase
-        /// Began because that is the enum default, so Began marks a finger seen for the first time.
+        /// Began because that is the enum default.
         /// </summary>
         protected PinchEventData GetPinchEventData(int pointerId)
         {
@@ -249,12 +249,13 @@ namespace Teldelix.Combustion.Input
             for (int i = 0; i < TOUCH_COUNT; ++i)
             {
                 Touch touch = UnityEngine.Input.GetTouch(i);
+                bool isTracked = _pinchEventData.ContainsKey(touch.fingerId);
                 // Entries are keyed by fingerId, while GetPinchEventData builds new entries from
                 // GetTouch(pointerId); those two values are treated as the same index here.
                 PinchEventData pinchEvent = GetPinchEventData(touch.fingerId);
 
                 // If one of the touches was already tracked then it is not the begining of a pinch event...
-                if (pinchEvent.phase != TouchPhase.Began)
+                if (isTracked)
                 {
                     isStartOfEvent = false;
                 }

@@ -88,7 +88,7 @@ namespace Teldelix.Combustion.Input
                 result = new SwipePointerData()
                 {
                     pointerId = pointerId,
-                    startPosition = (UseFakeInput() ? _mousePosition : UnityEngine.Input.GetTouch(pointerId).position),
+                    startPosition = (UseFakeInput() ? _mousePosition : System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == pointerId).position),
                     startTime = Time.unscaledTime
                 };
 
@@ -105,9 +105,8 @@ namespace Teldelix.Combustion.Input
             }
             else
             {
-                // Touch entries are keyed by fingerId but read back through GetTouch(pointerId),
-                // so the two are treated as the same index.
-                Touch touch = UnityEngine.Input.GetTouch(pointerId);
+                // Touch entries are keyed by fingerId, and the touch is looked up by that id.
+                Touch touch = System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == pointerId);
 
                 result.pressedThisFrame = (touch.phase == TouchPhase.Began);
                 result.releasedThisFrame = (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled);
@@ -168,7 +167,7 @@ namespace Teldelix.Combustion.Input
             }
             else
             {
-                Touch touch = UnityEngine.Input.GetTouch(pointerEvent.pointerId);
+                Touch touch = System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == pointerEvent.pointerId);
                 pointerEvent.currentPosition = touch.position;
             }
         }    

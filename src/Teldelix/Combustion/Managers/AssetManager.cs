@@ -273,7 +273,7 @@ namespace Teldelix.Combustion.Managers
                 {
                     path = uri.AbsoluteUri,
                     www = new WWW(uri.AbsoluteUri),
-                    type = DetermineAssetTypeFromPath(uri.AbsoluteUri)
+                    type = DetermineAssetTypeFromPath(uri.AbsolutePath)
                 };
 
                 tasks.Add(task);

@@ -78,6 +78,13 @@ namespace Teldelix.Combustion.Managers
                 _currentMode = null;
             }
 
+            // A mode still loading (or one that failed) is let go before the new one starts.
+            if (_nextMode != null)
+            {
+                UnregisterFromModeEvents(_nextMode);
+                _nextMode.Dispose();
+            }
+
             // Loading happens in StartNewMode, which keeps the new mode in _nextMode and only
             // promotes it when it reports Ready.
             StartNewMode<TMode>(args);
@@ -143,8 +150,6 @@ namespace Teldelix.Combustion.Managers
             // promotion again.
             UnregisterFromModeEvents(mode);
 
-            // _nextMode is what gets promoted, not the mode argument. The two are the same only
-            // while a single load is pending.
             _currentMode = _nextMode;
             _nextMode = null;
 
@@ -158,8 +163,8 @@ namespace Teldelix.Combustion.Managers
         /// <param name="mode">The mode that could not be loaded.</param>
         private void HandleModeLoadFailed(Mode mode)
         {
-            // A failed mode is not disposed here and stays in _nextMode. It is disposed by
-            // OnDispose, and CurrentMode stays null.
+            // A failed mode is not disposed here and stays in _nextMode. It is disposed by the
+            // next ChangeMode or by OnDispose, and CurrentMode stays null.
             UnregisterFromModeEvents(mode);
 
             if (LoadingModeFailed != null)

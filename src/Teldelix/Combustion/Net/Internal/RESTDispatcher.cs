@@ -162,8 +162,8 @@ namespace Teldelix.Combustion.Net.Internal
 
             // Create full URI
             Uri uri = new Uri(baseUri, _request.Route);
-            // AbsoluteUri is already escaped, and the whole string is escaped again when the WWW
-            // is built.
+            // AbsoluteUri is already escaped; query keys and values are escaped once as they are
+            // appended.
             StringBuilder sb = new StringBuilder(uri.AbsoluteUri);
 
             // Append query string parameters
@@ -177,9 +177,7 @@ namespace Teldelix.Combustion.Net.Internal
                 int endIndex     = endIndexBase;
                 foreach (KeyValuePair<string, string> pair in _request.QueryParameters)
                 {
-                    // Values are unescaped here because the full URL goes through
-                    // Uri.EscapeUriString once, just before sending.
-                    sb.AppendFormat("{0}={1}", pair.Key, Uri.UnescapeDataString(pair.Value));
+                    sb.AppendFormat("{0}={1}", Uri.EscapeDataString(pair.Key), Uri.EscapeDataString(pair.Value));
                     if (endIndex-- > 0)
                     {
                         sb.Append("&");
@@ -376,6 +374,15 @@ namespace Teldelix.Combustion.Net.Internal
                 // For signing, the method is taken from whether a body exists, not from
                 // _request.Method, so a PUT with a body is signed as POST.
                 methodOverride = (body != null) ? "POST" : "GET";
+                // A form body's fields are signed too (RFC 5849 3.4.1.3), as CreateForm writes them.
+                Dictionary<string, string> parameters = new Dictionary<string, string>(_request.QueryParameters);
+                if (_request.ContentType == ContentType.FormUrlEncoded)
+                {
+                    foreach (KeyValuePair<string, RequestFieldValue> pair in _request.Fields)
+                    {
+                        parameters[pair.Key] = (pair.Value.Type == RequestFieldValueType.Number) ? ((int) pair.Value.NumberValue).ToString() : pair.Value.ToString();
+                    }
+                }
                 IOAuthRequest oAuthRequestData = _request.OAuthRequestData;
                 OAuthHeaderData headerData = OAuthUtilities.AuthenticateForOAuth10(
                     uri.AbsoluteUri,
@@ -384,15 +391,21 @@ namespace Teldelix.Combustion.Net.Internal
                     oAuthRequestData.ConsumerSecret,
                     oAuthRequestData.TokenKey,
                     oAuthRequestData.TokenSecret,
-                    _request.QueryParameters);
+                    parameters);
 
-                // A default OAuthHeaderData from a failed signing has a null Header, which Remove
-                // would reject with an exception.
+                // Incomplete credentials (an empty key, or a token without its secret) give no header.
+                if (headerData.Header == null)
+                {
+                    _response = new RESTResponse { ErrorMessage = "The request could not be signed: the OAuth consumer key is empty or the token has no secret." };
+                    TriggerCompleted();
+                    return;
+                }
+
                 headers.Remove(headerData.Header);
                 headers.Add(headerData.Header, headerData.Contents);
             }
 
-            _wwwRequest = new WWW(Uri.EscapeUriString(sb.ToString()), body, headers);
+            _wwwRequest = new WWW(sb.ToString(), body, headers);
             // Completion is reported later from MakeCall, polled each frame by the coroutine
             // helper.
             _requestEnumerator = CoroutineUtils.Instance.StartNonBehaviour(MakeCall);

@@ -2,6 +2,7 @@ namespace Teldelix.Combustion.Net.Internal
 {
     using System.Collections.Generic;
     using System.Text;
+    using System.Text.RegularExpressions;
     using UnityEngine;
 
     /// <summary>
@@ -46,9 +47,8 @@ namespace Teldelix.Combustion.Net.Internal
                         sb.Append(pair.Value.NumberValue);
                         break;
                     case RequestFieldValueType.String:
-                        // String values are written without escaping, so a quote or backslash
-                        // inside one yields invalid JSON.
-                        sb.AppendFormat("\"{0}\"", pair.Value.StringValue);
+                        // A quote, backslash or control character is escaped as \uXXXX.
+                        sb.AppendFormat("\"{0}\"", Regex.Replace(pair.Value.StringValue, "[\"\\\\\\x00-\\x1f]", m => "\\u" + ((int) m.Value[0]).ToString("x4")));
                         break;
                 }
             }
