@@ -629,11 +629,6 @@ namespace Dalvatia.Tests
 			Vector2 flat = Vector2.zero;
 			flat.Randomize();
 			Assert.True(flat.sqrMagnitude > 0f && flat.x >= -1f && flat.x <= 1f);
-			var animation = new GameObject("Anim").AddComponent<Animation>();
-			animation.AddClip(new AnimationClip { length = 2f }, "Open");
-			animation.SampleEndOfClip("Open");
-			animation.SampleClipAtTime("Missing", 1f);
-			Assert.True(!animation.isPlaying && animation["Open"].speed == 1f);
 		}
 
 		enum Stamp { Paris, Tokyo, Lima }

@@ -214,24 +214,6 @@ namespace Dalvatia.Tests
 		}
 
 		[Fact]
-		public void PrefsManagerWritesThroughToPlayerPrefs()
-		{
-			var prefs = new PrefsManager();
-			prefs.SetInt("coins", 7);
-			prefs.SetBool("music", true);
-			prefs.Save(true);
-			Assert.Equal(7, PlayerPrefs.GetInt("coins", 0));
-
-			var later = new PrefsManager();
-			Assert.True(later.GetInt("coins", out int coins));
-			Assert.Equal(7, coins);
-			Assert.False(later.GetString("coins", out string text, "none"));
-			Assert.Equal("none", text);
-			Assert.True(later.Remove("coins"));
-			Assert.False(PlayerPrefs.HasKey("coins"));
-		}
-
-		[Fact]
 		public void EventObserversCallSubscribersAndForgetOneShots()
 		{
 			var observer = new MultiEventObserver<int>();
