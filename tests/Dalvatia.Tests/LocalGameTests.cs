@@ -126,6 +126,22 @@ namespace Dalvatia.Tests
 		}
 	
 		[Fact]
+		public void DoublesMoveTwiceAndALapPassesGoOnce()
+		{
+			Game("Easter");
+			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
+			me.PositionId = 31; // as if moved there on earlier turns
+			Roll(9); // 3 + 3: space 37
+			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
+			Start.Tap("BuyLocationView/Buy");
+			Engine.Until(() => Button("UIScreens/RollDiceView/Roll"), 60f);
+			Random.seed = 9; // 3 + 3 again: past GO to space 3
+			Start.Tap("RollDiceView/Roll");
+			Engine.Until(() => me.PositionId == 3 && Button("UIScreens/BuyLocationView/Buy"), 60f);
+			Assert.Equal(1, me.passGoCount);
+		}
+
+		[Fact]
 		public void AnAirportFlightIsPickedOnTheBoardMap()
 		{
 			Game("Easter");

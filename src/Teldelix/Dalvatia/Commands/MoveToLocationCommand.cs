@@ -171,8 +171,8 @@ namespace Teldelix.Dalvatia.Commands
 			}
 
 			_playerToken = _player.token;
-			// Each handler unsubscribes itself the first time it fires, so one command reacts to
-			// at most one arrival, one pass of Go and one free parking.
+			// All three handlers come off when the token arrives, so one command reacts to at most
+			// one arrival, one pass of Go and one free parking.
 			_playerToken.Arrived += OnTokenMoved;
 			_playerToken.PassGo += OnPassGo;
 			_playerToken.FreeParking += OnFreeParking;
@@ -234,6 +234,8 @@ namespace Teldelix.Dalvatia.Commands
 		void OnTokenMoved()
 		{
 			_playerToken.Arrived -= OnTokenMoved;
+			_playerToken.PassGo -= OnPassGo;
+			_playerToken.FreeParking -= OnFreeParking;
 
 			// The board manager is told about the arrival before ownership is checked and the next
 			// command starts.
@@ -365,8 +367,8 @@ namespace Teldelix.Dalvatia.Commands
 					break;
 				
 				default:
-					// Only the landing player's client reports the landing, so the host receives
-					// one SPACE_LANDED event per landing.
+					// Only the landing player's client ends the turn, so the host receives one
+					// PLAYER_TURN_END event per landing.
 					if(_gameClient.network.IsThisMe(_gameData.Player.id)) // can end localy as don't need donation
 					{
 						_gameClient.network.RaiseEvent(NetworkEventType.Host,
