@@ -1,4 +1,4 @@
-// Typed lines standing in for taps on the screen: list, click, type, toggle, slide, wait.
+// Typed lines standing in for taps on the screen: list, click, type, toggle, slide, scroll, wait.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,11 +37,14 @@ namespace DalvatiaPlayer
 					case "slide":
 						Slide(Head(rest), float.Parse(Tail(rest), CultureInfo.InvariantCulture));
 						return "";
+					case "scroll":
+						Scroll(Head(rest), float.Parse(Tail(rest), CultureInfo.InvariantCulture));
+						return "";
 					case "wait":
 						EngineLoop.RunFor(float.Parse(rest, CultureInfo.InvariantCulture));
 						return "";
 					default:
-						return "error: commands are list, click PATH, type PATH TEXT, toggle PATH on|off, slide PATH VALUE, wait SECONDS, quit";
+						return "error: commands are list, click PATH, type PATH TEXT, toggle PATH on|off, slide PATH VALUE, scroll PATH X, wait SECONDS, quit (PATH#N: the N-th of several matches)";
 				}
 			}
 			catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is ArgumentException)
@@ -84,16 +87,26 @@ namespace DalvatiaPlayer
 
 		public static void Slide(string path, float value) => Find<Slider>(path).value = value;
 
-		/// <summary>The one active, interactable control of that kind whose path is PATH or ends with "/PATH".</summary>
-		public static T Find<T>(string path) where T : Selectable
+		/// <summary>Sets a scroll list's horizontal position (0..1), which moves its content and raises onValueChanged as a drag does.</summary>
+		public static void Scroll(string path, float x) => Find<ScrollRect>(path).horizontalNormalizedPosition = x;
+
+		/// <summary>The one active, interactable control of that kind whose path is PATH or ends with "/PATH"; PATH#N is the N-th of them in list order.</summary>
+		public static T Find<T>(string path) where T : Behaviour
 		{
 			path = path.Trim().Trim('/');
+			int hash = path.LastIndexOf('#'), n = 0;
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n) && n > 0)
+				path = path.Substring(0, hash).Trim('/');
 			T[] found = Active().SelectMany(t => t.GetComponents<T>()).Where(c => c.enabled && (Path(c.transform) == path || Path(c.transform).EndsWith("/" + path))).ToArray();
-			T[] live = found.Where(c => c.interactable).ToArray();
+			T[] live = found.Where(c => !(c is Selectable s) || s.interactable).ToArray();
+			if (n > 0 && n <= live.Length)
+				return live[n - 1];
+			if (n > 0 && live.Length > 0)
+				throw new InvalidOperationException("'" + path + "' has " + live.Length + " matches, not " + n);
 			if (live.Length == 1)
 				return live[0];
 			if (live.Length > 1)
-				throw new InvalidOperationException("'" + path + "' matches " + string.Join(", ", live.Select(c => Path(c.transform))));
+				throw new InvalidOperationException("'" + path + "' matches " + string.Join(", ", live.Select(c => Path(c.transform))) + "; PATH#N picks the N-th of them (1 = first)");
 			throw new InvalidOperationException(found.Length > 0 ? "'" + path + "' is not interactable" : "no active " + typeof(T).Name.ToLowerInvariant() + " '" + path + "'");
 		}
 

@@ -55,6 +55,16 @@ namespace Dalvatia.Tests
 
 		static bool Button(string path) => Start.Shows("button  MainCamera/UICanvas/" + path + "\n") || Taps.List().EndsWith("button  MainCamera/UICanvas/" + path);
 
+		/// <summary>Opens the cards screen, scrolls its carousel to x if given (a typed line), and plays the centred card.</summary>
+		static void PlayCard(string scroll = null)
+		{
+			Start.Tap("GameplayView/Cards");
+			Engine.Until(() => Button("UIViews/CardsView/Scroll/Content/CardsViewCard(Clone)/Select"), 20f);
+			if (scroll != null)
+				Taps.Run("scroll CardsView/Scroll " + scroll);
+			Start.Tap("CardsView/Scroll/Content/CardsViewCard(Clone)/Select");
+		}
+
 		[Fact]
 		public void LobbyTakesATokenAndAddsAiPlayers()
 		{
@@ -266,13 +276,11 @@ namespace Dalvatia.Tests
 			Game("Easter");
 			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
 			me.cards.Clear();
-			me.cards.Add(106); // move up to 5 spaces, as if dealt
-			me.playableCards.Add(106);
+			me.cards.AddRange(new[] { 106, 101 }); // move up to 5 spaces, and the most passports pays you, as if dealt
+			me.playableCards.AddRange(new[] { 101, 106 });
 			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
 			Start.Tap("IntroductionView/Close");
-			Start.Tap("GameplayView/Cards");
-			Engine.Until(() => Button("UIViews/CardsView/_cardsContainer/CardsViewCard(Clone)/Select"), 20f);
-			Start.Tap("CardsView/_cardsContainer/CardsViewCard(Clone)/Select");
+			PlayCard("0"); // the carousel opens on the first playable card; scrolled to the start, it shows the other
 			Engine.Until(() => Button("UIViews/BoardMapView/Map/Space3"), 20f);
 			Start.Tap("BoardMapView/Map/Space3");
 			// The other players get a timed window to answer the card before it moves the player.
@@ -323,11 +331,9 @@ namespace Dalvatia.Tests
 		public void InJailAGetOutOfJailCardFromTheCardsScreenGetsOut()
 		{
 			Player me = InJail();
-			me.cards.Add(102); // get out of jail free, as if dealt
+			me.cards.Insert(0, 102); // get out of jail free, as if dealt; the carousel opens on it, the one card playable
 			me.playableCards.Add(102);
-			Start.Tap("GameplayView/Cards");
-			Engine.Until(() => Button("UIViews/CardsView/_cardsContainer/CardsViewCard(Clone)/Select"), 20f);
-			Start.Tap("CardsView/_cardsContainer/CardsViewCard(Clone)/Select");
+			PlayCard();
 			Engine.Until(() => !me.inJail && !me.cards.Contains(102), 60f);
 			Assert.Equal(1500, me.money);
 		}
@@ -346,9 +352,7 @@ namespace Dalvatia.Tests
 			me.playableCards.Add(101);
 			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
 			Start.Tap("IntroductionView/Close");
-			Start.Tap("GameplayView/Cards");
-			Engine.Until(() => Button("UIViews/CardsView/_cardsContainer/CardsViewCard(Clone)/Select"), 20f);
-			Start.Tap("CardsView/_cardsContainer/CardsViewCard(Clone)/Select");
+			PlayCard();
 			Engine.Until(() => Start.Shows("UIScreens/TimerView"), 20f);
 			Engine.Until(() => !ai.cards.Contains(100), 60f);
 			EngineLoop.RunFor(5f);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Events (Unity engine): UnityAction delegates and UnityEvent lists of listeners
-// added from code, called in the order added.
+// added from code, called in the order added (after a one-argument event's listeners wired in the prefab).
 using System;
 using System.Collections.Generic;
 
@@ -59,11 +59,19 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
+		// A listener wired in the editor, as a prefab's file lists it: a method sent the argument on the target object.
+		[Serializable] public class PersistentCall { public GameObject target; public string methodName; }
+		public List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
 		public void AddListener(UnityAction<T0> call) { Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 
 		public void Invoke(T0 arg0)
 		{
+			foreach (PersistentCall call in persistentCalls)
+			{
+				call.target.SendMessage(call.methodName, arg0);
+			}
 			foreach (Delegate call in Calls())
 			{
 				((UnityAction<T0>)call)(arg0);
