@@ -267,6 +267,9 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
 			Start.Tap("BuyLocationView/Buy");
 			Engine.Until(() => Start.Shows("UIViews/FullSetView"), 60f);
+			// The view's rent rises from the base rent (15) to the set's.
+			Assert.Contains("FullSetView/Rents/Set3/Value  \"15\"", Taps.List());
+			Engine.Until(() => Start.Shows("FullSetView/Rents/Set3/Value  \"60\""), 5f);
 			Engine.Until(() => me.passports.Contains(5) && me.passports.Contains(100), 60f);
 		}
 	
