@@ -117,10 +117,6 @@ namespace Dalvatia.Tests
 			return Send(Host.REQUEST_PLAY_CARD, p, data);
 		}
 
-		/// <summary>Bids (or passes, bid 0) on the auction in the last auction event, as AuctionCommand does.</summary>
-		public NetworkEvent Bid(Player p, NetworkEvent auction, int bid) => Send(Host.AUCTION_UPDATE, p,
-			D("AUCTION_DATA", Auction(auction).Serialize(), "PLAYER_CHOICE", bid > 0 ? 0 : 1, "PLAYER_BID", bid));
-
 		public static Dictionary<string, object> D(params object[] kv)
 		{
 			var d = new Dictionary<string, object>();
@@ -131,7 +127,6 @@ namespace Dalvatia.Tests
 
 		public static GameData G(NetworkEvent e) => new GameData(e.Data);
 		public static InteruptableAction Window(NetworkEvent e) => G(e).GetAsInteruptableAction("INTERRUPTIBLE_DATA");
-		public static AuctionData Auction(NetworkEvent e) => G(e).GetAsAuctionData("AUCTION_DATA");
 
 		public int SpaceOf(SpaceType type) => Array.Find(Data.spaces, s => s.Type == type).Id;
 

@@ -196,6 +196,7 @@ namespace Dalvatia.Tests
 			if (Start.Shows("AuctionBidView"))
 				Start.Tap("AuctionBidView/Pass");
 			Engine.Until(() => !Start.Shows("AuctionBidView") && ai[1].passports.Contains(3), 60f);
+			Assert.True(ai[1].money < 90); // the top bid is paid
 			Assert.Contains("GameplayHud/Message  \"Sphinx won the auction\"", Taps.List());
 		}
 	
