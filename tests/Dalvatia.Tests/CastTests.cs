@@ -369,7 +369,7 @@ namespace Dalvatia.Tests
 			Engine.Frames(30);
 			Layer tv = game.ViewManager.GetLayer("CastModals");
 			Assert.True(tv.GetView("PlayerDisconnectedCastView").gameObject.activeInHierarchy);
-			Start.Tap("PlayerDisconnectedModal/Remove");
+			Start.Tap("PlayerDisconnectedModal/_hostMode/Remove");
 			Assert.False(Start.Shows("PlayerDisconnectedModal"));
 			Assert.Null(tv.GetView("PlayerDisconnectedCastView"));
 		}

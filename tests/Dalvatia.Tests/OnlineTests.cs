@@ -334,8 +334,9 @@ namespace Dalvatia.Tests
 			}
 		}
 
-		/// <summary>The other phone (another process) hosts, this one joins with the code its lobby shows; both take a token, the host starts.</summary>
-		static Device InAGame(int port)
+		/// <summary>The other phone (another process) hosts, this one joins with the code its lobby shows, then a bare phone straight on
+		/// the relay; all take a token, the host starts.</summary>
+		static Device InAGame(int port, out Phone third)
 		{
 			var other = new Device(port);
 			other.Do("click Enter");
@@ -348,13 +349,22 @@ namespace Dalvatia.Tests
 
 			ToJoinRoom();
 			Join(code);
+			string line = LoadBalancingClient.RelayAddress;
+			LoadBalancingClient.RelayAddress = "127.0.0.1:" + port;
+			third = new Phone(code);
+			LoadBalancingClient.RelayAddress = line;
 			Start.Tap("Pieces/Easter/PlayerPieceSelector(Clone)/Token");
 			Taps.Click("Easter/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
-			Settle(1f);
+			third.Raise(Host.REQUEST_SELECT_TOKEN, new Dictionary<string, object> { { "TOKEN", 2 } });
+			Settle(1f, third);
 			other.Do("click Pieces/Eiffel/PlayerPieceSelector(Clone)/Token");
 			other.Do("click Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			other.Until("LobbyView/Start");
 			other.Do("click LobbyView/Start");
-			Online(() => Can("IntroductionView/Close"));
+			// The bare phone is ready when this one is, after the host is in the game.
+			Online(() => Game.inst.sentReadyEvent, third);
+			third.Raise(Host.PLAYER_READY);
+			Online(() => Can("IntroductionView/Close"), third);
 			Start.Tap("IntroductionView/Close");
 			other.Do("click IntroductionView/Close");
 			return other;
@@ -431,7 +441,7 @@ namespace Dalvatia.Tests
 		{
 			var line = new Line(_relay.Port);
 			LoadBalancingClient.RelayAddress = "127.0.0.1:" + line.Port;
-			Device other = InAGame(_relay.Port);
+			Device other = InAGame(_relay.Port, out Phone third);
 			NetworkManager network = GameController.Instance.NetworkManager;
 			Guid me = network.ClientId;
 			Assert.Equal(me, Game.inst.ClientId);
@@ -439,41 +449,59 @@ namespace Dalvatia.Tests
 
 			// This phone loses its connection: it sees connection lost, and its first try fails while the line is down.
 			line.Down();
-			Online(() => Can("ConnectionLostModal/TryAgain") && Failed);
-			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Easter Island head to come back...\"", other.Until("PlayerDisconnectedModal/Remove"));
+			Online(() => Can("ConnectionLostModal/TryAgain") && Failed, third);
+			Assert.Contains("ConnectionLostModal/_failedPanel/Text  \"Could not reconnect.\"", Taps.List());
+			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Easter Island head to come back...\"", other.Until("Remove"));
 
-			// The line is back: trying again rejoins the room with the stored client id, and both modals close.
+			// The others play on: the host's turn ends (through the third phone, as the host ends the current turn whoever asks; the
+			// host's dice are its own process's), and this phone's starts while it is away.
+			third.Raise(Host.PLAYER_TURN_END);
+			other.Do("wait 1");
+
+			// The line is back: trying again rejoins the room with the stored client id, both modals close, and the turn is this phone's.
 			line.Up();
 			Taps.Click("ConnectionLostModal/TryAgain");
-			Online(() => !Start.Shows("ConnectionLostModal") && network.CurrentState == ClientState.JoinedGame);
-			Settle(1f);
+			Online(() => !Start.Shows("ConnectionLostModal") && network.CurrentState == ClientState.JoinedGame, third);
+			Online(() => MyTurn && Can("RollDiceView/Roll"), third);
 			Assert.Equal(new[] { me, me }, new[] { network.ClientId, Game.inst.playerId });
 			Assert.DoesNotContain("PlayerDisconnectedModal", other.Do("list"));
 
+			// The third phone goes: this phone, not the host, is told so without a Remove; the host removes it.
+			third.Disconnect();
+			Online(() => Start.Shows("PlayerDisconnectedModal/_waitingPlayerText"));
+			Settle(1f); // its modal is in before the removal closes it
+			Assert.DoesNotContain("button  MainCamera/UICanvas/UIModals/PlayerDisconnectedModal", Taps.List());
+			other.Until("Remove");
+			other.Do("click Remove");
+			Online(() => !Start.Shows("PlayerDisconnectedModal"));
+
 			// The host quits: this phone takes over hosting, sees it disconnected, removes it, and it plays on as an AI.
+			Player host = Game.inst.playerManager.Players.Single(p => p.turnIndex == 0);
 			other.Do("click GameplayHud/Settings");
 			other.Do("click SettingsView/Quit");
 			other.Do("click GenericConfirmModal/Ok");
 			other.Until("MainMenuView/Host");
 			other.Dispose();
 			_other = null;
-			Online(() => Can("PlayerDisconnectedModal/Remove"));
+			Online(() => Can("Remove"));
 			Assert.True(network.IsHost);
-			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Eiffel Tower to come back...\"", Taps.List());
-			Taps.Click("PlayerDisconnectedModal/Remove");
+			string list = Taps.List();
+			Assert.Contains("PlayerDisconnectedModal/_waitingPlayerText  \"Waiting for Eiffel Tower to come back...\"", list);
+			Assert.Contains("PlayerDisconnectedModal/_hostMode/Description  \"Remove the player from the game?\"", list);
+			Taps.Click("Remove");
 			Online(() => Can("RollDiceView/Roll") && !Start.Shows("PlayerDisconnectedModal"));
-			Player ai = Game.inst.playerManager.Players.Single(p => p.id != me);
-			Assert.True(ai.isAI);
+			Assert.True(host.isAI);
 
-			// A turn each: this phone's 5 to the airport, no flight; the AI's 10, just visiting; this phone's turn again.
+			// This phone's 5 to the airport, no flight; then the next in order, the third phone, and the old host, both AIs now.
 			UnityEngine.Random.seed = Dice(5);
 			Start.Tap("RollDiceView/Roll");
 			Online(() => Can("AirportChoiceView/Pass"));
 			Taps.Click("AirportChoiceView/Pass");
 			Online(() => !MyTurn);
+			Assert.Equal(third.Id, Game.inst.StateData.CurrentPlayersTurn);
 			UnityEngine.Random.seed = Dice(10);
-			Online(() => MyTurn && Can("RollDiceView/Roll"));
-			Assert.Equal(new[] { 5, 10 }, new[] { Game.inst.player.PositionId, ai.PositionId });
+			Online(() => Game.inst.StateData.CurrentPlayersTurn == host.id);
+			Assert.Equal(new[] { 5, 10 }, new[] { Game.inst.player.PositionId, Game.inst.playerManager[third.Id].PositionId });
 		}
 	}
 }

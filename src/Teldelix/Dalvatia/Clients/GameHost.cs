@@ -22,6 +22,7 @@ namespace Teldelix.Dalvatia.Clients
     private IGameManager _gameManager;
 
     private readonly List<Guid> _rejoiningPlayers = new List<Guid>();
+    private GameHostResponse _lastGameEvent;
 
     public GameHost(NetworkManager network, BoardManager boardManager, CardManager cardManager)
     {
@@ -140,6 +141,13 @@ namespace Teldelix.Dalvatia.Clients
                 { StateDataKeys.PLAYERS_KEY, Teldelix.Dalvatia.Managers.Game.inst.playerManager.Serialize() },
                 { StateDataKeys.CARD_PILES_KEY, _cardManager.Serialize() }
               }, evt.PlayerID);
+
+            // Then the game event data: the last game event again, so the step that waits on the rejoined player (its turn, a
+            // reaction window) goes on; an AI's own step is not played twice.
+            if (_lastGameEvent != null && Game.inst.playerManager[_lastGameEvent.playerId]?.isAI != true)
+            {
+              gameHostResponse = _lastGameEvent;
+            }
           }
 
           break;
@@ -183,6 +191,7 @@ namespace Teldelix.Dalvatia.Clients
           break;
         default:
           gameHostResponse = _gameManager.ProcessGameEvent((Teldelix.Dalvatia.Defines.GameEvents.Host)evt.EventID, gameData, player);
+          _lastGameEvent = gameHostResponse ?? _lastGameEvent;
           break;
       }
 

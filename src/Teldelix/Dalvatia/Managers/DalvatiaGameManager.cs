@@ -1012,7 +1012,7 @@ namespace Teldelix.Dalvatia.Managers
 
                 do
                 {
-                    nextPlayer = Game.inst.playerManager.GetNextPlayer();
+                    nextPlayer = Game.inst.playerManager.PeekAtNextPlayer((nextPlayer ?? player).id);
                     if (nextPlayer == null)
                         return null;
                 }
@@ -1057,7 +1057,7 @@ namespace Teldelix.Dalvatia.Managers
                     player.consecutiveDoublesRolled = 0;
                     diceManager.Reset();
 
-                    nextPlayer = Game.inst.playerManager.GetNextPlayer();
+                    nextPlayer = Game.inst.playerManager.PeekAtNextPlayer(player.id);
                     if (nextPlayer == null)
                         return null;
                 }
