@@ -396,19 +396,6 @@ namespace Dalvatia.Tests
 			Assert.True(Camera("GameplayCamera").enabled);
 		}
 
-		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
-		static void Online(Func<bool> done, LoadBalancingClient phone = null)
-		{
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
-				EngineLoop.Frame();
-				phone?.Service();
-				System.Threading.Thread.Sleep(2);
-			}
-		}
-
 		[Fact]
 		public void CastingReachesTheOtherPlayersOverTheRelay()
 		{
@@ -420,22 +407,22 @@ namespace Dalvatia.Tests
 				LoadBalancingClient.RelayAddress = "127.0.0.1:" + relay.Port;
 				GameController game = Boot("tv1=Living Room TV");
 				Taps.Click("MainMenuView/Host");
-				Online(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
+				Engine.Wait(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
 				var phone = new LoadBalancingClient(ExitGames.Client.Photon.ConnectionProtocol.Udp);
 				Guid id = Guid.NewGuid();
 				phone.LocalPlayer.CustomProperties["_cid"] = id.ToString();
 				phone.ConnectToRegionMaster("us");
-				Online(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby, phone);
+				Engine.Wait(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby, each: phone.Service);
 				phone.OpJoinRoom(game.NetworkManager.RoomName);
-				Online(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.Joined, phone);
+				Engine.Wait(() => phone.State == ExitGames.Client.Photon.LoadBalancing.ClientState.Joined, each: phone.Service);
 
 				Taps.Click("LobbyView/Cast");
 				Taps.Click("CastSelectionButton(Clone)/Select");
-				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], true), phone);
+				Engine.Wait(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], true), each: phone.Service);
 				Assert.True(Game.inst.playerManager[Game.inst.playerId].isCasting);
 				Taps.Click("LobbyView/Cast");
 				Taps.Click("CastSettingsView/Stop");
-				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], false), phone);
+				Engine.Wait(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], false), each: phone.Service);
 
 				// The other phone casts from its lobby: its request goes to the host, whose room tells everyone.
 				var request = new Teldelix.Dalvatia.Networking.NetworkEvent(new System.Collections.Generic.Dictionary<string, object> { { "CAST_ACTION", (int)Teldelix.Dalvatia.Defines.CastingAction.RequestToCast } })
@@ -443,7 +430,7 @@ namespace Dalvatia.Tests
 					EventType = Teldelix.Dalvatia.Networking.NetworkEventType.Host, PlayerID = id, EventID = (int)Teldelix.Dalvatia.Defines.GameEvents.Host.CAST_REQUESTED
 				};
 				phone.OpRaiseEvent(0, request.Serialize(), true, new RaiseEventOptions { Receivers = ReceiverGroup.MasterClient });
-				Online(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], true), phone);
+				Engine.Wait(() => Equals(phone.CurrentRoom.CustomProperties["_cst"], true), each: phone.Service);
 				Assert.True(Game.inst.playerManager[id].isCasting);
 				Assert.True(Game.inst.StateData.IsSomeoneCasting);
 			}

@@ -27,5 +27,19 @@ namespace Dalvatia.Tests
 		}
 
 		public static void Until(Func<bool> done, float seconds = 30f) => Xunit.Assert.True(EngineLoop.RunUntil(done, seconds), "timed out");
+
+		/// <summary>Runs frames until done() holds, bounded in wall time: answers come from other threads and processes
+		/// (HTTP, the relay), so a little wall-clock time passes between frames; each runs once a frame.</summary>
+		public static void Wait(Func<bool> done, float seconds = 10f, Action each = null)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done())
+			{
+				Xunit.Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
+				EngineLoop.Frame();
+				each?.Invoke();
+				System.Threading.Thread.Sleep(2);
+			}
+		}
 	}
 }

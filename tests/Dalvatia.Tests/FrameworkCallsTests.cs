@@ -72,18 +72,6 @@ namespace Dalvatia.Tests
 	{
 		public FrameworkCallsTests() => Engine.Fresh();
 
-		/// <summary>Runs frames until done() holds; HTTP answers come on other threads, so this is bounded in wall time.</summary>
-		static void Wait(Func<bool> done)
-		{
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
-				EngineLoop.Frame();
-				Thread.Sleep(1);
-			}
-		}
-
 		static byte[] Png(Color first)
 		{
 			var texture = new Texture2D(2, 1, TextureFormat.RGBA32, false);
@@ -119,7 +107,7 @@ namespace Dalvatia.Tests
 			Asset[] got = null;
 			float progress = 0f;
 			assets.DownloadAssets(new[] { At("a.txt?lang=de"), At("b.png"), At("c.bytes"), At("d.mp4"), At("gone.txt"), At("a.txt?lang=de") }, a => got = a, p => progress = p);
-			Wait(() => got != null);
+			Engine.Wait(() => got != null);
 			Assert.Equal(1f, progress);
 			Assert.Equal(new[] { "a.txt?lang=de", "b.png", "c.bytes" }, got.Select(a => a.Path.Substring(server.Url.Length)));
 			Assert.Equal(new object[] { "hello", Color.red, new byte[] { 1, 2, 3 } }, new[] { got[0].Data, got[1].CastTo<Texture2D>().GetPixels()[0], got[2].Data });
@@ -138,7 +126,7 @@ namespace Dalvatia.Tests
 			AssetGroup group = assets.GetAssetGroup("Streamed");
 			Asset[] got = null;
 			assets.LoadStreamingAssets(new[] { "docs/read me.txt", "pic.png", "none.txt" }, group, a => got = a);
-			Wait(() => got != null);
+			Engine.Wait(() => got != null);
 			Assert.Equal(2, got.Length);
 			Assert.Equal(("streamed", Color.green), (group.GetAsset("docs/read me.txt").Data, got[1].CastTo<Texture2D>().GetPixels()[0]));
 			Assert.Throws<ArgumentNullException>(() => assets.LoadStreamingAssets(new string[0], a => { }));
@@ -155,7 +143,7 @@ namespace Dalvatia.Tests
 			AssetManager assets = AppController.Instance.RegisterManager<AssetManager>();
 			Asset[] got = null;
 			assets.LoadAssetsFromDisk(new[] { json, blob, Path.Combine(dir, "missing.txt") }, a => got = a);
-			Wait(() => got != null);
+			Engine.Wait(() => got != null);
 			Assert.Equal(new object[] { "{\"level\": 3}", new byte[] { 9, 8 } }, got.Select(a => a.Data));
 			Assert.Throws<NullReferenceException>(() => assets.LoadAssetsFromDisk(new[] { json, "" }, a => { }));
 		}
@@ -174,7 +162,7 @@ namespace Dalvatia.Tests
 				new AssetBundleRequest(new Uri(server.Url + "pack.bundle?copy"), 0, true),
 				new AssetBundleRequest(new Uri(server.Url + "scenes.bundle"), 2, false),
 			}, a => got = a);
-			Wait(() => got != null);
+			Engine.Wait(() => got != null);
 			BundleAsset bundle = (BundleAsset)got[0], copy = (BundleAsset)got[1], sceneBundle = (BundleAsset)got[2];
 			Assert.Equal(new[] { "coin.json", "note.json" }, bundle.Names.OrderBy(n => n));
 			Assert.True(sceneBundle.IsScenesBundle && sceneBundle.Names.Single() == "Levels/Arena.unity");
@@ -187,14 +175,14 @@ namespace Dalvatia.Tests
 			BundleAsset.LoadAssetListCompleteHandler onTexts = a => texts = a, onAll = a => all = a;
 			Assert.False(bundle.LoadAsset("absent", a => missed = a == null));
 			Assert.True(bundle.LoadAsset("Coin", onCoin) && bundle.LoadAsset("Coin", onCoin) && bundle.LoadAllAssets<TextAsset>(onTexts) && copy.LoadAllAssets(onAll));
-			Wait(() => coin != null && texts != null && all != null);
+			Engine.Wait(() => coin != null && texts != null && all != null);
 			Assert.True(missed);
 			Assert.Equal(("Face", "hello", 2), (coin.CastTo<GameObject>().transform.GetChild(0).name, texts.Single().CastTo<TextAsset>().text, all.Length));
 			bundle.LoadAsset("Coin", a => again = a);
 			Assert.Same(coin, again);
 			all = null;
 			bundle.LoadAllAssets(onAll);
-			Wait(() => all != null);
+			Engine.Wait(() => all != null);
 			Assert.Same(coin, all.Single(a => a.Path == "Coin"));
 			GC.KeepAlive((onCoin, onTexts, onAll));
 			var invalid = Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { new AssetBundleRequest(new Uri("x.bundle", UriKind.Relative), 1, false) }, a => { }));
@@ -292,7 +280,7 @@ namespace Dalvatia.Tests
 			Send("no fields", "items", ContentType.FormUrlEncoded, HttpMethod.Post);
 			Assert.StartsWith("Could not locate the 'xml' field", answers["no xml"].ErrorMessage);
 			Assert.True(answers["no fields"].HasError);
-			Wait(() => answers.Count == 12);
+			Engine.Wait(() => answers.Count == 12);
 			Assert.Equal("GET GET /api/items?page=2&q=red%20fox  abc application/json|", answers["get"].Text);
 			Assert.Equal("yes", answers["get"].Headers["X-Served"]);
 			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&ok=True", answers["post"].Text);
@@ -380,7 +368,7 @@ namespace Dalvatia.Tests
 			service.Call(feed, r => answered++);
 			service.Call(post, r => answered++);
 			service.Call(form, r => answered++);
-			Wait(() => answered == 3);
+			Engine.Wait(() => answered == 3);
 			Assert.Contains("could not be signed", error);
 			var (method, url, body, authorization) = seen["/api/feed/S%C3%A3o%20Paulo"];
 			Assert.Equal("c++&fish", System.Web.HttpUtility.ParseQueryString(url.Query)["tag"]);

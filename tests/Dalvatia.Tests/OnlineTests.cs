@@ -52,25 +52,17 @@ namespace Dalvatia.Tests
 		}
 
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
-		static void Online(Func<bool> done, params LoadBalancingClient[] devices)
+		static void Online(Func<bool> done, params LoadBalancingClient[] devices) => Engine.Wait(done, 60f, () =>
 		{
-			var clock = Stopwatch.StartNew();
-			while (!done())
+			foreach (var device in devices)
+				device.Service();
+			// A typed line runs two seconds of the other's game time: it runs that often, or on every frame when it hosts.
+			if (_other != null && (_otherHosts || Time.unscaledTime >= _otherRan + 2f))
 			{
-				Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out");
-				EngineLoop.Frame();
-				foreach (var device in devices)
-					device.Service();
-				// A typed line runs two seconds of the other's game time: it runs that often, or on every frame when it hosts.
-				if (_other != null && (_otherHosts || Time.unscaledTime >= _otherRan + 2f))
-				{
-					_other.Do("wait 0");
-					_otherRan = Time.unscaledTime;
-				}
-				else
-					Thread.Sleep(2);
+				_other.Do("wait 0");
+				_otherRan = Time.unscaledTime;
 			}
-		}
+		});
 
 		static void Settle(float seconds, params LoadBalancingClient[] devices)
 		{
