@@ -26,12 +26,7 @@ namespace Dalvatia.Tests
 			{
 				foreach (var (name, value) in settings)
 					Environment.SetEnvironmentVariable(name, value);
-				Start.Returning();
-				// A new process: the stamp table the first passport builds is static.
-				typeof(PassportController).GetField("_stamps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-				GameController game = Start.Boot();
-				Start.Tap("UpsellModal/Close");
-				return game;
+				return Start.Menu();
 			}
 			finally
 			{
@@ -44,17 +39,6 @@ namespace Dalvatia.Tests
 			Taps.Find<Button>(button).transform.Find("Icon").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(s));
 
 		static Camera Camera(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<Camera>();
-
-		/// <summary>Hosts a local game (no relay) and takes the Eiffel tower, with an AI player on the Easter island head.</summary>
-		internal static void Lobby()
-		{
-			Start.Tap("MainMenuView/Host");
-			Engine.Until(() => Start.Shows("LobbyView/Start"));
-			Start.Tap("Eiffel/PlayerPieceSelector(Clone)/Token");
-			Start.Tap("Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
-			Start.Tap("Easter/PlayerPieceSelector(Clone)/Token");
-			Start.Tap("Easter/PlayerPieceSelector(Clone)/Popup/AddComputer");
-		}
 
 		/// <summary>Starts the game from the lobby and runs until the first turn's roll button is up, the introduction closed.</summary>
 		internal static void Play()
@@ -69,7 +53,7 @@ namespace Dalvatia.Tests
 		static GameController CastGame()
 		{
 			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
+			Start.Lobby("Easter");
 			Start.Tap("LobbyView/Cast");
 			Start.Tap("CastSelectionButton(Clone)/Select");
 			Play();
@@ -219,7 +203,7 @@ namespace Dalvatia.Tests
 		public void CastingFromTheLobbyReachesTheHostAndTheRoom()
 		{
 			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
+			Start.Lobby("Easter");
 			Start.Tap("LobbyView/Cast");
 			Start.Tap("CastSelectionButton(Clone)/Select");
 			Assert.True(Game.inst.playerManager.AreAnyPlayersCasting());
@@ -264,7 +248,7 @@ namespace Dalvatia.Tests
 		public void CastingStartsInGame()
 		{
 			GameController game = Boot("tv1=Living Room TV");
-			Lobby();
+			Start.Lobby("Easter");
 			Play();
 			Assert.False(DeviceBackground(game));
 			Start.Tap("GameplayHud/Settings");
@@ -381,7 +365,7 @@ namespace Dalvatia.Tests
 		public void CastingTimesOutInGame()
 		{
 			GameController game = Boot("tv1=Old TV=offline");
-			Lobby();
+			Start.Lobby("Easter");
 			Play();
 			Start.Tap("GameplayHud/Settings");
 			Start.Tap("SettingsView/Cast");

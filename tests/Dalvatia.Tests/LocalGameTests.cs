@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using DalvatiaPlayer;
 using Teldelix.Dalvatia;
 using Teldelix.Dalvatia.Managers;
@@ -12,32 +11,11 @@ namespace Dalvatia.Tests
 	/// <summary>J4, J5: a local game against AI players, from the menu with no relay, driven by taps as the start does.</summary>
 	public class LocalGameTests
 	{
-		const string Slot = "LobbyView/Pieces/{0}/PlayerPieceSelector(Clone)/";
-
-		/// <summary>Hosts from the menu (no relay: local play), takes the Eiffel tower and adds an AI player on each other named slot.</summary>
-		static GameController Lobby(params string[] aiSlots)
-		{
-			Start.Returning();
-			// A new process: the stamp table the first passport builds is static.
-			typeof(PassportController).GetField("_stamps", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			GameController game = Start.Boot();
-			Start.Tap("UpsellModal/Close");
-			Start.Tap("MainMenuView/Host");
-			Engine.Until(() => Start.Shows("LobbyView/Start"));
-			Start.Tap(string.Format(Slot, "Eiffel") + "Token");
-			Start.Tap(string.Format(Slot, "Eiffel") + "Popup/SelectAsToken");
-			foreach (string slot in aiSlots)
-			{
-				Start.Tap(string.Format(Slot, slot) + "Token");
-				Start.Tap(string.Format(Slot, slot) + "Popup/AddComputer");
-			}
-			return game;
-		}
-
-		/// <summary>Starts the game from the lobby and runs until the first turn's roll button is up.</summary>
+		/// <summary>Hosts a local game with AI players on these slots, starts it and runs until the first turn's roll button is up.</summary>
 		static GameController Game(params string[] aiSlots)
 		{
-			GameController game = Lobby(aiSlots);
+			GameController game = Start.Menu();
+			Start.Lobby(aiSlots);
 			Start.Tap("LobbyView/Start");
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/RollDiceView/Roll"), 60f);
 			return game;
@@ -68,7 +46,8 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void LobbyTakesATokenAndAddsAiPlayers()
 		{
-			Lobby("Easter", "Sphinx");
+			Start.Menu();
+			Start.Lobby("Easter", "Sphinx");
 			PlayerManager players = Teldelix.Dalvatia.Managers.Game.inst.playerManager;
 			Assert.Equal(3, players.Count);
 			Assert.Equal(2, players.Players.Count(p => p.isAI));
@@ -377,7 +356,7 @@ namespace Dalvatia.Tests
 			Input.SetTouches(Finger(0, 100, TouchPhase.Began), Finger(1, 300, TouchPhase.Began));
 			Engine.Frames();
 			Input.SetTouches(Finger(0, 50, TouchPhase.Moved), Finger(1, 350, TouchPhase.Moved));
-			Engine.Frames(); // the processor's first moved frame still reads as the start
+			Engine.Frames();
 			Input.SetTouches(Finger(0, 0, TouchPhase.Moved), Finger(1, 400, TouchPhase.Moved));
 			Engine.Frames();
 			Input.SetTouches(Finger(0, 0, TouchPhase.Ended), Finger(1, 400, TouchPhase.Ended));
@@ -397,7 +376,8 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void ATypedSessionPlaysAGameWithTwoAiPlayersToThePodiumAndBackToTheMenu()
 		{
-			GameController game = Lobby("Easter", "Sphinx");
+			GameController game = Start.Menu();
+			Start.Lobby("Easter", "Sphinx");
 			Random.seed = 7;
 			Start.Tap("LobbyView/Start");
 			EngineLoop.RunFor(5f);

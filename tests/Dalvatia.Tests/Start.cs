@@ -40,10 +40,35 @@ namespace Dalvatia.Tests
 		{
 			Engine.Fresh();
 			typeof(Game).GetField("_gameManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// The stamp table the first passport builds is static.
+			typeof(PassportController).GetField("_stamps", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			LocalizationService.Shutdown();
 			Xunit.Assert.True(Scene.Boot(), "the menu did not come up");
 			EngineLoop.RunFor(1f);
 			return GameController.Instance;
+		}
+
+		/// <summary>A returning install started to the menu, its upsell closed.</summary>
+		public static GameController Menu()
+		{
+			Returning();
+			GameController game = Boot();
+			Tap("UpsellModal/Close");
+			return game;
+		}
+
+		/// <summary>Hosts from the menu (no relay: local play), takes the Eiffel tower and adds an AI player on each other named slot.</summary>
+		public static void Lobby(params string[] aiSlots)
+		{
+			Tap("MainMenuView/Host");
+			Engine.Until(() => Shows("LobbyView/Start"));
+			Tap("Eiffel/PlayerPieceSelector(Clone)/Token");
+			Tap("Eiffel/PlayerPieceSelector(Clone)/Popup/SelectAsToken");
+			foreach (string slot in aiSlots)
+			{
+				Tap(slot + "/PlayerPieceSelector(Clone)/Token");
+				Tap(slot + "/PlayerPieceSelector(Clone)/Popup/AddComputer");
+			}
 		}
 
 		/// <summary>Taps a button, then lets a second of game time pass, as the start does after each typed line.</summary>

@@ -138,8 +138,8 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void AiDebugConsoleOnceShownHoldsTheComputersLines()
 		{
-			CastTests.Boot(null);
-			CastTests.Lobby();
+			Start.Menu();
+			Start.Lobby("Easter");
 			CastTests.Play();
 			Assert.DoesNotContain("AiDebugView/Console", Taps.List());
 			Start.Tap("AiDebugView/ShowHide");
