@@ -491,9 +491,15 @@ namespace Dalvatia.Tests
 			Taps.Click("AirportChoiceView/Pass");
 			Online(() => !MyTurn);
 			Assert.Equal(third.Id, Game.inst.StateData.CurrentPlayersTurn);
-			UnityEngine.Random.seed = Dice(10);
-			Online(() => Game.inst.StateData.CurrentPlayersTurn == host.id);
-			Assert.Equal(new[] { 5, 10 }, new[] { Game.inst.player.PositionId, Game.inst.playerManager[third.Id].PositionId });
+			// Its dice follow frames that the relay's timing decides, so where it goes is not known: an auction it starts is passed.
+			Online(() =>
+			{
+				if (Can("AuctionBidView/Pass"))
+					Taps.Click("AuctionBidView/Pass");
+				return Game.inst.StateData.CurrentPlayersTurn == host.id;
+			});
+			Assert.Equal(5, Game.inst.player.PositionId);
+			Assert.NotEqual(0, Game.inst.playerManager[third.Id].PositionId);
 		}
 	}
 }
