@@ -41,17 +41,6 @@ namespace Dalvatia.Tests
 		}
 
 		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
-		static void Online(Func<bool> done)
-		{
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
-				EngineLoop.Frame();
-				System.Threading.Thread.Sleep(2);
-			}
-		}
-
 		static bool MenuButtons => Start.Shows("button  MainCamera/UICanvas/UIScreens/MainMenuView/Host");
 
 		[Fact]
@@ -74,9 +63,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void SettingsKeepVolumesAcrossARestart()
 		{
-			Start.Returning();
-			Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			Start.Menu();
 			Start.Tap("MainMenuView/Settings");
 			Taps.Slide("Music", -20f);
 			Taps.Slide("Effects", -10f);
@@ -95,9 +82,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void SettingsScreensOpenAndClose()
 		{
-			Start.Returning();
-			Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			Start.Menu();
 			Start.Tap("MainMenuView/Settings");
 			Start.Tap("Help");
 			Assert.True(Start.Shows("TutorialModal"));
@@ -174,11 +159,9 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void BackFromAnOnlineLobbyReachesTheMainMenu() => Relayed(true, () =>
 		{
-			Start.Returning();
-			GameController game = Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			GameController game = Start.Menu();
 			Taps.Click("MainMenuView/Host");
-			Online(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
+			Engine.Wait(() => Start.Shows("LobbyView/Back") && !game.LoadingTransitionManager.IsLoading);
 			Assert.False(game.NetworkManager.IsLocal);
 			Start.Tap("LobbyView/Back");
 			Start.Tap("UpsellModal/Close");
@@ -188,11 +171,9 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void JoinWithoutTheRelayEndsOnTheMenu() => Relayed(false, () =>
 		{
-			Start.Returning();
-			GameController game = Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			GameController game = Start.Menu();
 			Taps.Click("MainMenuView/Join");
-			Online(() => !game.LoadingTransitionManager.IsLoading);
+			Engine.Wait(() => !game.LoadingTransitionManager.IsLoading);
 			EngineLoop.RunFor(20f);
 			Assert.True(MenuButtons);
 		});

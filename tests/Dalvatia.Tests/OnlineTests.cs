@@ -258,9 +258,7 @@ namespace Dalvatia.Tests
 
 		static void ToJoinRoom()
 		{
-			Start.Returning();
-			Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			Start.Menu();
 			Taps.Click("MainMenuView/Join");
 			Online(() => Start.Shows("JoinRoomView/Code") && !Loading);
 		}
@@ -289,9 +287,7 @@ namespace Dalvatia.Tests
 		[Fact]
 		public void TheRelayGoneTryingAgainFailsUntilQuit()
 		{
-			Start.Returning();
-			GameController game = Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			GameController game = Start.Menu();
 			Taps.Click("MainMenuView/Host");
 			Online(() => Start.Shows("LobbyView/Back") && !Loading);
 			var phone = new Phone(game.NetworkManager.RoomName);
@@ -374,9 +370,7 @@ namespace Dalvatia.Tests
 		public void HostAndJoinByCodeThenEachPlaysATurnTheOtherSees()
 		{
 			// This phone hosts; the other (another process) joins with the code the lobby shows.
-			Start.Returning();
-			GameController game = Start.Boot();
-			Start.Tap("UpsellModal/Close");
+			GameController game = Start.Menu();
 			Taps.Click("MainMenuView/Host");
 			Online(() => Start.Shows("LobbyView/Back") && !Loading);
 			string code = game.NetworkManager.RoomName;
