@@ -142,7 +142,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		public Room CurrentRoom { get; private set; }
 
-		/// <summary>Starts connecting on a background thread; the outcome arrives through Service.</summary>
+		/// <summary>Connects to the relay, then reads it on a background thread; the outcome arrives through Service.</summary>
 		public bool ConnectToRegionMaster(string region)
 		{
 			if (_link != null)
@@ -157,16 +157,25 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				_outgoing.Clear();
 			State = ClientState.ConnectingToMasterserver;
 			Send(OperationCode.Authenticate, new Dictionary<byte, object> { { ParameterCode.AppId, AppId }, { ParameterCode.Region, region } });
-			new Thread(() => Receive(link, host, port)) { IsBackground = true, Name = "Photon relay reader" }.Start();
-			return true;
-		}
-
-		void Receive(Link link, string host, int port)
-		{
+			// The relay is on this machine, so a refusal answers at once: the outcome is known by the next Service, however busy the machine.
 			try
 			{
 				link.Tcp.Connect(host, port);
 				link.Stream = link.Tcp.GetStream();
+			}
+			catch (Exception)
+			{
+				_incoming.Enqueue(new KeyValuePair<Link, JObject>(link, null));
+				return true;
+			}
+			new Thread(() => Receive(link)) { IsBackground = true, Name = "Photon relay reader" }.Start();
+			return true;
+		}
+
+		void Receive(Link link)
+		{
+			try
+			{
 				while (true)
 					_incoming.Enqueue(new KeyValuePair<Link, JObject>(link, Wire.Read(link.Stream)));
 			}
