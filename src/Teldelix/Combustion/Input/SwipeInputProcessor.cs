@@ -88,7 +88,7 @@ namespace Teldelix.Combustion.Input
                 result = new SwipePointerData()
                 {
                     pointerId = pointerId,
-                    startPosition = (UseFakeInput() ? _mousePosition : System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == pointerId).position),
+                    startPosition = (UseFakeInput() ? _mousePosition : GetTouchById(pointerId).position),
                     startTime = Time.unscaledTime
                 };
 
@@ -106,7 +106,7 @@ namespace Teldelix.Combustion.Input
             else
             {
                 // Touch entries are keyed by fingerId, and the touch is looked up by that id.
-                Touch touch = System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == pointerId);
+                Touch touch = GetTouchById(pointerId);
 
                 result.pressedThisFrame = (touch.phase == TouchPhase.Began);
                 result.releasedThisFrame = (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled);
@@ -119,6 +119,14 @@ namespace Teldelix.Combustion.Input
         protected void RemoveSwipePointerData(SwipePointerData data)
         {
             _swipeData.Remove(data.pointerId);
+        }
+
+        /// <summary>
+        /// The current touch of that finger; touches are indexed by order, not by finger id.
+        /// </summary>
+        private static Touch GetTouchById(int fingerId)
+        {
+            return System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == fingerId);
         }
 
         private bool UseFakeInput()
@@ -167,7 +175,7 @@ namespace Teldelix.Combustion.Input
             }
             else
             {
-                Touch touch = System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == pointerEvent.pointerId);
+                Touch touch = GetTouchById(pointerEvent.pointerId);
                 pointerEvent.currentPosition = touch.position;
             }
         }    
