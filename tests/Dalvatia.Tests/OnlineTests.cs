@@ -485,15 +485,18 @@ namespace Dalvatia.Tests
 			Taps.Click("AirportChoiceView/Pass");
 			Online(() => !MyTurn);
 			Assert.Equal(third.Id, Game.inst.StateData.CurrentPlayersTurn);
-			// Its dice follow frames that the relay's timing decides, so where it goes is not known: an auction it starts is passed.
+			// Its dice follow frames that the relay's timing decides, so where it goes is not known (a card may send it back to GO):
+			// it is seen to move, and an auction it starts is passed.
+			bool moved = false;
 			Online(() =>
 			{
+				moved |= Game.inst.playerManager[third.Id].PositionId != 0;
 				if (Can("AuctionBidView/Pass"))
 					Taps.Click("AuctionBidView/Pass");
 				return Game.inst.StateData.CurrentPlayersTurn == host.id;
 			});
 			Assert.Equal(5, Game.inst.player.PositionId);
-			Assert.NotEqual(0, Game.inst.playerManager[third.Id].PositionId);
+			Assert.True(moved);
 		}
 	}
 }
