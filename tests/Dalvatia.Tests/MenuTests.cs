@@ -40,7 +40,7 @@ namespace Dalvatia.Tests
 			}
 		}
 
-		/// <summary>Runs frames, with a little wall-clock time between them for the relay's answers, until done holds.</summary>
+		/// <summary>The main menu's buttons are on the screen.</summary>
 		static bool MenuButtons => Start.Shows("button  MainCamera/UICanvas/UIScreens/MainMenuView/Host");
 
 		[Fact]

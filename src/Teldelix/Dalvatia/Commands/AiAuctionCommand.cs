@@ -302,11 +302,8 @@ namespace Teldelix.Dalvatia.Commands
 			//Update Autioneer Bid.
 			Dictionary<string,object> eventData = new Dictionary<string, object>();
 			
-			if(bid > _auctionData.highestBid)
-			{
-				_auctionData.highestBid = bid;
-				_auctionData.highestBidder = playerId;
-			}
+			_auctionData.highestBid = bid;
+			_auctionData.highestBidder = playerId;
 			
 			eventData.Add(GameEventData.Auction.AUCTION_DATA, _auctionData.Serialize());
 			eventData.Add(GameEventData.Auction.PLAYER_CHOICE, eAuctionChoice.BID);
