@@ -334,9 +334,9 @@ namespace Dalvatia.Tests
 		public void TheTVShowsAFullSet()
 		{
 			GameController game = CastGame();
-			// Two stamps of London's set (4 and 5): buying London completes it.
-			Game.inst.player.passports.AddRange(new[] { 4, 5 });
-			UnityEngine.Random.seed = 15;
+			// Two stamps of PropertySet3 (7 and 8): buying space 11 (passport 6) completes it.
+			Game.inst.player.passports.AddRange(new[] { 7, 8 });
+			UnityEngine.Random.seed = 4; // 5 + 6
 			Start.Tap("RollDiceView/Roll");
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/BuyLocationView/Buy"), 30f);
 			Taps.Click("BuyLocationView/Buy");
@@ -344,6 +344,11 @@ namespace Dalvatia.Tests
 			Engine.Until(() => tv.GetView("FullSetCastView") != null, 30f);
 			Assert.True(tv.GetView("FullSetCastView").gameObject.activeInHierarchy);
 			Assert.NotNull(game.ViewManager.GetLayer("UIViews").GetView("FullSetView"));
+			// The rent on both rises from the base (20) to the set's rent, which a visitor pays (DalvatiaGameManager.DetermineSpaceActions).
+			Assert.Contains("FullSetCastView/Rents/Set3/Value  \"20\"", Taps.List());
+			var board = (Teldelix.Dalvatia.Gameplay.BoardManager)game.ModeManager.CurrentMode.GetType().GetField("_boardManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.ModeManager.CurrentMode);
+			string rent = "/Rents/Set3/Value  \"" + board.GetPropertySetInfo(Teldelix.Dalvatia.Gameplay.PropertyGroup.PropertySet3).FullOwnedRent + "\"";
+			Engine.Until(() => Start.Shows("FullSetCastView" + rent) && Start.Shows("FullSetView" + rent), 5f);
 		}
 
 		[Fact]

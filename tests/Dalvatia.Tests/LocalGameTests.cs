@@ -93,7 +93,13 @@ namespace Dalvatia.Tests
 				Start.Tap("GameplayView/" + buttonView[0]);
 				Engine.Until(() => Button("UIViews/" + buttonView[1] + "/Close"), 20f);
 				if (buttonView[1] == "CardsView")
+				{
 					Assert.Equal(2, Object.FindObjectsOfType<CardsViewCardControl>().Length);
+					// Neither dealt card is playable yet, so the centred one shows no Play.
+					Assert.Empty(Teldelix.Dalvatia.Managers.Game.inst.player.playableCards);
+					Engine.Frames(2);
+					Assert.DoesNotContain("CardsViewCard(Clone)/Select", Taps.List());
+				}
 				Start.Tap(buttonView[1] + "/Close");
 				Engine.Until(() => !Start.Shows(buttonView[1] + "/Close"), 20f);
 			}

@@ -101,6 +101,10 @@ namespace Teldelix.Dalvatia.UI.Views
         {
         }
 
+        protected override void OnEnableInput(bool enable)
+        {
+        }
+
         private void CueAnimation()
         {
             //play my animation
