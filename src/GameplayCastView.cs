@@ -53,7 +53,11 @@ public class GameplayCastView : AnimatedView
         //disable all tokens since they are unassigned at the time of kick
         foreach (GameObject token in _tokensContainers)
         {
-            // Tokens are re-created by Initialize below, so every container is switched off first.
+            // Tokens are re-created by Initialize below, so every container is cleared and switched off first.
+            foreach (TokenControl oldToken in token.GetComponentsInChildren<TokenControl>(true))
+            {
+                Destroy(oldToken.gameObject);
+            }
             token.gameObject.SetActive(false);
         }
         //destroy all current passports;

@@ -364,6 +364,10 @@ namespace Dalvatia.Tests
 			Start.Tap("PlayerDisconnectedModal/_hostMode/Remove");
 			Assert.False(Start.Shows("PlayerDisconnectedModal"));
 			Assert.Null(tv.GetView("PlayerDisconnectedCastView"));
+			// The TV's board is drawn again for the players left, each with one token.
+			Engine.Frames(1);
+			Transform tokens = game.ViewManager.GetLayer("CastScreens").GetView("GameplayCastView").transform.Find("Tokens");
+			Assert.All(tokens.GetComponentsInChildren<TokenControl>(true).GroupBy(t => t.transform.parent), g => Assert.Single(g));
 		}
 
 		[Fact]
