@@ -58,12 +58,21 @@ namespace Teldelix.Combustion.Cache
             return Equals(other);
         }
         /// <summary>
-        /// Stays reference-based while Equals compares values, so equal entries can land in
-        /// different hash buckets.
+        /// Built from the same fields that Equals compares, so equal entries share a hash bucket.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (_originalFileName == null ? 0 : _originalFileName.GetHashCode());
+                hash = hash * 31 + (_cachedFileName == null ? 0 : _cachedFileName.GetHashCode());
+                hash = hash * 31 + _cacheSize.GetHashCode();
+                hash = hash * 31 + _type.GetHashCode();
+                hash = hash * 31 + _isCompressed.GetHashCode();
+                hash = hash * 31 + _lastAccessed.GetHashCode();
+                return hash;
+            }
         }
         /// <summary>
         /// The field order here must match ReadContents exactly; the type is stored by enum name,
@@ -107,18 +116,16 @@ namespace Teldelix.Combustion.Cache
         // operator overloads
         public static bool operator ==(CacheEntry left, CacheEntry right)
         {
-            if (ReferenceEquals(left, null) || ReferenceEquals(right, null))
-                return false;
+            if (ReferenceEquals(left, null))
+                return ReferenceEquals(right, null);
             return left.Equals(right);
         }
         /// <summary>
-        /// Returns true when either side is null, including when both are null.
+        /// Returns true when exactly one side is null, and false when both are null.
         /// </summary>
         public static bool operator !=(CacheEntry left, CacheEntry right)
         {
-            if (ReferenceEquals(left, null) || ReferenceEquals(right, null))
-                return true;
-            return !left.Equals(right);
+            return !(left == right);
         }
     }
 }
