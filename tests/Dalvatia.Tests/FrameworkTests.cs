@@ -227,11 +227,23 @@ namespace Dalvatia.Tests
 			Assert.Equal(2, calls);
 			Assert.Equal(1, once);
 
+			// A handler that unsubscribes itself costs the next one nothing, and one it adds is called in the same Call.
+			var order = new List<string>();
+			EventHandler self = null, added = (s, e) => order.Add("added");
+			self = (s, e) => { order.Add("self"); observer.Unsubscribe(3, self); observer.Subscribe(3, added); };
+			observer.Subscribe(3, self);
+			observer.Subscribe(3, (s, e) => order.Add("next"));
+			observer.Call(3, this, EventArgs.Empty);
+			Assert.Equal(new[] { "self", "next", "added" }, order);
+
 			var arg = new EventObserverArg1<bool>();
-			bool seen = false;
-			arg.Subscribe(v => seen = v);
+			order.Clear();
+			EventObserverArg1<bool>.Handler argSelf = null, argAdded = v => order.Add("added");
+			argSelf = v => { order.Add("self"); arg.Unsubscribe(argSelf); arg.Subscribe(argAdded); };
+			arg.Subscribe(argSelf);
+			arg.Subscribe(v => order.Add("next"));
 			arg.Call(true);
-			Assert.True(seen);
+			Assert.Equal(new[] { "self", "next", "added" }, order);
 		}
 
 		[Fact]

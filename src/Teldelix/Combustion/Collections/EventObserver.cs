@@ -174,11 +174,14 @@ namespace Teldelix.Combustion.Collections
             _oneOffCallbacks.Clear();
 
             // subscriber callback invocations
-            for (var i = 0; i < _callbacks.Count; i++)
+            // The list is read live, so a handler added during this loop runs in the same Call and
+            // one removed before its turn does not; none is skipped or run twice.
+            var called = new List<EventHandler>();
+            EventHandler next;
+            while ((next = _callbacks.Find(entry => !called.Contains(entry))) != null)
             {
-                // The list is indexed live, so a handler added during this loop runs in the same
-                // Call.
-                _callbacks[i](sender, args);
+                called.Add(next);
+                next(sender, args);
             }
         }
 
