@@ -164,9 +164,14 @@ namespace Teldelix.Combustion.Collections
             _oneOffCallbacks.Clear();
 
             // subscriber callback invocations
-            for (var i = 0; i < _callbacks.Count; i++)
+            // The list is read live, so a handler added during this loop runs in the same Call and
+            // one removed before its turn does not; none is skipped or run twice.
+            var called = new System.Collections.Generic.List<Handler>();
+            Handler next;
+            while ((next = _callbacks.Find(entry => !called.Contains(entry))) != null)
             {
-                _callbacks[i](arg);
+                called.Add(next);
+                next(arg);
             }
         }
 
