@@ -141,11 +141,11 @@ namespace Teldelix.Combustion.CommandLine
                     break;
                 case CommandLineOptionType.File:
                     // File and Directory options that were never parsed hold null, so ToString
-                    // throws for them.
-                    valueString = _fileValue.FullName;
+                    // prints an empty value for them.
+                    valueString = _fileValue != null ? _fileValue.FullName : string.Empty;
                     break;
                 case CommandLineOptionType.Directory:
-                    valueString = _directoryValue.FullName;
+                    valueString = _directoryValue != null ? _directoryValue.FullName : string.Empty;
                     break;
             }
 
