@@ -59,11 +59,11 @@ namespace Teldelix.Combustion.CommandLine
         /// <returns>True if all required command-line options were found, otherwise false</returns>
         public bool Parse(string[] args)
         {
-            // Null or empty args count as success, even when some options are required.
+            // Null or empty args match no options, so any required option makes the parse fail.
             _successful = true;
             if (args == null || args.Length == 0)
             {
-                return _successful;
+                args = new string[0];
             }
 
             for (var i = 0; i < args.Length; ++i)
@@ -144,10 +144,9 @@ namespace Teldelix.Combustion.CommandLine
                         }
                         else
                         {
-                            // Unlike the other typed options, the String option tests the raw next
-                            // argument without stripping dashes. So "--other" is taken as a value,
-                            // while a bare "other" that is an option name is rejected.
-                            if (_options.ContainsKey(args[i + 1]))
+                            // Like the other typed options, the String option rejects a next
+                            // argument that names an option, with or without leading dashes.
+                            if (IsArgumentAnOption(args[i + 1]))
                             {
                                 commandLineOption.IsValid = false;
                             }
