@@ -54,8 +54,10 @@ namespace Teldelix.Combustion.Extensions
             if (!dirInfo.FullName.StartsWith(otherDir.FullName))
                 return null;
 
-            // Skips the separator after the base path. If the two paths are equal, this goes past
-            // the end and throws.
+            // Skips the separator after the base path. If the two paths are equal, the result is empty.
+            if (dirInfo.FullName.Length == otherDir.FullName.Length)
+                return string.Empty;
+
             return dirInfo.FullName.Substring(otherDir.FullName.Length + 1);
         }
     }
