@@ -22,18 +22,17 @@ namespace Teldelix.Combustion.Extensions
                 name = "GameObject";
             }
 
-            // Transform values are reset to identity in world space before parenting, so the child
-            // ends up at its parent's origin only when the parent sits at the origin.
+            // Transform values are reset to identity before parenting, so the child ends up at its
+            // parent's origin.
             var go = new GameObject(name, components);
 
             var tr = go.GetComponent<Transform>();
-            tr.position = Vector3.zero;
-            tr.rotation = Quaternion.identity;
+            tr.localPosition = Vector3.zero;
+            tr.localRotation = Quaternion.identity;
             tr.localScale = Vector3.one;
 
-            // SetParent keeps the world transform, so the reset world values are kept rather than
-            // the local ones.
-            tr.SetParent(behaviour.GetComponent<Transform>());
+            // SetParent keeps the local transform here, so the reset values are kept as local ones.
+            tr.SetParent(behaviour.GetComponent<Transform>(), false);
 
             return go;
         }
