@@ -33,6 +33,7 @@ namespace Teldelix.Combustion.Extensions
                 case TextureFormat.ARGB4444:
                 case TextureFormat.RGBA32:
                 case TextureFormat.ARGB32:
+                case TextureFormat.BGRA32:
                 case TextureFormat.DXT5:
                 case TextureFormat.RGBA4444:
                 case TextureFormat.RGBAHalf:
@@ -54,7 +55,6 @@ namespace Teldelix.Combustion.Extensions
                 case TextureFormat.RGB565:
                 case TextureFormat.R16:
                 case TextureFormat.DXT1:
-                case TextureFormat.BGRA32:
                 case TextureFormat.RHalf:
                 case TextureFormat.RGHalf:
                 case TextureFormat.RFloat:
@@ -167,18 +167,22 @@ namespace Teldelix.Combustion.Extensions
         private static float BlendSubpixel(float top, float bottom, float alphaTop, float alphaBottom)
         {
             // Each channel is the top value weighted by the top alpha plus the bottom value
-            // weighted by the bottom alpha minus the top alpha. With top 1, alpha 0.5 and bottom
-            // 0, alpha 1, this gives 0.5.
-            return top * alphaTop + bottom * (alphaBottom - alphaTop);
+            // weighted by the bottom alpha and by one minus the top alpha. With top 1, alpha 0.5
+            // and bottom 0, alpha 1, this gives 0.5.
+            return top * alphaTop + bottom * alphaBottom * (1.0f - alphaTop);
         }
 
         private static Color AlphaBlend(Color top, Color bottom)
         {
+            // The channels are weighted by alpha, so they are divided by the result's alpha.
+            var alpha = top.a + bottom.a * (1.0f - top.a);
+            if (alpha <= 0.0f)
+                return new Color(0.0f, 0.0f, 0.0f, 0.0f);
             return new Color(
-               BlendSubpixel(top.r, bottom.r, top.a, bottom.a),
-               BlendSubpixel(top.g, bottom.g, top.a, bottom.a),
-               BlendSubpixel(top.b, bottom.b, top.a, bottom.a),
-               top.a + bottom.a);
+               BlendSubpixel(top.r, bottom.r, top.a, bottom.a) / alpha,
+               BlendSubpixel(top.g, bottom.g, top.a, bottom.a) / alpha,
+               BlendSubpixel(top.b, bottom.b, top.a, bottom.a) / alpha,
+               alpha);
         }
 
         #endregion
@@ -201,14 +205,14 @@ namespace Teldelix.Combustion.Extensions
             for (var i = 0; i < iterations; i++)
             {
                 // Half the radius is passed in and truncated toward zero, so a radius of 5 becomes
-                // 2. A radius of 0 or 1 becomes 0.
-                pixels = HorizontalBlur(pixels, width, height, (int)(radius * 0.5f));
-                pixels = VerticalBlur(pixels, width, height, (int)(radius * 0.5f));
+                // 2. A radius of 0 or 1 is raised to 1.
+                pixels = HorizontalBlur(pixels, width, height, Mathf.Max(1, (int)(radius * 0.5f)));
+                pixels = VerticalBlur(pixels, width, height, Mathf.Max(1, (int)(radius * 0.5f)));
             }
 
-            // The output keeps the format of the input, so SetPixels works only if that format is
-            // one SetPixels can write to.
-            var output = new Texture2D(width, height, input.format, mipmap);
+            // The output is always RGBA32, so SetPixels can write to it whatever format the
+            // input uses.
+            var output = new Texture2D(width, height, TextureFormat.RGBA32, mipmap);
             output.SetPixels(pixels);
             output.Apply();
 
