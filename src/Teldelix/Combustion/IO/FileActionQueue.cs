@@ -60,7 +60,15 @@ namespace Teldelix.Combustion.IO
                 // action waits for the current one to finish.
                 if (_queue.Count == 1)
                 {
-                    ProcessNextAction();
+                    try
+                    {
+                        ProcessNextAction();
+                    }
+                    catch
+                    {
+                        _mutex.ReleaseMutex();
+                        throw;
+                    }
                 }
             }
             _mutex.ReleaseMutex();
@@ -104,7 +112,15 @@ namespace Teldelix.Combustion.IO
                 action.Completed += HandleActionCompleted;
                 // Execute runs under the mutex and on the caller's thread, so a slow action blocks
                 // EnqueueAction and Count on every other thread.
-                action.Execute();
+                try
+                {
+                    action.Execute();
+                }
+                catch
+                {
+                    _mutex.ReleaseMutex();
+                    throw;
+                }
             }
             _mutex.ReleaseMutex();
         }
@@ -115,6 +131,8 @@ namespace Teldelix.Combustion.IO
             // The head is removed before the listeners are notified, so Count inside
             // ActionCompleted no longer includes this action.
             _queue.RemoveAt(0);
+            // When the queue became empty, the next EnqueueAction starts its own action.
+            bool hasNext = _queue.Count > 0;
             _mutex.ReleaseMutex();
             action.Completed -= HandleActionCompleted;
             if (ActionCompleted != null)
@@ -125,7 +143,20 @@ namespace Teldelix.Combustion.IO
             // later use.
             action.Dispose();
             // This starts the next action, or raises AllActionsCompleted when the queue is empty.
-            ProcessNextAction();
+            _mutex.WaitOne();
+            try
+            {
+                if (hasNext || _queue.Count == 0)
+                {
+                    ProcessNextAction();
+                }
+            }
+            catch
+            {
+                _mutex.ReleaseMutex();
+                throw;
+            }
+            _mutex.ReleaseMutex();
         }
     }
 }
