@@ -104,6 +104,10 @@ namespace Teldelix.Combustion.IO
                 {
                     _result = FileOperationResult.PermissionsDenied;
                 }
+                catch (UnauthorizedAccessException)
+                {
+                    _result = FileOperationResult.PermissionsDenied;
+                }
             }
             // Completion is raised even when the write failed, so the queue always moves on.
             TriggerCompleted();
