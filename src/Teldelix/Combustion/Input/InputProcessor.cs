@@ -65,6 +65,14 @@ namespace Teldelix.Combustion.Input
         }
 
         /// <summary>
+        /// The current touch of that finger; touches are indexed by order, not by finger id.
+        /// </summary>
+        protected static UnityEngine.Touch GetTouchById(int fingerId)
+        {
+            return Array.Find(UnityEngine.Input.touches, t => t.fingerId == fingerId);
+        }
+
+        /// <summary>
         /// Dispatches an input event.
         /// </summary>
         /// <param name="args"></param>

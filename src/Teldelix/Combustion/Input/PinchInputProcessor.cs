@@ -48,7 +48,7 @@ namespace Teldelix.Combustion.Input
                     UnityEngine.Input.GetKey(KeyCode.RightControl)
                 );
 
-                bool result = UnityEngine.Input.GetMouseButtonDown(0);
+                bool result = (UnityEngine.Input.GetMouseButtonDown(0) && isInGestureInput);
                 result |= (UnityEngine.Input.GetMouseButton(0) && isInGestureInput);
                 result |= isPinchComplete;
 
@@ -56,11 +56,11 @@ namespace Teldelix.Combustion.Input
             }
             else
             {
-                // Any other finger count is ignored outright, so a third finger stops all pinch
-                // updates, including the End event.
+                // Any other finger count ends a pinch that is in progress and is otherwise
+                // ignored.
                 if (UnityEngine.Input.touchCount != TOUCH_COUNT)
                 {
-                    return (false);
+                    return (_pinchEventData.Count > 0);
                 }
 
                 bool isaToucha = false;
@@ -110,7 +110,7 @@ namespace Teldelix.Combustion.Input
             {
                 // The emulated path passes pointer 0 here and never calls GetTouch, so it does not
                 // depend on any real touches.
-                Vector2 startPosition = (UseFakeInput() ? _mousePosition : UnityEngine.Input.GetTouch(pointerId).position);
+                Vector2 startPosition = (UseFakeInput() ? _mousePosition : GetTouchById(pointerId).position);
                 result = new PinchEventData()
                 {
                     pointerId = pointerId,
@@ -237,6 +237,18 @@ namespace Teldelix.Combustion.Input
 
         private void ProcessTouches()
         {
+            if (UnityEngine.Input.touchCount != TOUCH_COUNT)
+            {
+                DispatchEvent(
+                    new PinchEventArgs(
+                        PinchEventArgs.PinchType.End
+                    )
+                );
+
+                RemoveAllEventData();
+                return;
+            }
+
             // Grab both of our touches and check if they've been completed completed...
             bool isStartOfEvent = true;
             bool isEndOfEvent = false;
@@ -250,8 +262,8 @@ namespace Teldelix.Combustion.Input
             {
                 Touch touch = UnityEngine.Input.GetTouch(i);
                 bool isTracked = _pinchEventData.ContainsKey(touch.fingerId);
-                // Entries are keyed by fingerId, while GetPinchEventData builds new entries from
-                // GetTouch(pointerId); those two values are treated as the same index here.
+                // Entries are keyed by fingerId, and GetPinchEventData builds new entries from
+                // the touch whose fingerId matches.
                 PinchEventData pinchEvent = GetPinchEventData(touch.fingerId);
 
                 // If one of the touches was already tracked then it is not the begining of a pinch event...

@@ -121,14 +121,6 @@ namespace Teldelix.Combustion.Input
             _swipeData.Remove(data.pointerId);
         }
 
-        /// <summary>
-        /// The current touch of that finger; touches are indexed by order, not by finger id.
-        /// </summary>
-        private static Touch GetTouchById(int fingerId)
-        {
-            return System.Array.Find(UnityEngine.Input.touches, t => t.fingerId == fingerId);
-        }
-
         private bool UseFakeInput()
         {
             return (!UnityEngine.Input.touchSupported);
