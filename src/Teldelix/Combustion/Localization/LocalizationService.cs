@@ -402,9 +402,9 @@ namespace Teldelix.Combustion.Localization
             _map.Clear();
             foreach (LocaleDataEntry entry in _list)
             {
-                // A list holding duplicate keys throws here; entries are added as stored, without
-                // lower-casing.
-                _map.Add(entry.key, entry.value);
+                // A list holding duplicate keys (ignoring case) throws here; keys are lower-cased
+                // as they are added.
+                _map.Add(entry.key.ToLowerInvariant(), entry.value);
             }
         }
 
