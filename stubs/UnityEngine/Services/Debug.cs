@@ -10,6 +10,7 @@ namespace UnityEngine
 		public static void Log(object message) => Console.Out.WriteLine(message);
 		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+		public static void LogException(Exception exception) => EngineLoop.Report(exception);
 
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));

@@ -578,13 +578,31 @@ namespace Teldelix.Combustion.Managers
                 // Progress is reported every frame, including the frame the request completes, and
                 // always before the completed callback.
                 if (request.ProgressCallback != null)
-                    request.ProgressCallback(request.Progress);
+                {
+                    try
+                    {
+                        request.ProgressCallback(request.Progress);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
 
                 // Completed requests are removed only after the loop, so the list does not shift
                 // while indexes are being used. Each completed callback runs in this loop once
                 // before the request is dropped.
                 if (request.IsComplete)
-                    request.CompletedCallback(request.Assets);
+                {
+                    try
+                    {
+                        request.CompletedCallback(request.Assets);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
             }
 
             // REMOVE COMPLETED REQUESTS
