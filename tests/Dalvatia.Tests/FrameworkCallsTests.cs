@@ -436,7 +436,6 @@ namespace Dalvatia.Tests
 			Engine.Frames();
 			Assert.Equal(new[] { "Arena False", "start Hud", "start Extras", " False", "Hud True", "done Hud", "Extras True", "done Extras" }, log);
 			Assert.Equal("Arena", Application.loadedLevelName);
-			GC.KeepAlive(loaded);
 		}
 
 		[Fact]

@@ -14,15 +14,15 @@ namespace Teldelix.Combustion.Managers
 		
 		
 		/// <summary>
-		/// One pending async load per level name, with weak references to its callbacks so waiting
-		/// never keeps a listener alive.
+		/// One pending async load per level name, with the callbacks it calls when the load
+		/// completes; they are released when the operation is removed.
 		/// </summary>
 		private class LoadOperation
 			{
 			public string levelName;
 			public AsyncOperation operation;
 			
-			public readonly List<WeakReference> callbacks = new List<WeakReference>();
+			public readonly List<LevelLoadedDelegate> callbacks = new List<LevelLoadedDelegate>();
 			
 			public LoadOperation() { }
 			}
@@ -69,7 +69,7 @@ namespace Teldelix.Combustion.Managers
 				{
 				if(callback != null)
 					{
-					loadOP.callbacks.Add(new WeakReference(callback));
+					loadOP.callbacks.Add(callback);
 					}
 
 				return true;
@@ -93,7 +93,7 @@ namespace Teldelix.Combustion.Managers
 			
 			if(callback != null)
 				{
-				loadOP.callbacks.Add(new WeakReference(callback));
+				loadOP.callbacks.Add(callback);
 				}
 			
 			_loadOperations.Add(loadOP);
@@ -127,7 +127,7 @@ namespace Teldelix.Combustion.Managers
 				{
 				if(callback != null)
 					{
-					loadOP.callbacks.Add(new WeakReference(callback));
+					loadOP.callbacks.Add(callback);
 					}
 
 				return true;
@@ -151,7 +151,7 @@ namespace Teldelix.Combustion.Managers
 
 			if(callback != null)
 				{
-				loadOP.callbacks.Add(new WeakReference(callback));
+				loadOP.callbacks.Add(callback);
 				}
 			
 			_loadOperations.Add(loadOP);
@@ -220,13 +220,13 @@ namespace Teldelix.Combustion.Managers
 					{
 					for(int j = 0; j < loadOP.callbacks.Count; j++)
 						{
-						// Callbacks whose owners were collected are skipped.
-						if(!loadOP.callbacks[j].IsAlive)
+						// Null callbacks are skipped.
+						if(loadOP.callbacks[j] == null)
 							{
 							continue;
 							}
 						
-						var callback = (loadOP.callbacks[j].Target as LevelLoadedDelegate);
+						var callback = loadOP.callbacks[j];
 						callback(loadOP.levelName, true);
 						}
 					
