@@ -68,9 +68,6 @@ namespace Teldelix.Combustion.Net
             else
             {
                 Response = new RESTResponse(texture, new Dictionary<string, string>());
-                // The texture passed to the response is then unloaded, so it may no longer be
-                // usable once the response is read.
-                Resources.UnloadAsset(texture);
             }
             
             if (ProgressCallback != null)
