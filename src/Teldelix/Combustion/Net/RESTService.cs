@@ -128,6 +128,11 @@ namespace Teldelix.Combustion.Net
 				CallCompleted(dispatcher.Response);
 			}
 
+			if(_disposed)
+			{
+				return;
+			}
+
 			// Both callbacks run before the dispatcher is disposed, because they read its
 			// Response.
 			dispatcher.Dispose();
