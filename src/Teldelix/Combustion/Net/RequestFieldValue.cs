@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
  
 namespace Teldelix.Combustion.Net
 {
@@ -40,8 +41,8 @@ namespace Teldelix.Combustion.Net
 			switch(Type)
 			{
 				case RequestFieldValueType.Number:
-					// Uses the current culture, so the decimal separator can vary by locale.
-					return _number.ToString();
+					// Uses the invariant culture, so the decimal separator does not vary by locale.
+					return _number.ToString(CultureInfo.InvariantCulture);
 				case RequestFieldValueType.Boolean:
 					return _boolean.ToString();
 				case RequestFieldValueType.String:
