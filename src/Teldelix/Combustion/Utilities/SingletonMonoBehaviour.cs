@@ -11,7 +11,7 @@ namespace Teldelix.Combustion.Utilities
         {
             get
             {
-                // Once any instance has been destroyed this returns null for the rest of the run,
+                // Once the current instance has been destroyed this returns null for the rest of the run,
                 // so late callers do not create a new object during shutdown.
                 if (_applicationIsQuitting)
                 {
@@ -62,9 +62,12 @@ namespace Teldelix.Combustion.Utilities
         {
             lock (_lock)
             {
-                // Set by any instance being destroyed, including a duplicate or one removed
-                // through Unload, so Instance stops working afterward.
-                _applicationIsQuitting = true;
+                // Set only when the current instance is destroyed; a duplicate or one removed
+                // through Unload leaves Instance working.
+                if (_instance == this)
+                {
+                    _applicationIsQuitting = true;
+                }
                 OnBehaviourDestroy();
             }
         }
