@@ -277,7 +277,7 @@ namespace Teldelix.Dalvatia.Audio
                 return;
               }
 
-              if (ReferenceEquals(channelAudioSource.clip, null))
+              if (!ReferenceEquals(channelAudioSource.clip, clip) || channelAudioSource.isPlaying)
               {
                 return;
               }
