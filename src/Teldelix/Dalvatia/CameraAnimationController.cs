@@ -295,6 +295,11 @@ namespace Teldelix.Dalvatia
                 anim.AddClip(segment.animationClip, segment.animationClip.name);
                 anim.clip = segment.animationClip;
                 anim.Play();
+
+                if (animationCompleteCallback != null)
+                {
+                    LeanTween.delayedCall(segment.animationClip.length, animationCompleteCallback);
+                }
             }
 			else
 			{
@@ -399,10 +404,9 @@ namespace Teldelix.Dalvatia
 			float timeElapsed = 0;
 			while (timeElapsed < orientTarget.turnTime)
 			{
-				// Lerp works on raw degrees, so turning from 350 to 0 sweeps back through 180
-				// rather than going 10 degrees. The loop can stop short of t = 1, so the final
-				// angle may not exactly reach endRotation.
-				float rotation = Mathf.Lerp(startingRotation,endRotation,orientTarget.easeCurve.Evaluate(timeElapsed/orientTarget.turnTime));
+				// LerpAngle takes the shortest way round, so turning from 350 to 0 goes 10
+				// degrees. The final angle is set once the loop ends.
+				float rotation = Mathf.LerpAngle(startingRotation,endRotation,orientTarget.easeCurve.Evaluate(timeElapsed/orientTarget.turnTime));
 				
 				timeElapsed += Time.deltaTime;
                 cameraDolly.localRotation = Quaternion.Euler(
@@ -412,6 +416,11 @@ namespace Teldelix.Dalvatia
 				
 				yield return null;
 			}
+
+            cameraDolly.localRotation = Quaternion.Euler(
+                cameraDolly.localEulerAngles.x,
+                Mathf.LerpAngle(startingRotation, endRotation, orientTarget.easeCurve.Evaluate(1f)),
+                cameraDolly.localEulerAngles.z);
 		}
 		
 	}

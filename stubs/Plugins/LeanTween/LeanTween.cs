@@ -110,12 +110,18 @@ public static class LeanTween
 		foreach (var tween in _tweens.ToArray())
 		{
 			if (tween.done || tween.paused) continue;
-			if (tween.target == null) { tween.done = true; continue; }
+			// A tween whose object has been destroyed ends; a delayed call has no object.
+			if (!ReferenceEquals(tween.target, null) && tween.target == null) { tween.done = true; continue; }
 			if (!tween.Advance(dt)) continue;
 			tween.done = true;
 			tween.Complete();
 		}
 		_tweens.RemoveAll(t => t.done);
+	}
+
+	public static LTDescr delayedCall(float delayTime, Action callback)
+	{
+		return Add(null, delayTime, () => r => { }).setOnComplete(callback);
 	}
 
 	public static LTDescr value(GameObject gameObject, float from, float to, float time)

@@ -15,6 +15,12 @@ namespace UnityEngine
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+		// Takes the shorter way round: the difference is wrapped into (-180, 180].
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = ((b - a) % 360f + 360f) % 360f;
+			return a + (delta > 180f ? delta - 360f : delta) * Clamp01(t);
+		}
 		public static float Floor(float v) => (float)Math.Floor(v);
 		public static int FloorToInt(float v) => (int)Math.Floor(v);
 		public static int CeilToInt(float v) => (int)Math.Ceiling(v);
