@@ -128,7 +128,9 @@ namespace Teldelix.Dalvatia.Clients {
 
 
         private void OnCastingChanged(bool isCasting) {
-            _gameplayView.SetCastingMode(isCasting);
+            if (_gameplayView != null) {
+                _gameplayView.SetCastingMode(isCasting);
+            }
             UpdateGameplayCamera(isCasting);
         }
 
@@ -683,6 +685,10 @@ namespace Teldelix.Dalvatia.Clients {
                         Game.inst.Paused.Call(true);                        
 
                         if (_network.IsThisMe(evt.PlayerID)) {
+                            // Another player's dialog is closed first; nothing closes it after this client rejoins.
+                            if (_connectionLostCommand != null) {
+                                _connectionLostCommand.CloseDialog();
+                            }
                             _connectionLostCommand = new ConnectionLostCommand();
                             IsNetworkListeningPaused = true;
                             gameData.SetData<Dictionary<string, object>>("PLAYER", player.Serialize());
