@@ -218,9 +218,9 @@ namespace Teldelix.Dalvatia.Commands
 					
 					Teldelix.Dalvatia.Clients.AiClient.Print("Highest Bid is more than the Stamp cost, auction effectiveness: " + msAuctionEffectiveness + " for Player: " + bidder.name );
 					
-					// A weight of 1 or more makes this branch unreachable, so the AI then always
-					// passes without bidding.
-					if(UnityEngine.Random.value > msAuctionEffectiveness)
+					// A weight of 1 or more makes this branch certain, so the AI then always
+					// considers bidding.
+					if(UnityEngine.Random.value < msAuctionEffectiveness)
 					{
 						//We think it's too expensive. Base it on a percentage of the stamps cost.
 						int maxSpend = Mathf.CeilToInt(((space.PurchasePrice / 20) * msAuctionEffectiveness));
