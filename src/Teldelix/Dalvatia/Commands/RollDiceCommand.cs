@@ -248,7 +248,7 @@ namespace Teldelix.Dalvatia.Commands
 
                         // For example, PreviousPositionId 23 gives lane 2, and 0 to 10 clamp to
                         // lane 0.
-                        int cameraLaneIndex = Mathf.Max(0, (_player.PreviousPositionId % 10) - 1);
+                        int cameraLaneIndex = Mathf.Max(0, (_player.PreviousPositionId - 1) / 10);
                         // The go to jail step waits for this camera segment to finish.
                         GameController.Instance.CameraAnimator.TriggerAnimationSegment(cameraLaneIndex, 0.0f, OnZoomCameraInComplete);
                     }
