@@ -211,9 +211,8 @@ namespace Teldelix.Dalvatia.Commands
                                                 if (gameClient.boardManager.DoesPlayerOwnPropertyGroup(boardSpace.Group, Teldelix.Dalvatia.Managers.Game.inst.playerManager[_owner.id]))
                                                 {
                                                     _location = boardSpace;
+                                                    _isFullSet = true;
                                                 }
-
-                                                _isFullSet = true;
                                             }
                                         }
                                     }
@@ -262,10 +261,9 @@ namespace Teldelix.Dalvatia.Commands
             _gameClient.gameplayView.CloseCommandView();
 
             // 12 is command for the host to start all clients.
-            if (_gameClient.network.IsThisMe(_gameData.Player.id))
+            if (!_isFullSet && _gameClient.network.IsThisMe(_gameData.Player.id))
             {
-                // This path raises event 12 even when a full set is pending, and OnFullSetComplete
-                // raises it again for the owner.
+                // When a full set is pending, OnFullSetComplete raises event 12 for the owner instead.
                 _gameClient.network.RaiseEvent(NetworkEventType.Host, 12);
             }
         }
