@@ -478,7 +478,7 @@ namespace Teldelix.Dalvatia.Gameplay {
 			List<SpaceBehaviour> spacePositions = new List<SpaceBehaviour>();
 
 			// Begin building the path from the start space.
-			if (startPos < 0 || endPos > _spaceMap.Count - 1) {
+			if (startPos < 0 || endPos < 0 || endPos > _spaceMap.Count - 1) {
 				return spacePositions;
 			}
 
@@ -534,7 +534,7 @@ namespace Teldelix.Dalvatia.Gameplay {
 		/// </summary>
 		public int GetLengthBetweenIds(int startPos, int endPos) {
 			int num = 0;
-			if (startPos < 0 || endPos > _spaceMap.Count - 1) {
+			if (startPos < 0 || endPos < 0 || endPos > _spaceMap.Count - 1) {
 				return -1;
 			}
 
