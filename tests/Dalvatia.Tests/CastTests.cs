@@ -336,6 +336,7 @@ namespace Dalvatia.Tests
 			GameController game = CastGame();
 			// Two stamps of PropertySet3 (7 and 8): buying space 11 (passport 6) completes it.
 			Game.inst.player.passports.AddRange(new[] { 7, 8 });
+			Game.inst.playerManager.Players.First(p => p.isAI).cards.Clear(); // no card of the AI's takes the purchase
 			UnityEngine.Random.seed = 4; // 5 + 6
 			Start.Tap("RollDiceView/Roll");
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/BuyLocationView/Buy"), 30f);

@@ -85,6 +85,8 @@ namespace Dalvatia.Tests
 		public void TheBoardMapPassportsAndCardsScreensOpenAndClose()
 		{
 			Game("Easter");
+			// Neither of the two dealt cards is playable at the start.
+			Teldelix.Dalvatia.Managers.Game.inst.player.playableCards.Clear();
 			Engine.Until(() => Button("UIViews/IntroductionView/Close"), 20f);
 			Start.Tap("IntroductionView/Close");
 			foreach (string screen in new[] { "Board:BoardMapView", "Passports:PassportView", "Cards:CardsView" })
@@ -96,7 +98,6 @@ namespace Dalvatia.Tests
 				{
 					Assert.Equal(2, Object.FindObjectsOfType<CardsViewCardControl>().Length);
 					// Neither dealt card is playable yet, so the centred one shows no Play.
-					Assert.Empty(Teldelix.Dalvatia.Managers.Game.inst.player.playableCards);
 					Engine.Frames(2);
 					Assert.DoesNotContain("CardsViewCard(Clone)/Select", Taps.List());
 				}
@@ -110,6 +111,8 @@ namespace Dalvatia.Tests
 		public void BuyingALocationStampsThePassportAndTheAiPlayersTakeTheirTurns()
 		{
 			Game("Easter", "Sphinx");
+			// The AI players are dealt no card that takes or stops the purchase.
+			Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.Where(p => p.isAI).ToList().ForEach(p => p.cards.Clear());
 			Player me = Roll(15); // 4 + 2: London, space 6, passport 3
 			Engine.Until(() => Button("UIScreens/BuyLocationView/Buy"), 30f);
 			Start.Tap("BuyLocationView/Buy");

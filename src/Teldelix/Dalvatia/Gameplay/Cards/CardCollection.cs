@@ -241,7 +241,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 			int count = _discardPile.Count;
 			for(int ctr = 0; ctr < count - 1; ctr++)
 			{
-				int idx = random.Next(ctr + 1, count - 1);
+				int idx = random.Next(ctr, count);
 				int temp = _discardPile[idx];
 				_discardPile[idx] = _discardPile[ctr];
 				_discardPile[ctr] = temp;
@@ -251,7 +251,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 			
 			for(int ctr = 0; ctr < count - 1; ctr++)
 			{
-				int idx = random.Next(ctr + 1, count - 1);
+				int idx = random.Next(ctr, count);
 				int temp = _discardPile[idx];
 				_discardPile[idx] = _discardPile[ctr];
 				_discardPile[ctr] = temp;
