@@ -873,14 +873,6 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                             transactionData.AddTransaction(new ETransferData.Entry()
                             {
-                                sender = currentPlayer.id,
-                                receiver = firstPlayer.id,
-                                transferType = ETransferData.TransferType.PassportStamp,
-                                value = firstPlayerTopStamp
-                            });
-
-                            transactionData.AddTransaction(new ETransferData.Entry()
-                            {
                                 sender = firstPlayer.id,
                                 receiver = currentPlayer.id,
                                 transferType = ETransferData.TransferType.PassportStamp,
