@@ -136,10 +136,9 @@ namespace Teldelix.Dalvatia.Gameplay
 
         public void Deserialize(Hashtable source)
         {
-            // These call Clear on the backing fields directly, so this throws if a property setter
-            // earlier set either field to null.
-            _auctionData.Clear();
-            _interruptibleActions.Clear();
+            // These call Clear through the properties, which recreate either field if it is null.
+            AuctionData.Clear();
+            InterruptibleActions.Clear();
             if (source.ContainsKey(IN_GAME))
             {
                 InGame = (bool)source[IN_GAME];
@@ -155,10 +154,9 @@ namespace Teldelix.Dalvatia.Gameplay
                 if (!newGuid.Equals(CurrentPlayersTurn))
                 {
                     // The setter already raises PlayersTurnChanged for a nonempty Guid, so the
-                    // explicit call below raises it a second time. For an empty Guid it raises it
-                    // only once.
+                    // explicit call below raises it only for an empty Guid.
                     CurrentPlayersTurn = newGuid;
-                    if (PlayersTurnChanged != null)
+                    if (newGuid.Equals(Guid.Empty) && PlayersTurnChanged != null)
                     {
                         PlayersTurnChanged(CurrentPlayersTurn);
                     }
