@@ -1494,7 +1494,7 @@ namespace Teldelix.Dalvatia.Managers
 
                     responseData.Add("CARD_ID", actionType);
 
-                    if (card.AdditionalRequiredData == Card.eAdditionalRequiredData.Pick_Player || card.AdditionalRequiredData == Card.eAdditionalRequiredData.Pick_Players)
+                    if (card != null && (card.AdditionalRequiredData == Card.eAdditionalRequiredData.Pick_Player || card.AdditionalRequiredData == Card.eAdditionalRequiredData.Pick_Players))
                     {
                         List<string> playablePlayers = DetermineCardPlayablePlayers(player, card);
 
