@@ -337,6 +337,7 @@ namespace Dalvatia.Tests
 			Player me = Teldelix.Dalvatia.Managers.Game.inst.player;
 			Player ai = Teldelix.Dalvatia.Managers.Game.inst.playerManager.Players.First(p => p.isAI);
 			ai.passports.Add(3);
+			me.passports.AddRange(new[] { 6, 7 }); // the card's player holds the most stamps: the AI is still the one it asks
 			ai.money = 150; // the 200 the card asks would be more than it has: the AI stops it (AiLogic.GetMoneyEffectiveness)
 			ai.cards.Add(100); // a stop card, as if dealt
 			me.cards.Clear();

@@ -246,8 +246,8 @@ namespace Teldelix.Dalvatia.Managers
 						
 					case Card.eActionType.M_MostPassportsPaysYou:
 					{
-						// The card player is passed in, apparently so they are excluded from the
-						// count of most stamps.
+						// The card player is passed in, so they are excluded from the count of
+						// most stamps.
 						targetPlayers = Game.inst.playerManager.GetPlayerIdsWithMostStamps(clientPlayer.id);
 						playableCards = _cardManager.GetPlayableCards(CardCondition.StopAction);
 						break;

@@ -282,9 +282,8 @@ namespace Teldelix.Dalvatia.Managers
             List<Player> sortdList= new List<Player>();
             if (_players != null)
             {
-                // This sorts and reverses the manager's own list, not a copy, so afterwards list
-                // order no longer follows turn order.
-                sortdList = _players;
+                // This sorts and reverses a copy, so the manager's list keeps following turn order.
+                sortdList = new List<Player>(_players);
                 sortdList.Sort((Player p1, Player p2) => p1.passports.Count.CompareTo(p2.passports.Count));
             }
 
@@ -537,7 +536,7 @@ namespace Teldelix.Dalvatia.Managers
             // Find out what the max value is
             int maxPassports = 0;
             foreach (var p in _players) {
-                if (p.passports.Count > maxPassports) {
+                if (p.id != excludePlayer && p.passports.Count > maxPassports) {
                     maxPassports = p.passports.Count;
                 }
             }
@@ -545,7 +544,7 @@ namespace Teldelix.Dalvatia.Managers
             // When no one has stamps the list comes back empty rather than holding every player.
             if (maxPassports > 0) {
                 foreach (var p in _players) {
-                    if (p.passports.Count == maxPassports) {
+                    if (p.id != excludePlayer && p.passports.Count == maxPassports) {
                         guids.Add (p.id);
                     }
                 }
