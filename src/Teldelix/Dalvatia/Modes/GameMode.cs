@@ -211,6 +211,11 @@ namespace Teldelix.Dalvatia.Modes
         /// </summary>
         private void OnAssetsLoaded(Combustion.Asset[] assets)
         {
+            if (this._loadTimedOut || this._boardManager == null)
+            {
+                return;
+            }
+
             SingletonMonoBehaviour<GameController>.Instance.AudioManager.Play(GameDefines.Audio.Music.Swoosh, GameDefines.Audio.Channels.MusicChannel);
 
             PinchInputProcessor processor = this._gameController.InputManager.RegisterProcessor<PinchInputProcessor>();
