@@ -358,6 +358,7 @@ namespace Teldelix.Dalvatia.Networking
                         if (localPlayer)
                         {
                             CurrentState = ClientState.JoinedGame;
+                            _actorToPlayerIdMap.Clear();
                         }
 
                         // Because this call is called before actual room properties replicate, we cannot retrieve
@@ -388,8 +389,9 @@ namespace Teldelix.Dalvatia.Networking
                             var remoteClientGuid = new Guid(remoteProperties[CLIENT_ID_PROPERTY] as string);
 
                             // Add this node to our actor ID map.
-                            if (!_actorToPlayerIdMap.ContainsKey(actorId))
-                                _actorToPlayerIdMap.Add(actorId, remoteClientGuid);
+                            if (_actorToPlayerIdMap.ContainsKey(actorId))
+                                continue;
+                            _actorToPlayerIdMap.Add(actorId, remoteClientGuid);
 
                             // Notify any listeners that a remote player has joined.
                             var joinEvent = new NetworkEvent
