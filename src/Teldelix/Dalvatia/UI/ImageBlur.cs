@@ -92,7 +92,7 @@ namespace Teldelix.Dalvatia.UI
 			byte[] tcl = new byte[scl.Length];
 			tcl = boxBlur_4(scl, w, h, (bxs[0]-1) / 2);
 			tcl = boxBlur_4(tcl, w, h, (bxs[1]-1) / 2);
-			tcl = boxBlur_4(scl, w, h, (bxs[2]-1) / 2);
+			tcl = boxBlur_4(tcl, w, h, (bxs[2]-1) / 2);
 			
 			return tcl;
 		}
