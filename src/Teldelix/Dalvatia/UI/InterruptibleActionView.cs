@@ -30,6 +30,8 @@ namespace Teldelix.Dalvatia.UI
 
         private Teldelix.Combustion.CountdownTimer _waitTimer;
         private float _visualDuration;
+        private Transform _timerParent;
+        private Vector3 _timerLocalPosition;
 
         public event Action TimerComplete;
 
@@ -39,6 +41,9 @@ namespace Teldelix.Dalvatia.UI
 
             _card = Instantiate(_cardPrefab) as CardControl;
             _card.transform.SetParent(_cardContainer, false);
+
+            _timerParent = _timerTransform.parent;
+            _timerLocalPosition = _timerTransform.localPosition;
 
             _timerButton.onClick.AddListener(OnTimerClicked);
 
@@ -171,6 +176,9 @@ namespace Teldelix.Dalvatia.UI
             else
             {
                 _cardPlayedContainer.SetActive(false);
+                _timerTransform.SetParent(_timerParent, false);
+                _timerTransform.localPosition = _timerLocalPosition;
+                _timerTransform.gameObject.SetActive(true);
                 (this.CastView as ShowCardCastView).HideCard();
             }
         }
