@@ -74,9 +74,9 @@ namespace Teldelix.Dalvatia.UI
 			// Management: Moving down...
 			if (delta > 0)
 			{
-				if (newIndex > _currentRowIndex)
+				while (newIndex > _currentRowIndex)
 				{
-					_currentRowIndex = newIndex;
+					_currentRowIndex++;
 
 					for(int t = 0; t < imagesPerRow; t++)
 					{
@@ -95,9 +95,9 @@ namespace Teldelix.Dalvatia.UI
 				}
 			}
 			// Going up...
-			else if (newIndex < _currentRowIndex)
+			else while (newIndex < _currentRowIndex)
 			{
-				_currentRowIndex = newIndex;
+				_currentRowIndex--;
 				// The last imagesPerRow entries form the bottom row.
 				for(int t = _tiles.Count - imagesPerRow; t < _tiles.Count; t++)
 				{
