@@ -83,6 +83,7 @@ namespace Teldelix.DebugList.HierarchyList
       // are added back from here.
       if (_inactiveObjects.Count != 0)
       {
+        _inactiveObjects.RemoveAll(t => t == null);
         gos.AddRange(_inactiveObjects);
       }
       
