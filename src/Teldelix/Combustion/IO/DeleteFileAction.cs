@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace Teldelix.Combustion.IO
@@ -28,10 +29,20 @@ namespace Teldelix.Combustion.IO
             }
             else
             {
-                // Any exception from Delete reaches the caller, and then Completed is never
-                // raised.
-                File.Delete(_fileName);
-                _result = FileOperationResult.Success;
+                // A file that can't be deleted is reported, so Completed is raised all the same.
+                try
+                {
+                    File.Delete(_fileName);
+                    _result = FileOperationResult.Success;
+                }
+                catch (IOException)
+                {
+                    _result = FileOperationResult.PermissionsDenied;
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    _result = FileOperationResult.PermissionsDenied;
+                }
             }
             TriggerCompleted();
         }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace Teldelix.Combustion.IO
@@ -44,25 +45,37 @@ namespace Teldelix.Combustion.IO
 
                 if (File.Exists(fullPath))
                 {
-                    using (Stream source = new FileStream(fullPath, FileMode.Open, FileAccess.Read))
+                    // A file that can't be read is reported, so Completed is raised all the same.
+                    try
                     {
-                        long destLength = source.Length;
-                        _contents = new byte[destLength];
-                        // Read may return fewer bytes than were asked for, so the loop below keeps
-                        // reading until the buffer is full.
-                        int read = source.Read(_contents, 0, (int)destLength);
-                        long remaining = destLength - read;
-                        int pos = read;
-                        while (remaining > 0)
+                        using (Stream source = new FileStream(fullPath, FileMode.Open, FileAccess.Read))
                         {
-                            // A read that returns 0 before the buffer is full would keep this loop
-                            // running forever.
-                            read = source.Read(_contents, pos, (int)remaining);
-                            pos += read;
-                            remaining -= read;
+                            long destLength = source.Length;
+                            _contents = new byte[destLength];
+                            // Read may return fewer bytes than were asked for, so the loop below keeps
+                            // reading until the buffer is full.
+                            int read = source.Read(_contents, 0, (int)destLength);
+                            long remaining = destLength - read;
+                            int pos = read;
+                            while (remaining > 0)
+                            {
+                                // A read that returns 0 before the buffer is full would keep this loop
+                                // running forever.
+                                read = source.Read(_contents, pos, (int)remaining);
+                                pos += read;
+                                remaining -= read;
+                            }
                         }
+                        _result = FileOperationResult.Success;
                     }
-                    _result = FileOperationResult.Success;
+                    catch (IOException)
+                    {
+                        _result = FileOperationResult.PermissionsDenied;
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                        _result = FileOperationResult.PermissionsDenied;
+                    }
                 }
                 else
                 {
