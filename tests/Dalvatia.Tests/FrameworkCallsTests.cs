@@ -167,7 +167,6 @@ namespace Dalvatia.Tests
 			Assert.Equal(new[] { "coin.json", "note.json" }, bundle.Names.OrderBy(n => n));
 			Assert.True(sceneBundle.IsScenesBundle && sceneBundle.Names.Single() == "Levels/Arena.unity");
 			Assert.Throws<InvalidOperationException>(() => sceneBundle.LoadAsset("Arena", a => { }));
-			// The bundle holds its callbacks weakly: the test keeps them.
 			Asset coin = null, again = null;
 			Asset[] texts = null, all = null;
 			bool missed = false;
@@ -184,7 +183,6 @@ namespace Dalvatia.Tests
 			bundle.LoadAllAssets(onAll);
 			Engine.Wait(() => all != null);
 			Assert.Same(coin, all.Single(a => a.Path == "Coin"));
-			GC.KeepAlive((onCoin, onTexts, onAll));
 			var invalid = Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { new AssetBundleRequest(new Uri("x.bundle", UriKind.Relative), 1, false) }, a => { }));
 			Assert.Contains("Url=x.bundle, Version=1", invalid.Message);
 			Assert.Throws<NullReferenceException>(() => assets.DownloadAssetBundles(new[] { default(AssetBundleRequest) }, a => { }));

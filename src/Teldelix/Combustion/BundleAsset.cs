@@ -169,8 +169,8 @@ namespace Teldelix.Combustion
             {
                 assetPath = assetPath,
                 operation = bundle.LoadAssetAsync(assetPath),
-                completedCallback = new WeakReference(completedCallback, true),
-                progressCallback = new WeakReference(progressCallback, true),
+                completedCallback = completedCallback,
+                progressCallback = progressCallback,
                 singleAsset = true
             };
 
@@ -234,8 +234,8 @@ namespace Teldelix.Combustion
             var loadRequest = new LoadRequest
             {
                 operation = bundle.LoadAllAssetsAsync(),
-                completedCallback = new WeakReference(completedCallback),
-                progressCallback = new WeakReference(progressCallback)
+                completedCallback = completedCallback,
+                progressCallback = progressCallback
             };
 
             _loadRequests.Add(loadRequest);
@@ -276,8 +276,8 @@ namespace Teldelix.Combustion
             var loadRequest = new LoadRequest
             {
                 operation = bundle.LoadAllAssetsAsync<TAsset>(),
-                completedCallback = new WeakReference(completedCallback),
-                progressCallback = new WeakReference(progressCallback)
+                completedCallback = completedCallback,
+                progressCallback = progressCallback
             };
 
             _loadRequests.Add(loadRequest);
@@ -296,12 +296,11 @@ namespace Teldelix.Combustion
             {
                 var request = _loadRequests[i];
 
-                if (request.progressCallback.IsAlive)
+                if (request.progressCallback != null)
                 {
-                    var callback = request.progressCallback.Target as LoadProgressHandler;
-                    // progressCallback may wrap null when no progress handler was passed. IsAlive
-                    // is then false, so the call is skipped.
-                    callback(request.operation.progress);
+                    // progressCallback is null when no progress handler was passed, so the call
+                    // is skipped.
+                    request.progressCallback(request.operation.progress);
                 }
 
                 if (request.operation.isDone)
@@ -318,9 +317,9 @@ namespace Teldelix.Combustion
                             _assetMap.Add(request.assetPath, asset);
                         }
 
-                        if (request.completedCallback.IsAlive)
+                        if (request.completedCallback != null)
                         {
-                            var callback = request.completedCallback.Target as LoadAssetCompleteHandler;
+                            var callback = request.completedCallback as LoadAssetCompleteHandler;
                             callback(asset);
                         }
                     }
@@ -345,9 +344,9 @@ namespace Teldelix.Combustion
                             _assetMap.Add(assets[j].Path, assets[j]);
                         }
 
-                        if (request.completedCallback.IsAlive)
+                        if (request.completedCallback != null)
                         {
-                            var callback = request.completedCallback.Target as LoadAssetListCompleteHandler;
+                            var callback = request.completedCallback as LoadAssetListCompleteHandler;
                             callback(assets);
                         }
                     }
@@ -377,8 +376,8 @@ namespace Teldelix.Combustion
         {
             public string assetPath;
             public UnityEngine.AssetBundleRequest operation;
-            public WeakReference completedCallback;
-            public WeakReference progressCallback;
+            public Delegate completedCallback;
+            public LoadProgressHandler progressCallback;
             public bool singleAsset;
         }
 
