@@ -227,7 +227,16 @@ namespace Teldelix.Combustion.Managers
 							}
 						
 						var callback = loadOP.callbacks[j];
-						callback(loadOP.levelName, true);
+						// A callback that throws is logged, so the others still run and the
+						// operation is still removed.
+						try
+							{
+							callback(loadOP.levelName, true);
+							}
+						catch(Exception e)
+							{
+							Debug.LogException(e);
+							}
 						}
 					
 					if(LoadComplete != null)
