@@ -1,6 +1,7 @@
 namespace Teldelix.Combustion.Net.Internal
 {
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Text;
     using System.Text.RegularExpressions;
     using UnityEngine;
@@ -44,7 +45,7 @@ namespace Teldelix.Combustion.Net.Internal
                         sb.Append(pair.Value.BooleanValue.ToString().ToLowerInvariant());
                         break;
                     case RequestFieldValueType.Number:
-                        sb.Append(pair.Value.NumberValue);
+                        sb.Append(pair.Value.NumberValue.ToString(CultureInfo.InvariantCulture));
                         break;
                     case RequestFieldValueType.String:
                         // A quote, backslash or control character is escaped as \uXXXX.
