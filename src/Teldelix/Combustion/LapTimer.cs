@@ -244,14 +244,14 @@ namespace Teldelix.Combustion
 
 		public static bool operator ==(LapTimer l, LapTimer r)
 		{
-			// A null on either side gives false, so even null == null is false.
-			if((object)l == null || (object)r == null) return false;
+			// Two nulls are equal; a null against a timer gives false.
+			if((object)l == null || (object)r == null) return (object)l == (object)r;
 			return object.ReferenceEquals(l, r);
 		}
 		
 		public static bool operator !=(LapTimer l, LapTimer r)
 		{
-			if((object)l == null || (object)r == null) return true;
+			if((object)l == null || (object)r == null) return (object)l != (object)r;
 			return !object.ReferenceEquals(l, r);
 		}
 	}
