@@ -85,9 +85,9 @@ namespace PhotonRelay
 					new Thread(() => Serve(tcp)) { IsBackground = true }.Start();
 				}
 			}
-			catch (SocketException)
+			catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
 			{
-				// Stopped.
+				// Stopped (a wait that is under way when the listener stops can end either way).
 			}
 		}
 
