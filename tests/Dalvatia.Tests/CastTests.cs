@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>J16: the cast button's paths through the Google Cast stand-in, with the devices and phone a test sets.</summary>
+	/// <summary>The cast button's paths through the Google Cast stand-in, with the devices and phone a test sets.</summary>
 	public class CastTests : IDisposable
 	{
 		public void Dispose() => Input.multiTouchEnabled = true;

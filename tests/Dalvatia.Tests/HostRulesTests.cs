@@ -11,7 +11,7 @@ using Roll = Teldelix.Dalvatia.Defines.GameEventData.DiceRoll.eRollResultAction;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>The host's rules (J5, J7, J8, J9) that no local game reaches, through GameHost over the LocalClient, with the game's board and card data.</summary>
+	/// <summary>The host's rules that no local game reaches, through GameHost over the LocalClient, with the game's board and card data.</summary>
 	public class HostRulesTests
 	{
 		static void Is(GameEvent expected, NetworkEvent e) => Assert.Equal((int)expected, e.EventID);

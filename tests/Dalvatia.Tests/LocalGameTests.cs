@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>J4, J5: a local game against AI players, from the menu with no relay, driven by taps as the start does.</summary>
+	/// <summary>A local game against AI players, from the menu with no relay, driven by taps as the start does.</summary>
 	public class LocalGameTests
 	{
 		/// <summary>Hosts a local game with AI players on these slots, starts it and runs until the first turn's roll button is up.</summary>
@@ -76,7 +76,7 @@ namespace Dalvatia.Tests
 			Engine.Until(() => Start.Shows("button  MainCamera/UICanvas/UIScreens/ShowCardView/OK"), 30f);
 			Assert.Equal(7, me.PositionId);
 			Assert.Contains("EIFFEL TOWER LANDED ON CHANCE", Taps.List());
-			// J8: the chance card drawn is accepted and played out.
+			// The chance card drawn is accepted and played out.
 			Start.Tap("ShowCardView/OK");
 			Engine.Until(() => !Start.Shows("ShowCardView/OK"), 30f);
 		}

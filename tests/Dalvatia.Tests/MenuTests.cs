@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>J1 to J3: the boot, the menu and its screens, through GameController as the start makes it.</summary>
+	/// <summary>The boot, the menu and its screens, through GameController as the start makes it.</summary>
 	public class MenuTests : IDisposable
 	{
 		// The game turns multi-touch off for the rest of the process; the next test starts as a new process would.

@@ -25,7 +25,7 @@ using PhotonState = ExitGames.Client.Photon.LoadBalancing.ClientState;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>J14 and J15: online play over the relay on loopback; the other phones are bare Photon clients, or the start in another process.</summary>
+	/// <summary>Online play over the relay on loopback; the other phones are bare Photon clients, or the start in another process.</summary>
 	public class OnlineTests : IDisposable
 	{
 		static readonly string RelayAddress = LoadBalancingClient.RelayAddress;

@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 namespace Dalvatia.Tests
 {
-	/// <summary>Notifications and analytics (J18), the debug object list and the tutorial video (J19), the money test scene.</summary>
+	/// <summary>Notifications and analytics, the debug object list and the tutorial video, the money test scene.</summary>
 	public class ToolsTests
 	{
 		static LocalyticsAnalytics Analytics => LocalyticsAnalytics.Instance();
