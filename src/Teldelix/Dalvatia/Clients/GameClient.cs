@@ -94,7 +94,7 @@ namespace Teldelix.Dalvatia.Clients {
             if (_network != null) {
                 _network.Subscribe(NetworkEventType.Game, OnGameEvent);
                 _network.Subscribe(NetworkEventType.System, OnSystemEvent);
-                _network.RaiseEvent(NetworkEventType.Host, 7, null);
+                _network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_READY, null);
                 Game.inst.sentReadyEvent = true;
             }
         }
@@ -596,7 +596,7 @@ namespace Teldelix.Dalvatia.Clients {
 
             //Respondee needs to contain the current player.
             if (_interuptableAction.waitingOnPlayers.Contains(_player.id) || _interuptableAction.waitingOnPlayers.Count == 0) {
-                network.RaiseEvent(NetworkEventType.Host, 8, data);
+                network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.INTERRUPTIBLE_ACTION_RESPONSE, data);
             }
 
             _interuptableAction = null;
@@ -615,7 +615,7 @@ namespace Teldelix.Dalvatia.Clients {
 
             data.Add(GameDefines.Game.CurrentGameEvent, _currentGameEventId);
 
-            GameController.Instance.NetworkManager.RaiseEvent(NetworkEventType.Host, 4, data);
+            GameController.Instance.NetworkManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.REQUEST_PLAY_CARD, data);
 
             _interuptableAction = null;
             gameplayView.HasPlayableCard = false;
@@ -700,8 +700,8 @@ namespace Teldelix.Dalvatia.Clients {
                             _connectionLostCommand.Execute(this, gameData);
                             // When this client has become the network host after a disconnect, it
                             // takes over hosting once, firing TakeOverHosting only on the first
-                            // change, then sends event 18 with the lost player's data to that
-                            // player.
+                            // change, then sends CLIENT_LOST_CONNECTION with the lost player's data
+                            // to that player.
                             if (_network.IsHost) {
                                 if (_isTheHost == false) {
                                     _isTheHost = true;
@@ -709,7 +709,7 @@ namespace Teldelix.Dalvatia.Clients {
                                         TakeOverHosting();
                                     }
                                 }
-                                _network.RaiseEvent(NetworkEventType.Game, 18, new Dictionary<string, object>(){
+                                _network.RaiseEvent(NetworkEventType.Game, (int)GameEvents.Game.CLIENT_LOST_CONNECTION, new Dictionary<string, object>(){
                                     { "PLAYER", player.Serialize() }
                                 }, evt.PlayerID);
                             }

@@ -118,7 +118,7 @@ namespace Teldelix.Dalvatia.Commands
         private void OnRollDice()
         {
             // Only asks the host to roll; the dice result arrives later in a separate command.
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, 11);
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE);
             CloseRollDiceView();
         }
 
@@ -130,7 +130,7 @@ namespace Teldelix.Dalvatia.Commands
 
             // Both payment choices send the same event with USED_CARD false, so the host sees no
             // difference between fee and stamp here.
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, 16, new Dictionary<string, object> { { "USED_CARD", false } } );
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.Pay_TO_GET_OUT_OF_JAIL, new Dictionary<string, object> { { "USED_CARD", false } } );
             CloseRollDiceView();
         }
 
@@ -140,7 +140,7 @@ namespace Teldelix.Dalvatia.Commands
             
             Game.inst.playerManager.ClearPlayerPlayableCards(_player.id, true);
 
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, 16, new Dictionary<string, object> { { "USED_CARD", false } } );
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.Pay_TO_GET_OUT_OF_JAIL, new Dictionary<string, object> { { "USED_CARD", false } } );
             CloseRollDiceView();
         }
 

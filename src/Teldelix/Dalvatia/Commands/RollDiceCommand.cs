@@ -184,8 +184,8 @@ namespace Teldelix.Dalvatia.Commands
                             string message = LocalizationService.GetText(LocaleStringNames.MESSAGE_JAIL_STAY_SELF);
                             _gameClient.gameplayView.SetHudMessageText(message, GameplayHud.HudColour_Flag.NEGATIVE_COLOUR, false);
 
-                            // Event 12 goes to the host only from the rolling player's own client.
-                            _gameClient.network.RaiseEvent(NetworkEventType.Host, 12); // skips rest of normal rolling logic
+                            // The turn's end goes to the host only from the rolling player's own client.
+                            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END); // skips rest of normal rolling logic
                         }
                         else
                         {
@@ -213,7 +213,7 @@ namespace Teldelix.Dalvatia.Commands
                             {
                                 // Without the swapper the move choice (0) is sent at once, with no
                                 // prompt.
-                                _gameClient.network.RaiseEvent(NetworkEventType.Host, 13, new Dictionary<string, object> { { "CHOICE", 0 } });
+                                _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object> { { "CHOICE", 0 } });
                             }
                         }
                     }
@@ -257,7 +257,7 @@ namespace Teldelix.Dalvatia.Commands
                 case GameEventData.DiceRoll.eRollResultAction.FORCE_GET_OUT_OF_JAIL:
                     if (Game.inst.player.id == _player.id)
                     {
-                        _gameClient.network.RaiseEvent(NetworkEventType.Host, 17, new Dictionary<string, object> { { "USED_CARD", false } });
+                        _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.FORCED_TO_PAY_TO_GET_OUT_OF_JAIL, new Dictionary<string, object> { { "USED_CARD", false } });
                     }
                     break;
 
@@ -290,7 +290,7 @@ namespace Teldelix.Dalvatia.Commands
 
             LocalyticsManager.TagEvent("Sneaky_MOVE");
 
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, 13, new Dictionary<string, object> { { "CHOICE", 0 } });
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object> { { "CHOICE", 0 } });
         }
 
         private void OnSneakySwapperChosen()
@@ -327,7 +327,7 @@ namespace Teldelix.Dalvatia.Commands
             _gameClient.gameplayView.ClosePassportPicker();
 
             // Swap choice 1 sends the first selected player as the target.
-            _gameClient.network.RaiseEvent(NetworkEventType.Host, 13, new Dictionary<string, object> { { "CHOICE", 1 }, { "SWAP_PLAYER_ID", playerId[0].ToString() } });
+            _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.ROLL_DICE_CHOICE, new Dictionary<string, object> { { "CHOICE", 1 }, { "SWAP_PLAYER_ID", playerId[0].ToString() } });
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace Teldelix.Dalvatia.Commands
             {
                 // Only the moving player's client tells the host to continue, so the event is
                 // raised once.
-                gameClient.network.RaiseEvent(NetworkEventType.Host, 12);
+                gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END);
             }
         }
 
@@ -135,7 +135,7 @@ namespace Teldelix.Dalvatia.Commands
             // player.
             if (_gameClient.network.IsThisMe(_gameData.Player.id))
             {
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, 12);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END);
             }
         }
     }

@@ -232,10 +232,10 @@ namespace Teldelix.Dalvatia.Commands
             {
                 _gameClient.gameplayView.CloseCommandView();
 
-                // 12 is command for the host to start all clients.
+                // The turn's end is the command for the host to start all clients.
                 if (!_isFullSet && _gameClient.network.IsThisMe(_gameData.Player.id))
                 {
-                    _gameClient.network.RaiseEvent(NetworkEventType.Host, 12);
+                    _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END);
                 }
             }
 
@@ -260,11 +260,11 @@ namespace Teldelix.Dalvatia.Commands
 
             _gameClient.gameplayView.CloseCommandView();
 
-            // 12 is command for the host to start all clients.
+            // The turn's end is the command for the host to start all clients.
             if (!_isFullSet && _gameClient.network.IsThisMe(_gameData.Player.id))
             {
-                // When a full set is pending, OnFullSetComplete raises event 12 for the owner instead.
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, 12);
+                // When a full set is pending, OnFullSetComplete ends the turn for the owner instead.
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END);
             }
         }
 
@@ -288,10 +288,10 @@ namespace Teldelix.Dalvatia.Commands
             // finished command.
             _gameClient.gameplayView.FullSetView.Complete -= OnFullSetComplete;
 
-            // 12 is command for the host to start all clients.
+            // The turn's end is the command for the host to start all clients.
             if (_gameClient.network.IsThisMe(_owner.id))
             {
-                _gameClient.network.RaiseEvent(NetworkEventType.Host, 12);
+                _gameClient.network.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.PLAYER_TURN_END);
             }
         }
 

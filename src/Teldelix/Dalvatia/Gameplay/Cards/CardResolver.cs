@@ -103,7 +103,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -260,7 +260,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                         return new GameHostResponse()
                         {
-                            eventTypeId = 17,
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER,
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                             {
@@ -284,7 +284,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                         return new GameHostResponse()
                         {
-                            eventTypeId = 17,
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER,
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                             {
@@ -331,7 +331,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         // This response carries no data payload.
                         return new GameHostResponse()
                         {
-                            eventTypeId = 14,
+                            eventTypeId = (int)GameEvents.Game.GO_DIRECTLY_TO_JAIL,
                             playerId = player.id
                         };
                     }
@@ -408,7 +408,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                         return new GameHostResponse()
                         {
-                            eventTypeId = 17,
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER,
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                             {
@@ -443,7 +443,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                         return new GameHostResponse()
                         {
-                            eventTypeId = 17,
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER,
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                             {
@@ -461,7 +461,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -514,7 +514,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
 
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -579,7 +579,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -680,7 +680,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -719,7 +719,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -830,7 +830,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -896,7 +896,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -1015,7 +1015,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -1146,7 +1146,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };
@@ -1204,7 +1204,7 @@ namespace Teldelix.Dalvatia.Gameplay.Cards
                         ETransferData transactionData = new ETransferData();
                         GameHostResponse result = new GameHostResponse()
                         {
-                            eventTypeId = 17, // send back the ETransferData and the FullSetPlayers if applicable.
+                            eventTypeId = (int)GameEvents.Game.E_TRANSFER, // send back the ETransferData and the FullSetPlayers if applicable.
                             playerId = player.id,
                             data = new Dictionary<string, object>()
                         };

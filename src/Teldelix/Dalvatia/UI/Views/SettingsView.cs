@@ -351,7 +351,7 @@ namespace Teldelix.Dalvatia.UI.Views
             if(_netManager.IsConnected)
             {
                 // The cast action is sent as its integer value under "CAST_ACTION".
-                _netManager.RaiseEvent(NetworkEventType.Host, 20, new Dictionary<string, object>()
+                _netManager.RaiseEvent(NetworkEventType.Host, (int)GameEvents.Host.CAST_REQUESTED, new Dictionary<string, object>()
                 {
                     { "CAST_ACTION", (int)castingAction },
                 });
