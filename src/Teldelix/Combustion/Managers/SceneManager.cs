@@ -220,18 +220,11 @@ namespace Teldelix.Combustion.Managers
 					{
 					for(int j = 0; j < loadOP.callbacks.Count; j++)
 						{
-						// Null callbacks are skipped.
-						if(loadOP.callbacks[j] == null)
-							{
-							continue;
-							}
-						
-						var callback = loadOP.callbacks[j];
 						// A callback that throws is logged, so the others still run and the
 						// operation is still removed.
 						try
 							{
-							callback(loadOP.levelName, true);
+							loadOP.callbacks[j](loadOP.levelName, true);
 							}
 						catch(Exception e)
 							{
