@@ -316,14 +316,12 @@ namespace Teldelix.Combustion
 
 		public static bool operator ==(CountdownTimer l, CountdownTimer r)
 		{
-			// Two nulls are equal; a null against a timer gives false.
-			if((object)l == null || (object)r == null) return (object)l == (object)r;
+			// Timers are equal only when they are the same one; two nulls are equal.
 			return object.ReferenceEquals(l, r);
 		}
 		
 		public static bool operator !=(CountdownTimer l, CountdownTimer r)
 		{
-			if((object)l == null || (object)r == null) return (object)l != (object)r;
 			return !object.ReferenceEquals(l, r);
 		}
 	}
