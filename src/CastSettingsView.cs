@@ -55,13 +55,14 @@ public class CastSettingsView : Teldelix.Dalvatia.UI.BlurredAnimatedView
 
         _closeButton.onClick.AddListener(OnCloseClick);
 
-        _volumeSlider.onValueChanged.AddListener(OnVolumeSliderChange);
-
         // The single cast volume slider starts at the mean of the two channels, e.g. sfx 0.4 and
-        // music 0.8 give 0.6; moving it then sets both channels to the same value.
+        // music 0.8 give 0.6; moving it then sets both channels to the same value. The listener
+        // is added after the start value is set, so opening the view changes neither channel.
         float volume = (_audioManager.GetFloatValue("gameplaySfxVolume") + _audioManager.GetFloatValue("musicVolume")) / 2;
 
         _volumeSlider.value = volume;
+
+        _volumeSlider.onValueChanged.AddListener(OnVolumeSliderChange);
 
         _safeZoneSlider.onValueChanged.AddListener(OnSafeZoneSliderChange);
 

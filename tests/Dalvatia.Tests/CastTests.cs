@@ -144,8 +144,11 @@ namespace Dalvatia.Tests
 		{
 			GameController game = Boot("tv1=Living Room TV");
 			CastFromTheMenu();
+			// Opening the view leaves two different volumes as they are.
+			game.AudioManager.SetFloatValue("musicVolume", -20f);
 			Start.Tap("MainMenuView/Cast");
 			Assert.Contains("CastSettingsView/DeviceName  \"Living Room TV\"", Taps.List());
+			Assert.Equal((-20f, 0f), (game.AudioManager.GetFloatValue("musicVolume"), game.AudioManager.GetFloatValue("gameplaySfxVolume")));
 			Taps.Slide("CastSettingsView/Volume", -30f);
 			Assert.Equal(-30f, game.AudioManager.GetFloatValue("musicVolume"));
 			Assert.Equal(-30f, game.AudioManager.GetFloatValue("gameplaySfxVolume"));
