@@ -2,6 +2,7 @@ using System;
 using Teldelix.Dalvatia.Defines;
 using Teldelix.Dalvatia.Gameplay;
 using Teldelix.Dalvatia.Gameplay.Cards;
+using Teldelix.Dalvatia.Managers;
 using Teldelix.Dalvatia.Networking;
 using Xunit;
 using static Dalvatia.Tests.HostHarness;
@@ -85,6 +86,23 @@ namespace Dalvatia.Tests
 			Assert.DoesNotContain((int)Card.eActionType.M_PurchaseStampInsteadOfOtherPlayer, p1.cards);
 			// A late answer to a window already closed ends nothing.
 			Assert.Null(h.Pass(p2, buy));
+			// A stop card played on no action cancels nothing: it is spent when its window closes, and the turn passes.
+			p0.cards.Add((int)Card.eActionType.M_StopActionAgainstYou);
+			var alone = h.Play(p0, Card.eActionType.M_StopActionAgainstYou);
+			Assert.Null(h.Pass(p0, alone));
+			Assert.Null(h.Pass(p1, alone));
+			Is(GameEvent.PLAYER_TURN_START, h.Pass(p2, alone));
+			Assert.DoesNotContain((int)Card.eActionType.M_StopActionAgainstYou, p0.cards);
+		}
+
+		[Fact]
+		public void ARejoinRequestDuringAnAuctionLeavesTheAuctionRunning()
+		{
+			var h = new HostHarness();
+			h.Land(h.P[0], 6);
+			Is(GameEvent.AUCTION_START, h.Send(Host.PURCHASE_CHOICE, h.P[0], D("LOCATION", 6, "PURCHASED", false)));
+			Is(GameEvent.PLAYER_REJOIN, h.Send(Host.REJOIN_REQUESTED, h.P[1]));
+			Assert.NotEmpty(Game.inst.StateData.AuctionData);
 		}
 	}
 }

@@ -173,7 +173,7 @@ namespace Teldelix.Dalvatia.Clients
           }
 
           gameHostResponse = new GameHostResponse {
-            eventTypeId = (int)GameEvents.Host.REJOIN_REQUESTED,
+            eventTypeId = (int)GameEvents.Game.PLAYER_REJOIN,
             playerId = evt.PlayerID,
             data = new Dictionary<string, object> { { RejoinGame.RESULT, (int)result } }
           };
@@ -208,6 +208,9 @@ namespace Teldelix.Dalvatia.Clients
             case GameEvents.Game.AUCTION_START:
             case GameEvents.Game.AUCTION_UPDATE:
                 Game.inst.StateData.AuctionData = gameHostResponse.data;
+                break;
+            // A rejoin answer leaves a running auction as it is.
+            case GameEvents.Game.PLAYER_REJOIN:
                 break;
             default:
                 Game.inst.StateData.AuctionData.Clear();

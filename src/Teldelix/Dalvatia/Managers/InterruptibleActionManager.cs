@@ -388,8 +388,9 @@ namespace Teldelix.Dalvatia.Managers
 								_actions[i].cardActionType == Card.eActionType.M_StopActionAgainstYouBarcelona || 
 								_actions[i].cardActionType == Card.eActionType.M_StopActionAgainstYouToronto)
 							{
-								// x = 0 is the stop card and x = 1 is the action it cancels.
-								for (int x = 0; x < 2; ++x)
+								// x = 0 is the stop card and x = 1 is the action it cancels, if any:
+								// a stop card at the bottom of the stack cancels nothing.
+								for (int x = 0; x < 2 && x <= i; ++x)
 								{
 									Player curPlayer = Game.inst.playerManager[_actions[i - x].sourcePlayerId];
 									if (curPlayer != null)
