@@ -89,14 +89,11 @@ namespace Teldelix.Dalvatia.Commands
                             if (gameClient.boardManager.DoesPlayerOwnPropertyGroup(boardSpace.Group, Game.inst.playerManager[_playerId]))
                             {
                                 // The last stamp whose group the player fully owns decides which
-                                // group is celebrated.
+                                // group is celebrated; with no such group there is no full set to
+                                // show, and the turn goes on as usual.
                                 _location = boardSpace;
+                                _isFullSet = true;
                             }
-
-                            // Set for any stamp that was not skipped, even when no group is fully
-                            // owned. In that case _location can stay null and SetUpFirstSet fails
-                            // on it.
-                            _isFullSet = true;
                         }
                     }
                 }
