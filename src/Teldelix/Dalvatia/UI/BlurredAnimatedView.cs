@@ -140,6 +140,10 @@ namespace Teldelix.Dalvatia.UI
 		protected override void OnAnimateOut()
 		{
 			GameController.Instance.AudioManager.Play(GameDefines.Audio.UiSfx.ScreenChange_DISAPPEAR, GameDefines.Audio.Channels.SfxChannel);
+			// As in OnAnimateIn, the base starts first: without a blur image the fade-out completes
+			// at once, and that completion has to come after the start.
+			base.OnAnimateOut();
+
 			if (_canvasGroup != null)
 			{
 				// When there is a blur image, BeginBlurOut sets the alpha back to 1 and fades it
@@ -147,8 +151,6 @@ namespace Teldelix.Dalvatia.UI
 				_canvasGroup.alpha = 0;
 				BeginBlurOut();
 			}
-
-			base.OnAnimateOut();
 		}
 
 		protected virtual void BeginBlurOut()
