@@ -27,6 +27,8 @@ namespace Teldelix.Combustion.Input
             if (UseFakeInput())
             {
                 bool result = UnityEngine.Input.GetMouseButtonDown(0);
+                // A release is processed even when the mouse did not move that frame.
+                result |= UnityEngine.Input.GetMouseButtonUp(0);
                 // Any mouse movement since the previous PreProcess counts as activity, so hovering
                 // keeps processing running.
                 result |= ((_mousePosition - _lastMousePosition).sqrMagnitude > 0.0f);
@@ -177,6 +179,10 @@ namespace Teldelix.Combustion.Input
             // Check to see if we need to "press" the virtual button...
             if (!pointerEvent.pressedLastFrame && pointerEvent.pressedThisFrame)
             {
+                // The swipe starts at the press; with the mouse, its data may have been made
+                // earlier, while it only hovered.
+                pointerEvent.startPosition = pointerEvent.currentPosition;
+                pointerEvent.startTime = Time.unscaledTime;
                 // A press that starts over a UI element is not recorded as pressed; the release
                 // still dispatches a Complete event either way.
                 if (!EventSystem.current.IsPointerOverGameObject())
