@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -217,6 +218,11 @@ namespace Dalvatia.Tests
 			Engine.Frames();
 			Assert.True(cache.Contains("text") && cache.Contains("image") && !cache.Contains("bytes"));
 			got.Clear();
+			// A read that fails (the files held by another) answers null, and the next Get reads again.
+			var held = Directory.GetFiles(folder).Where(f => Path.GetFileName(f) != "cachefile").Select(f => new FileStream(f, FileMode.Open, FileAccess.Read, FileShare.None)).ToList();
+			cache.Get("text", keep);
+			held.ForEach(f => f.Dispose());
+			Assert.Null(got["text"]);
 			cache.Get("text", keep);
 			Assert.Equal("hello", got["text"]);
 			cache.Clear();
@@ -260,7 +266,7 @@ namespace Dalvatia.Tests
 				r.SetQueryParameter("q", "red fox");
 				r.SetHeader("X-Token", "abc");
 			}, AcceptType.ApplicationJson);
-			Send("post", "items", ContentType.FormUrlEncoded, HttpMethod.Post, r => { r.SetValueField("name", "Ann"); r.SetValueField("count", 3.0); r.SetValueField("ok", true); });
+			Send("post", "items", ContentType.FormUrlEncoded, HttpMethod.Post, r => { r.SetValueField("name", "Ann"); r.SetValueField("count", 3.0); r.SetValueField("price", 2.5); r.SetValueField("ok", true); });
 			Send("put", "items/7", ContentType.ApplicationJson, HttpMethod.Put, r => { r.SetValueField("name", "Bo \"the\\one\""); r.SetValueField("vip", false); });
 			Send("xml", "items/7", ContentType.ApplicationXml, HttpMethod.Post, r => r.SetValueField("xml", "<item/>"));
 			Send("multipart", "upload", ContentType.MultipartFormData, HttpMethod.Post, r =>
@@ -281,7 +287,7 @@ namespace Dalvatia.Tests
 			Engine.Wait(() => answers.Count == 12);
 			Assert.Equal("GET GET /api/items?page=2&q=red%20fox  abc application/json|", answers["get"].Text);
 			Assert.Equal("yes", answers["get"].Headers["X-Served"]);
-			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&ok=True", answers["post"].Text);
+			Assert.Equal("POST POST /api/items application/x-www-form-urlencoded  |name=Ann&count=3&price=2.5&ok=True", answers["post"].Text);
 			string[] put = answers["put"].Text.Split('|', 2);
 			using (var json = System.Text.Json.JsonDocument.Parse(put[1]))
 				Assert.Equal(("POST PUT /api/items/7 application/json  ", "Bo \"the\\one\"", false), (put[0], json.RootElement.GetProperty("name").GetString(), json.RootElement.GetProperty("vip").GetBoolean()));
@@ -359,6 +365,7 @@ namespace Dalvatia.Tests
 			RESTRequest form = RESTRequest.Create("form", ContentType.FormUrlEncoded, HttpMethod.Post);
 			form.SetValueField("name", "Ann Lee");
 			form.SetValueField("count", 3.0);
+			form.SetValueField("price", 2.5);
 			form.OAuthRequestData = new OAuth1aRequest("app-key", "app secret");
 			string error = null;
 			int answered = 0;
@@ -398,7 +405,11 @@ namespace Dalvatia.Tests
 		{
 			CommandLineParser parser = Parser();
 			Assert.False(parser.AddOption(new CommandLineOption(CommandLineOptionType.Flag, "fast")));
+			// A dotted float reads the same on a machine whose decimal separator is a comma.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			Assert.True(parser.Parse(new[] { "--count", "3", "-verbose", "true", "--scale", "1.5", "--name", "Ann", "--input", "maps/a.txt", "--out", "/tmp/out", "--fast" }));
+			CultureInfo.CurrentCulture = culture;
 			Assert.Equal("", parser.ErrorMessage);
 			CommandLineOption Option(string name) => parser.Options.Single(o => o.Name == name);
 			Assert.Equal((3, true, 1.5f, "Ann"), (Option("count").IntValue, Option("verbose").BoolValue, Option("scale").FloatValue, Option("name").StringValue));

@@ -145,10 +145,14 @@ namespace Teldelix.Combustion.Cache
                         }
                         // no contents were read
                         var readArgs = args as ReadFileEventArgs;
-                        // Returns without calling back or clearing the request, so a later Get for
-                        // the same path does not start a new read.
+                        // A read that failed answers null and clears the request, so a later Get
+                        // for the same id reads again.
                         if (readArgs.Contents == null)
+                        {
+                            request.Value(request.Key, null);
+                            _readFileMap.Remove(args.FileName);
                             return;
+                        }
                         // mark item as recently used
                         entry.LastAccessed = (long)TimeSpan.FromTicks(DateTime.UtcNow.Ticks).TotalMilliseconds;
                         // deserialize contents

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Collections.Generic;
 using System.IO;
@@ -299,9 +300,9 @@ namespace Teldelix.Combustion.CommandLine
                 return false;
             }
 
-            // Parsing uses the current culture, so the decimal separator depends on the machine's
-            // locale.
-            return float.TryParse(arg, out value);
+            // Parsing uses the invariant culture, so the decimal separator is a dot on every
+            // machine.
+            return float.TryParse(arg, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
         }
 
         private bool GetInfo<TInfo>(string arg, out TInfo value)

@@ -380,7 +380,7 @@ namespace Teldelix.Combustion.Net.Internal
                 {
                     foreach (KeyValuePair<string, RequestFieldValue> pair in _request.Fields)
                     {
-                        parameters[pair.Key] = (pair.Value.Type == RequestFieldValueType.Number) ? ((int) pair.Value.NumberValue).ToString() : pair.Value.ToString();
+                        parameters[pair.Key] = pair.Value.ToString();
                     }
                 }
                 IOAuthRequest oAuthRequestData = _request.OAuthRequestData;

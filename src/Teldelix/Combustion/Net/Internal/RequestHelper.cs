@@ -77,9 +77,9 @@ namespace Teldelix.Combustion.Net.Internal
                     switch (fieldValue.Type)
                     {
                         case RequestFieldValueType.Number:
-                            // Numbers are cast to int, so fractions are truncated: 2.9 is sent as
-                            // 2.
-                            form.AddField(pair.Key, (int) fieldValue.NumberValue);
+                            // Numbers are sent in full, fractions included (2.9 is sent as 2.9),
+                            // with the invariant culture.
+                            form.AddField(pair.Key, fieldValue.ToString());
                             break;
                         case RequestFieldValueType.Boolean:
                             form.AddField(pair.Key, fieldValue.BooleanValue.ToString());
